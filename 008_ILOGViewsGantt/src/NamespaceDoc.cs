@@ -1,0 +1,9 @@
+// <summary>
+// Namespace ILOG.Views.Gantt contains the Gantt framework source code.
+// </summary>
+namespace ILOG.Views.Gantt {
+  // <exclude/>
+  class NamespaceDoc
+  {
+  }
+}

@@ -1,0 +1,335 @@
+using System;
+using System.Data;
+using System.Configuration;
+using System.Data.SqlClient;
+using OBDAVIA.Utilities.Logging;
+using OBDAVIA.Utilities;
+
+namespace OBDAVIA.Library.Data
+{
+    /// <summary>
+    /// Wraps one SqlConnection. Parameter-only RunProc overloads close it themselves; reader
+    /// overloads leave it open until the reader is closed.
+    /// </summary>
+    public class Database : IDisposable
+    {
+
+        /// <summary>
+        /// Initializes the AppDomain to use the DB directory
+        /// for its data directory.  This allows the DB files to
+        /// by copied to any directory they are needed, and since
+        /// the AppDomain specifies the location of the data,
+        /// the .config file does not need to be changed.
+        /// </summary>
+        static Database()
+        {
+            // Set the directory for the Schdule.mdf database.
+            string dbeDir = ConfigurationManager.AppSettings["DBDir"];
+
+            /* If dbeDir wasn't specified in the config file, use the project directory. */
+            if (String.IsNullOrEmpty(dbeDir))
+            {
+                // With no DBDir setting the path comes from the entry assembly's location, so this
+                // fails when there is no entry assembly, as under some test hosts.
+                System.IO.DirectoryInfo estDir = new System.IO.DirectoryInfo(
+                        System.Reflection.Assembly.GetEntryAssembly().Location);
+                // Two levels up from the executable: the assembly file itself, then its folder,
+                // then the parent folder holding "schedule".
+                dbeDir = estDir.Parent.Parent.FullName + "\\schedule\\";
+            }
+            // This runs before DataDirectory is set, so a |DataDirectory| connection string sees
+            // the translated path.
+            dbeDir = Utils.TranslatePathWithSubst(dbeDir);
+            // Change this if the DB files are moved elsewhere.
+            AppDomain.CurrentDomain.SetData("DataDirectory", dbeDir);
+        }
+
+        private SqlConnection con;
+
+        /// <summary>
+        /// Static, so changing it affects every caller in the AppDomain.
+        /// </summary>
+        private static bool useDB = true;
+        /// <summary>
+        /// Determines if DB information should be used.
+        /// If false the default information in the constructors of
+        /// each object will be used to initialize everything.  This
+        /// is useful debugging the datbase code.
+        /// </summary>
+        public static bool UseDB
+        {
+            get { return useDB; }
+            set { useDB = value; }
+        }
+
+
+
+
+        public static string ConnectionString
+        {
+            get
+            {
+                // A missing "OBDAVIA" entry yields an empty string, so the failure appears when the
+                // connection opens rather than here.
+                if ( ConfigurationManager.ConnectionStrings["OBDAVIA"]==null )
+                    return string.Empty;
+                else
+                	return ConfigurationManager.ConnectionStrings["OBDAVIA"].ConnectionString;
+            }
+        }
+
+
+
+
+        /// <summary>
+        /// Runs a database procedure that has no parameters and no return values.
+        /// </summary>
+        /// <param name="procName">Name of the procedure to run
+        /// on the database.</param>
+        /// <returns>Return value of the database procedure run.</returns>
+        public int RunProc(string procName)
+        {
+            SqlCommand cmd = CreateCommand(procName, null);
+            // Close runs only when the call succeeds; an exception leaves the connection open
+            // until Dispose.
+            cmd.ExecuteNonQuery();
+            Close();
+            // ReturnValue is added by CreateCommand, so it is always present; it is read after
+            // Close, which output values survive.
+            return (int)cmd.Parameters["ReturnValue"].Value;
+        }
+
+
+
+
+        /// <summary>
+        /// Runs a database procedure.
+        /// </summary>
+        /// <param name="procName">Name of the procedure to run
+        /// on the database.</param>
+        /// <param name="prams">Array of parameters that will be passed to
+        /// the procedure.</param>
+        /// <returns>Return value of the database procedure run.</returns>
+        public int RunProc(string procName, SqlParameter[] prams)
+        {
+            SqlCommand cmd = CreateCommand(procName, prams);
+            cmd.ExecuteNonQuery();
+            Close();
+            return (int)cmd.Parameters["ReturnValue"].Value;
+        }
+
+
+
+
+        /// <summary>
+        /// Runs a database procedure with no parameters.
+        /// </summary>
+        /// <param name="procName">Name of the procedure to run
+        /// on the database.</param>
+        /// <param name="dataReader">Returns the data generated by
+        /// the proc.</param>
+        public void RunProc(string procName, out SqlDataReader dataReader)
+        {
+            SqlCommand cmd = CreateCommand(procName, null);
+            // CloseConnection ties the connection's lifetime to the reader; the caller must close
+            // the reader.
+            dataReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+        }
+
+
+
+
+        /// <summary>
+        /// Runs a database procedure that takes parameters.
+        /// </summary>
+        /// <param name="procName">Name of the procedure to run
+        /// on the database.</param>
+        /// <param name="prams">Array of parameters that will be passed to
+        /// the procedure.</param>
+        /// <param name="dataReader">Returns the data generated by
+        /// the proc.</param>
+        public void RunProc(string procName, SqlParameter[] prams,
+            out SqlDataReader dataReader)
+        {
+            SqlCommand cmd = CreateCommand(procName, prams);
+            dataReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+        }
+
+
+
+
+        /// <summary>
+        /// Creates a command to run a database procedure.
+        /// </summary>
+        /// <param name="procName">Name of the procedure to run
+        /// on the database.</param>
+        /// <param name="prams">Array of parameters that will be passed to
+        /// the procedure.</param>
+        private SqlCommand CreateCommand(string procName, SqlParameter[] prams)
+        {
+            // Open the database connection.
+            Open();
+
+            // Create a command object that identifies
+            // the stored procedure.
+            SqlCommand cmd = new SqlCommand(procName, con);
+
+            // Set the command object so it knows
+            // to execute a stored procedure.
+            cmd.CommandType = CommandType.StoredProcedure;
+
+            // Add parameters to command, which
+            // will be passed to the stored procedure.
+            if (prams != null)
+            {
+                // A SqlParameter can belong to only one command, so the same parms array cannot be
+                // passed to a second run.
+                foreach (SqlParameter parameter in prams)
+                    cmd.Parameters.Add(parameter);
+            }
+
+            // Add the return value.
+            cmd.Parameters.Add(
+                new SqlParameter("ReturnValue", SqlDbType.Int, 4,
+                ParameterDirection.ReturnValue, false, 0, 0, string.Empty,
+                DataRowVersion.Default, null));
+
+            return cmd;
+        }
+
+
+
+
+        /// <summary>
+        /// Open the database connection.
+        /// </summary>
+        private void Open()
+        {
+            // The connection is opened only once; after Close, con stays non-null, so a second
+            // RunProc on the same instance reuses a closed connection.
+            if (con == null)
+            {
+                // Create the connection object.
+                con = new SqlConnection(ConnectionString);
+
+
+                // Open the connection.
+                con.Open();
+            }
+        }
+
+
+
+
+        /// <summary>
+        /// Close the database connection.
+        /// </summary>
+        public void Close()
+        {
+            if (con != null)
+                con.Close();
+        }
+
+
+
+
+        /// <summary>
+        /// Explicitly call Dispose on the db.
+        /// For example, if yougot the object via a using,
+        /// it would Dispose of the resource (closes the connection).
+        /// </summary>
+        public void Dispose()
+        {
+            if (con != null)
+            {
+                con.Dispose();
+                // Setting it to null makes a second Dispose do nothing.
+                con = null;
+            }
+        }
+
+
+
+
+        /// <summary>
+        /// Make input param.
+        /// </summary>
+        /// <param name="ParamName">Name of the parameter.</param>
+        /// <param name="DbType">SQL data type of the parameter.</param>
+        /// <param name="Size">Max size of the parameter.</param>
+        /// <param name="Value">Value of the parameter.</param>
+        /// <returns>A SqlParameter</returns>
+        public static SqlParameter MakeInParam(string ParamName,
+            SqlDbType DbType, Int32 Size, object Value)
+        {
+            return MakeParam(ParamName, DbType, Size, ParameterDirection.Input, Value);
+        }
+
+
+
+
+        /// <summary>
+        /// Make output param.
+        /// </summary>
+        /// <param name="ParamName">Name of the parameter.</param>
+        /// <param name="DbType">SQL data type of the parameter.</param>
+        /// <param name="Size">Max size of the parameter.</param>
+        /// <returns>A SqlParameter</returns>
+        public static SqlParameter MakeOutParam(string ParamName,
+            SqlDbType DbType, Int32 Size)
+        {
+            return MakeParam(ParamName, DbType, Size, ParameterDirection.Output, null);
+        }
+
+
+
+
+        /// <summary>
+        /// Make input and output param.
+        /// </summary>
+        /// <param name="ParamName">Name of the parameter.</param>
+        /// <param name="DbType">SQL data type of the parameter.</param>
+        /// <param name="Size">Max size of the parameter.</param>
+        /// <param name="Value">Value of the parameter.</param>
+        /// <returns>A SqlParameter</returns>
+        public static SqlParameter MakeInOutParam(string ParamName,
+            SqlDbType DbType, Int32 Size, object Value)
+        {
+            return MakeParam(ParamName, DbType, Size, ParameterDirection.InputOutput, Value);
+        }
+
+
+
+
+        /// <summary>
+        /// Make param.
+        /// </summary>
+        /// <param name="ParamName">Name of the parameter.</param>
+        /// <param name="DbType">SQL data type of the parameter.</param>
+        /// <param name="Size">Max size of the parameter.</param>
+        /// <param name="Direction">Direction of the parameter.</param>
+        /// <param name="Value">Value of the parameter.</param>
+        /// <returns>A SqlParameter</returns>
+        public static SqlParameter MakeParam(string ParamName,
+            SqlDbType DbType, Int32 Size, ParameterDirection Direction,
+            object Value)
+        {
+            SqlParameter param;
+
+            // A size of 0 or less leaves the size unset, as with XML and other types of unlimited
+            // length.
+            if (Size > 0)
+                param = new SqlParameter(ParamName, DbType, Size);
+            else
+                param = new SqlParameter(ParamName, DbType);
+
+            param.Direction = Direction;
+            // Output parameters built without a value keep their value unset; every other
+            // direction, null included, is assigned.
+            if (!(Direction == ParameterDirection.Output && Value == null))
+                param.Value = Value;
+
+            return param;
+        }
+    }
+}

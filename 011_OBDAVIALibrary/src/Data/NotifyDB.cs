@@ -1,0 +1,29 @@
+using Csla.Data;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace OBDAVIA.Library.Data
+{
+    class NotifyDB
+    {
+        #region UpdateNotifySettings
+
+        /// <summary>
+        /// Saves the whole notification settings document as a single XML value.
+        /// </summary>
+        public static void UpdateNotifySettings(string notifySettingsXml)
+        {
+            Database db = new Database();
+
+            SqlParameter[] parms = { 
+					
+			    // Status Notifier
+                Database.MakeInParam("@statusNotifySettings", SqlDbType.Xml, 0,notifySettingsXml)
+		    };
+
+            db.RunProc("NotifyUpdate", parms);
+        }
+        
+        #endregion
+    }
+}

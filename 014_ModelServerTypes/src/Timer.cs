@@ -1,0 +1,7 @@
+using System;
+
+namespace ModelServerTypes
+{
+	// Delegate
+	public delegate void TimerTickHandler(string TimerName);
+}//ModelServerTypes
