@@ -7,7 +7,7 @@ namespace Telnedex.Units
         /// <summary>
         /// Adding a duplicate name throws ArgumentException, as Dictionary.Add does.
         /// </summary>
-        public void Add(string name, double scale, double offset, bool isDefault)
+        public void Add(string name, double scale, double offset, bool isDefault = false)
         {
             Unit unit = new Unit(name, scale, offset, isDefault);
             this.Add(name, unit);
