@@ -340,13 +340,17 @@ namespace ILOG.Views.Internal.Expressions
         else if (node is OperatorNode)
         {
           OperatorNode nodeOp = (OperatorNode)node;
-          OperatorNode topOp = stack.TopOp();
-          // If the operator on the stack has priority less than or equal to the new one's, it
-          // takes its right operand now, so the new operator then wraps it as its left side.
-          if (topOp != null &&
+          OperatorNode topOp;
+          IEvaluationNode left = stack.Pop();
+          // Each operator on the stack with priority less than or equal to the new one's takes
+          // its right operand now, so the new operator then wraps them all as its left side.
+          while ((topOp = stack.top() as OperatorNode) != null &&
               topOp.Priority <= nodeOp.Priority)
-            topOp.SetRight(stack.Pop());
-          nodeOp.SetLeft(stack.Pop());
+          {
+            topOp.SetRight(left);
+            left = stack.Pop();
+          }
+          nodeOp.SetLeft(left);
         }
         stack.Push(node);
         prevNode = node;
