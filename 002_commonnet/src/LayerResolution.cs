@@ -1,5 +1,4 @@
 using System;
-using CommonNET.Interop;
 using System.Windows.Forms;
 
 

@@ -643,6 +643,16 @@ namespace commonnet
             _CtrlrVariableWidthOverride = newval;
         }
 
+        /// <summary>
+        /// Variable-width trays can be sent when the controller supports them or the user has
+        /// turned them on for this controller.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool SupportsVariableWidth()
+        {
+            return _SupportsVariableWidth || _CtrlrVariableWidthOverride;
+        }
+
         // Hold current string values for speed
         //
         private string _modelerType;

@@ -14,6 +14,15 @@ namespace commonnet {
 		/// <summary>
 		/// UNKNOWN stays last so existing numbers never move.
 		/// </summary>
-		UNKNOWN //19
+		UNKNOWN, //19
+
+		// Spellings used by other parts for the same states (no new numbers).
+		Build = Building,
+		Unknown = UNKNOWN,
+		Busy = Connecting,
+		Abort = Error,
+		InvalidConfiguration = InvalidModeler,
+		InvalidConfig = InvalidModeler,
+		Scanning = Upgrade
 	}
 }

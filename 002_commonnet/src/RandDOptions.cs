@@ -1,4 +1,3 @@
-using CommonNET.Interop;
 using System.Windows.Forms;
 
 

@@ -6,6 +6,14 @@ namespace commonnet {
 		/// <summary> A warning message indicating a possible problem </summary>
 		Warning,
 		/// <summary> An error message indicating that problem is occurring </summary>
-		Error
+		Error,
+
+		// Spellings used by other parts for the same kinds
+		Normal = Info,
+		NORMAL = Info,
+		NONE = Info,
+		WARN = Warning,
+		BAD = Error,
+		ERR = Error
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Text;
-using CommonNET.Interop;
 using System.Windows.Forms;
 
 using System.Globalization;

@@ -115,9 +115,9 @@ namespace ILOG.Views.Windows.Forms
         //
         protected virtual void OnDrawTableCell(DrawTableCellEventArgs e)
         {
-            if (DrawTableCell != null)
+            if (q != null)
             {
-                DrawTableCell(this, e);
+                q(this, e);
             }
         }
 
@@ -949,7 +949,7 @@ namespace ILOG.Views.Windows.Forms
                             ILOG.Views.Internal.Drawing.GenericColor.FromColor(
                                 HeaderBackColor);
                         float lum = gc.GetColorComponent(
-                            ILOG.Views.Internal.Drawing.ColorComponentType.Lum);
+                            ILOG.Views.Internal.Drawing.ColorComponentType.Luminance);
                         // Black would have no luminance to scale, so it is treated as fully
                         // bright; the step below then darkens it to 0.33.
                         if (lum == 0)
@@ -961,7 +961,7 @@ namespace ILOG.Views.Windows.Forms
                         // third and dark ones tripled, up to 1. For example, 0.8 becomes 0.264 and
                         // 0.2 becomes 0.6.
                         gc = gc.SetColorComponent(
-                            ILOG.Views.Internal.Drawing.ColorComponentType.Lum,
+                            ILOG.Views.Internal.Drawing.ColorComponentType.Luminance,
                             (float)(lum > 0.5 ? (lum * 0.33) : Math.Min(lum * 3, 1)));
                         // Alpha 50 makes the drag image translucent, so the headers underneath
                         // stay visible.

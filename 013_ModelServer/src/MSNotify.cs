@@ -483,7 +483,7 @@ public class StatusQueue : IDisposable
 }
 
 // QueueUnloader class
-public class QueueUnloader : IDisposable
+public partial class QueueUnloader : IDisposable
 	{ 
 	private static int _numinst = 0;
 	private int _inst;

@@ -33,7 +33,7 @@ public class ModelServerIO
 ////////////////////////////////////////////////////////////////////////////////
 // ModelerList class 
 ////////////////////////////////////////////////////////////////////////////////
-public class ModelerList : MarshalByRefObject, IModelerList, IDisposable 
+public partial class ModelerList : MarshalByRefObject, IModelerList, IDisposable 
 {
 // Static / Global data
 static public delDeviceAddRemove pdelOnDeviceAdded = null;

@@ -23,6 +23,9 @@ namespace ModelServerTypes
 
         [DllImport("insight.dll", CharSet=CharSet.Unicode, CallingConvention=CallingConvention.Cdecl)]
         public static extern bool isModelerDClassChar(string modelerType);
+
+        [DllImport("insight.dll", CharSet=CharSet.Unicode, CallingConvention=CallingConvention.Cdecl)]
+        public static extern bool isModelerTNotVT2ClassChar(string modelerType);
     }
 
     #endregion

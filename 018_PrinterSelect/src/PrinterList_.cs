@@ -233,6 +233,7 @@ namespace PrinterSelect
             // imlLargeIcons
             // 
             this.imlLargeIcons.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlLargeIcons.ImageStream")));
+            PrinterIcons.Fill(this.imlLargeIcons, 32, 6, 7, 8, 9, 10, 13, 15, 17, 19, 21, 23, 25, 27, 29);
             this.imlLargeIcons.TransparentColor = System.Drawing.Color.Transparent;
             this.imlLargeIcons.Images.SetKeyName(0, "Prodigy");
             this.imlLargeIcons.Images.SetKeyName(1, "Titan");
@@ -268,6 +269,7 @@ namespace PrinterSelect
             // imlSmallIcons
             // 
             this.imlSmallIcons.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlSmallIcons.ImageStream")));
+            PrinterIcons.Fill(this.imlSmallIcons, 16, 6, 7, 8, 9, 10, 13, 15, 17, 19, 21, 23, 25, 27, 29);
             this.imlSmallIcons.TransparentColor = System.Drawing.Color.Transparent;
             this.imlSmallIcons.Images.SetKeyName(0, "Prodigy");
             this.imlSmallIcons.Images.SetKeyName(1, "Titan");

@@ -8,7 +8,7 @@ namespace StatusFileTypes
     /// Combines values taken from the other sections. It holds references to those section objects,
     /// but it is not given a body to parse itself.
     /// </summary>
-    public class StatusFileExtracted : StatusFileObject
+    public partial class StatusFileExtracted : StatusFileObject
     {
         /// <summary>
         /// The initial material volume for quantum machines.

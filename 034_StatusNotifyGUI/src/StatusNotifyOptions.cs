@@ -559,6 +559,7 @@ namespace StatusNotifyGUI
 			// imlGreyChecks
 			// 
 			this.imlGreyChecks.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlGreyChecks.ImageStream")));
+			CheckImages.Fill(this.imlGreyChecks, true);
 			this.imlGreyChecks.TransparentColor = System.Drawing.Color.Transparent;
 			this.imlGreyChecks.Images.SetKeyName(0, "");
 			this.imlGreyChecks.Images.SetKeyName(1, "");
@@ -566,6 +567,7 @@ namespace StatusNotifyGUI
 			// imlWhiteChecks
 			// 
 			this.imlWhiteChecks.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlWhiteChecks.ImageStream")));
+			CheckImages.Fill(this.imlWhiteChecks, false);
 			this.imlWhiteChecks.TransparentColor = System.Drawing.Color.Transparent;
 			this.imlWhiteChecks.Images.SetKeyName(0, "");
 			this.imlWhiteChecks.Images.SetKeyName(1, "");
@@ -573,6 +575,7 @@ namespace StatusNotifyGUI
 			// imlGreyChecksXPTheme
 			// 
 			this.imlGreyChecksXPTheme.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlGreyChecksXPTheme.ImageStream")));
+			CheckImages.Fill(this.imlGreyChecksXPTheme, true);
 			this.imlGreyChecksXPTheme.TransparentColor = System.Drawing.Color.Transparent;
 			this.imlGreyChecksXPTheme.Images.SetKeyName(0, "");
 			this.imlGreyChecksXPTheme.Images.SetKeyName(1, "");

@@ -911,6 +911,7 @@ namespace PrinterServices {
 			// imlPrinterPics
 			// 
 			this.imlPrinterPics.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlPrinterPics.ImageStream")));
+			PrinterPictures.Fill(this.imlPrinterPics, 33, false);
 			this.imlPrinterPics.TransparentColor = System.Drawing.Color.Transparent;
 			this.imlPrinterPics.Images.SetKeyName(0, "solo.png");
 			this.imlPrinterPics.Images.SetKeyName(1, "mercury.png");
@@ -949,6 +950,7 @@ namespace PrinterServices {
 			// imlErrors
 			// 
 			this.imlErrors.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlErrors.ImageStream")));
+			PrinterPictures.Fill(this.imlErrors, 1, true);
 			this.imlErrors.TransparentColor = System.Drawing.Color.Transparent;
 			this.imlErrors.Images.SetKeyName(0, "Dorado_not_available.png");
 			// 

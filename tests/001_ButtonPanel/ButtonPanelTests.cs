@@ -1,0 +1,117 @@
+using System.IO;
+using System.Reflection;
+using System.Text;
+using ButtonPanel;
+using Xunit;
+
+namespace Tests.ButtonPanel
+{
+    // Creates WinForms controls (run under xvfb-run) and needs the engine stand-in (stubs/engine)
+    // beside the tests.
+    public class ButtonPanelTests
+    {
+        private static string Engine(System.Action<StringBuilder> ask)
+        {
+            StringBuilder sb = new StringBuilder(256);
+            ask(sb);
+            return sb.ToString();
+        }
+
+        private static string CubeStl(string dir)
+        {
+            StringBuilder stl = new StringBuilder("solid cube\n");
+            float[][] tri = {
+                new float[] { 0, 0, 0, 1, 0, 0, 1, 1, 0 }, new float[] { 0, 0, 0, 1, 1, 0, 0, 1, 0 },
+                new float[] { 0, 0, 1, 1, 0, 1, 1, 1, 1 }, new float[] { 0, 0, 1, 1, 1, 1, 0, 1, 1 } };
+            foreach (float[] t in tri)
+            {
+                stl.Append(" facet normal 0 0 1\n  outer loop\n");
+                for (int i = 0; i < 9; i += 3)
+                    stl.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "   vertex {0} {1} {2}\n", t[i], t[i + 1], t[i + 2]);
+                stl.Append("  endloop\n endfacet\n");
+            }
+            stl.Append("endsolid cube\n");
+            string path = Path.Combine(dir, "cube.stl");
+            File.WriteAllText(path, stl.ToString());
+            return path;
+        }
+
+        [Fact]
+        public void ProcessTurnsTheOpenStlIntoAToolpathFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            string stl = CubeStl(dir);
+            Module1.doInsightCmd(string.Format("fileOpenJob {{{0}}}", stl), null, 0);
+            using (ButtonPanelControl panel = new ButtonPanelControl())
+            {
+                string reported = null;
+                panel.STLProcessCompleteEvent += (s, e) => reported = e.CmbPath;
+                panel.ZipCMB = false;
+                panel.set_JobPath(new StringBuilder(stl), new StringBuilder(dir));
+                panel.Source = PrintSource.Stl;
+                panel.Destination = PrintDestination.Process;
+
+                panel.Print(PackOperation.SendPack);
+
+                Assert.EndsWith("cube.cmb", reported);
+                Assert.True(File.Exists(Path.Combine(dir, "cube.cmb")));
+                Assert.Equal("ok", Engine(sb => Module1.doInsightCmd("set progressResult", sb, sb.Capacity)));
+            }
+            Module1.doInsightCmd("fileCloseJob true", null, 0);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void CancelInterruptsAndIsReportedOnce()
+        {
+            using (ButtonPanelControl panel = new ButtonPanelControl())
+            {
+                typeof(ButtonPanelControl).GetMethod("bcCancel_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(panel, new object[] { panel, System.EventArgs.Empty });
+
+                Assert.True(panel.Interrupted());
+                Assert.True(panel.printCanceled());
+                Assert.False(panel.printCanceled());
+            }
+        }
+
+        [Fact]
+        public void TclCommandRunsInTheEngineOfItsDestination()
+        {
+            new TclCommand.Command(TclCommand.Destination.CLIENT, "setVar h5route admin", new StringBuilder());
+            new TclCommand.Command(TclCommand.Destination.PRINTER, "setVar h5route spdq", new StringBuilder());
+            new TclCommand.Command(TclCommand.Destination.INSIGHT, "setVar h5route insight", new StringBuilder());
+            StringBuilder reply = new StringBuilder(2);
+            new TclCommand.Command(TclCommand.Destination.CLIENT, "set h5route", reply);
+
+            Assert.Equal("admin", reply.ToString());
+            Assert.Equal("spdq", Engine(sb => Module1.doSpdqCmd("set h5route", sb, sb.Capacity)));
+            Assert.Equal("insight", Engine(sb => Module1.doInsightCmd("set h5route", sb, sb.Capacity)));
+        }
+
+        [Fact]
+        public void PrintAddsTheToolpathToAnEmptyPackSendsItAndClearsThePack()
+        {
+            System.Collections.Generic.List<string> calls = new System.Collections.Generic.List<string>();
+            ButtonPanelControl.AddToPackEventHandler add = (cmb, copies, id) => { calls.Add("add " + cmb); return true; };
+            ButtonPanelControl.PrinterPackingEventHandler pack = op => { calls.Add(op == PackOperation.SendPack ? "send" : op == PackOperation.ClearPack ? "clear" : "other"); return true; };
+            ButtonPanelControl.AddToPackEvent += add;
+            ButtonPanelControl.PrinterPackingEvent += pack;
+            try
+            {
+                using (ButtonPanelControl panel = new ButtonPanelControl())
+                {
+                    panel.CmbPath = new StringBuilder("/parts/ready.cmb");
+                    panel.Print(PackOperation.SendPack);
+                }
+            }
+            finally
+            {
+                ButtonPanelControl.AddToPackEvent -= add;
+                ButtonPanelControl.PrinterPackingEvent -= pack;
+            }
+            Assert.Equal(new[] { "add /parts/ready.cmb", "send", "clear" }, calls.ToArray());
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using ButtonPanel;
+using commonnet;
+using PrinterServices;
+using Xunit;
+
+namespace Tests.PrinterServices
+{
+    /// <summary>
+    /// The printer services over the engine stand-in's simulated printer P1 (ENGINE_PRINTERS).
+    /// Creates WinForms controls: run under xvfb-run.
+    /// </summary>
+    public class PrinterServicesTests : IDisposable
+    {
+        private readonly ButtonPanelControl _buttons = new ButtonPanelControl();   // the one panel the services use
+        private readonly PrinterServicesControl _services = new PrinterServicesControl();
+        private readonly ModelerInfo _info = new ModelerInfo();
+        private readonly string _printer;
+
+        public PrinterServicesTests()
+        {
+            string engine = Path.Combine(Path.GetTempPath(), "svc-" + Guid.NewGuid().ToString("N"));
+            _printer = Path.Combine(engine, "P1");
+            Directory.CreateDirectory(_printer);
+            File.WriteAllText(Path.Combine(_printer, "printer"), "type titan\nip 127.0.0.1\nmodelerStatus Idle\nserialNumber T1234\n");
+            Environment.SetEnvironmentVariable("ENGINE_PRINTERS", engine);
+            Module1.doSpdqCmd("setVar currentModeler {P1}", null, 0);
+            Module1.doAdminCmd("setVar currentModeler {P1}", null, 0);
+
+            _info.SetModelerName(this, "P1");
+            _info.SetModelerType(this, "titan");
+            _info.SetModelerIP(this, "127.0.0.1");
+            _info.SetModelerStatus(this, "Idle");
+            _services.ImportSubjects(new ArrayList { _info, new DisplayUnits(), new ModelerStatusData() });
+        }
+
+        public void Dispose()
+        {
+            foreach (Form f in new ArrayList(Application.OpenForms))
+                if (f is TClassInfoForm) f.Close();
+            _services.Dispose();
+            _buttons.Dispose();
+        }
+
+        private void Click(string handler)
+        {
+            typeof(PrinterServicesControl).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(_services, new object[] { _services, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void PrinterInformationWindowShowsThePrinterFromItsStatus()
+        {
+            Click("bcAbout_Click");
+
+            TClassInfoForm form = null;
+            foreach (Form f in Application.OpenForms)
+                if (f is TClassInfoForm) form = (TClassInfoForm)f;
+            Assert.NotNull(form);
+            Assert.Equal("P1", form.ModelerName);
+        }
+
+        [Fact]
+        public void PrinterHistoryIsFetchedIntoTheGrid()
+        {
+            File.WriteAllText(Path.Combine(_printer, "history"),
+                "2024-01-02 10:00:00\t7\tbracket\tann\tCompleted\t3600\tJobReport_7.sjr\n");
+
+            Click("bc3DPrinterLog_Click");
+
+            DataGrid grid = null;
+            foreach (Control c in _services.Controls)
+                foreach (Control inner in c.Controls)
+                    if (inner is DataGrid) grid = (DataGrid)inner;
+            DataView rows = (DataView)grid.DataSource;
+            Assert.Equal(1, rows.Count);
+            Assert.Equal("bracket", rows[0]["jobName"]);
+        }
+
+        [Fact]
+        public void PasswordCheckPassesAPrinterWithItsDefaultPassword()
+        {
+            Assert.True(new ValidatePassword("P1").ValidatePasswordNeeds());
+
+            Module1.doAdminCmd("setVar currentModeler {nobody}", null, 0);
+            Assert.False(new ValidatePassword("nobody").ValidatePasswordNeeds());
+        }
+
+        [Fact]
+        public void SetupCodeIsLettersAndDigitsInGroups()
+        {
+            Assert.True(SetupCode.IsValidCode(" AB12-CD34 "));
+            Assert.False(SetupCode.IsValidCode("AB12--CD34"));
+            Assert.False(SetupCode.IsValidCode(""));
+        }
+    }
+}
