@@ -83,7 +83,16 @@ public static class Module1
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate void StlSizeCallback(float x, float y, float z);
 
+    /// <summary>
+    /// C form: void (*)(int type, const char16_t* message): a message insight has for the user
+    /// (type 0 info, 1 warning, 2 error, as StatusMsgType); the message is the engine's own
+    /// buffer (Marshal.PtrToStringUni reads it), handed on to Form1.message.
+    /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void MessageCallback(int type, IntPtr message);
+
     // Handles that keep the registered delegates alive while the engines hold them.
+    public static GCHandle messageCallbackHandle;
     public static GCHandle progressCallbackHandle;
     public static GCHandle interruptedCallbackHandle;
     public static GCHandle stlSizeCallbackHandle;
@@ -105,6 +114,10 @@ public static class Module1
     // int SetSpdqInterruptedCallback(int (*fptr)(void))
     [DllImport(Spdq, CallingConvention = CallingConvention.Cdecl, ExactSpelling = true)]
     public static extern int SetSpdqInterruptedCallback(InterruptedCallback fptr);
+
+    // void SetInsightMessageCallback(void (*fptr)(int, const char16_t*)); NULL clears it
+    [DllImport(Insight, CallingConvention = CallingConvention.Cdecl, ExactSpelling = true)]
+    public static extern void SetInsightMessageCallback(MessageCallback fptr);
 
     // void SetStlSizeCallback(void (*fptr)(float, float, float)): called by insight when the open STL's size changes
     [DllImport(Insight, CallingConvention = CallingConvention.Cdecl, ExactSpelling = true)]

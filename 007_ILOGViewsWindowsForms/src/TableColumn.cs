@@ -13,7 +13,7 @@ namespace ILOG.Views.Windows.Forms
     [ToolboxItem(false)]
     [DesignTimeVisible(false)]
     [DefaultProperty("HeaderText")]
-    [Designer("ILOG.Views.Windows.Forms.Design.TableColumnDesigner")]
+    [Designer(typeof(ILOG.Views.Windows.Forms.Design.TableColumnDesigner))]
     public class TableColumn : Component
     {
         /// <summary>
@@ -711,6 +711,15 @@ namespace ILOG.Views.Windows.Forms
             Size size = TextRenderer.MeasureText(text, _table.Font);
             return size.Width + 2 * _spacing > _width
                 || (_wordWrapping && size.Height + 2 * _spacing > _table.GetRowHeight(rowIndex));
+        }
+
+        /// <summary>
+        /// Gets the parts of the cell at the row, relative to the cell, that show a tooltip of
+        /// their own: the whole cell.
+        /// </summary>
+        public virtual Rectangle[] GetToolTipAreas(int rowIndex)
+        {
+            return new Rectangle[] { new Rectangle(0, 0, _width, _table.GetRowHeight(rowIndex)) };
         }
 
         /// <summary>

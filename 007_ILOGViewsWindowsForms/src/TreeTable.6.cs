@@ -16,7 +16,7 @@ namespace ILOG.Views.Windows.Forms
     [LicenseProvider(typeof(ILOGWinFormsLicenseProvider))]
     [DefaultProperty("TreeModel")]
     [DefaultEvent("SelectionChanged")]
-    [Designer("ILOG.Views.Windows.Forms.Design.TreeTableDesigner")]
+    [Designer(typeof(ILOG.Views.Windows.Forms.Design.TreeTableDesigner))]
     public partial class TreeTable : Control, IRowController, ISupportInitialize
     {
         #region Flags and event keys
@@ -1443,7 +1443,9 @@ namespace ILOG.Views.Windows.Forms
             /// <summary>The divider at the bottom of a row header.</summary>
             RowResize,
             /// <summary>Other spelling of <see cref="Cell"/>: a point on a row.</summary>
-            Row = Cell
+            Row = Cell,
+            /// <summary>Other spelling of <see cref="None"/>.</summary>
+            Nothing = None
         }
 
         /// <summary>

@@ -952,7 +952,7 @@ namespace ILOG.Views.Windows.Forms
         Category("Appearance"),
         MergableProperty(false),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
-        Editor("ILOG.Views.Windows.Forms.Design.TableColumnCollectionEditor", typeof(UITypeEditor))
+        Editor(typeof(ILOG.Views.Windows.Forms.Design.TableColumnCollectionEditor), typeof(UITypeEditor))
         ]
         public TableColumnCollection Columns {
             get {

@@ -4,8 +4,6 @@ using System.Resources;
 using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 using System.Web.UI;
-using ILOG.Diagnostics;
-using ILOG.Windows.Base;
 namespace ILOG.Views.Gantt
 {
     /// <summary>

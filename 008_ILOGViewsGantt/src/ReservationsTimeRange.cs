@@ -71,7 +71,7 @@ namespace ILOG.Views.Gantt {
     /// reservation bounds.
     /// </summary>
     private static bool HasAValidReservation(IActivity activity) {
-      IReservationCollection reservationCollection = activity.Reservations;
+      System.Collections.ICollection reservationCollection = activity.Reservations;
       foreach (IReservation reservation in reservationCollection) {
         if (reservation.Resource != null) {
 	  return true;

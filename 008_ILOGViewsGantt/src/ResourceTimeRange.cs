@@ -116,7 +116,7 @@ namespace ILOG.Views.Gantt {
     /// range, a null Resource matches reservations that have no resource.
     /// </summary>
     private bool HasAValidReservation(IActivity activity) {
-      IReservationCollection reservationCollection = activity.Reservations;
+      System.Collections.ICollection reservationCollection = activity.Reservations;
       foreach (IReservation reservation in reservationCollection) {
         if (reservation.Resource == Resource) {
 	  return true;

@@ -1,5 +1,4 @@
 using System;
-using ILOG.Windows.Base;
 namespace ILOG.Views.Gantt
 {
     /// <summary>

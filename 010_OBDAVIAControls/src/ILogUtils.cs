@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using ILOG.Views.Gantt;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Model;
-using ILOG.Views.Gantt.Rules;
 
 using OBDAVIA.UI.ILog;
 using System.Diagnostics;

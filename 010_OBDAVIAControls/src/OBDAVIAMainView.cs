@@ -4,12 +4,10 @@ using System.Windows.Forms;
 
 using OBDAVIA.Utilities;
 
-using OBDAVIA.Library.Communications;
 using ModelServerTypes;
 
 using OBDAVIA.Library.Security;
 using OBDAVIA.UI;
-using DateTimePicker = OBDAVIA.UI.DateTimePicker;
 
 namespace OBDAVIA.Controls
 {

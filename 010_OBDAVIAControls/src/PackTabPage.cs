@@ -9,7 +9,7 @@ namespace OBDAVIA.Controls
   /// Floating tab page for packing whose pinned state, float position, size and auto-print choice
   /// are kept in PackSettings.
   /// </summary>
-  public class PackTabPage : OBDAVIA.UI.FloatTabPage
+  public partial class PackTabPage : OBDAVIA.UI.FloatTabPage
   {
     public static PackTabPage Instance;
 
@@ -46,6 +46,8 @@ namespace OBDAVIA.Controls
 
 
       autoPrint = Properties.PackSettings.Default.AutoPrint;
+
+      InitPackControl();
 
 
     }

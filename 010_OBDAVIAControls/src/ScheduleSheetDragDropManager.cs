@@ -206,7 +206,7 @@ namespace OBDAVIA.Controls
             GanttSheet.HitTestInfo info = sheet.HitTest(new Point(e.X, e.Y));
             // Presses that miss an activity bar, or land on one that may not be edited, clear any
             // earlier state so a later mouse move cannot start a stale drag.
-            if (info.Type != GanttSheet.HitTestType.ActivityBar
+            if (info.Type != GanttSheet.HitTestType.Reservation
                 || !GanttModelMgr.Instance.CanEditReservation(info.Reservation))
             {
                 CancelSourceDragDrop();

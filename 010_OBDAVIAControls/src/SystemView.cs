@@ -21,13 +21,15 @@ namespace OBDAVIA.Controls
     using OBDAVIA.Utilities.ErrorHandling;
     using OBDAVIA.Utilities.Logging;
     using ModelServerTypes;
+    using BaseActivity = OBDAVIA.UI.ILog.BaseActivity;
+    using Modeler = OBDAVIA.Library.Modeler;
 
     /// <summary>
     /// A user control that shows one chart row per modeler. It saves column order and widths,
     /// splitter position, zoom, sort and grouping to ScheduleSettings, and refreshes when the
     /// modeler, job and model managers raise events.
     /// </summary>
-    public class SystemView : UserControl
+    public partial class SystemView : UserControl
     {
         //
         // Fields
@@ -204,6 +206,7 @@ namespace OBDAVIA.Controls
 
             // This reads the GanttTable columns created by InitializeComponent.
             PopulateContextMenus();
+            AddAdminMenuItem();
 
             CheckForReducedSorts();
         }
@@ -584,10 +587,10 @@ namespace OBDAVIA.Controls
                 // Pages must be computed before the dialog opens so that it can offer the range 1
                 // to Pages.
                 this.PrintDocument.ComputeNumberOfPages();
-                this.PrintDocument.PrinterSettings.MaximumPage = this.PrintDocument.Pages;
+                this.PrintDocument.PrinterSettings.MaximumPage = this.PrintDocument.PageCount;
                 this.PrintDocument.PrinterSettings.MinimumPage = 1;
                 this.PrintDocument.PrinterSettings.FromPage = 1;
-                this.PrintDocument.PrinterSettings.ToPage = this.PrintDocument.Pages;
+                this.PrintDocument.PrinterSettings.ToPage = this.PrintDocument.PageCount;
                 this.PrintDocument.PrinterSettings.PrintRange = System.Drawing.Printing.PrintRange.AllPages;
                 this.printDialog.AllowSomePages = true;
                 if (this.printDialog.ShowDialog(this) == DialogResult.OK)

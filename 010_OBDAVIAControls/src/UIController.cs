@@ -105,6 +105,11 @@ namespace OBDAVIA.Controls
             {
                 return;
             }
+            // The page is made the first time it is asked for.
+            if (PackTabPage.Instance == null || PackTabPage.Instance.IsDisposed)
+            {
+                new PackTabPage();
+            }
             PackTabPage.Instance.ShowPage();
         }
 

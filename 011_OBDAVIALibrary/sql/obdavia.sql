@@ -274,8 +274,9 @@ INSERT INTO roles (roleID, roleName) VALUES (1, 'Administrator'), (2, 'Power Use
 -- The administrator account for tries; the README gives its password.
 INSERT INTO users (username, password, fullName, email, fileUnder, roleID)
     VALUES ('admin', 'obdavia-admin', 'Administrator', '', '', 1);
--- Printers added to the system join group 1 (AddModelersCommand).
+-- Printers added to the system join group 1 (AddModelersCommand), new users user group 1 (UserInfo).
 INSERT INTO modelerGroups (modelerGroupID, groupName) VALUES (1, 'Default');
+INSERT INTO userGroups (userGroupID, groupName) VALUES (1, 'Default');
 INSERT INTO admin (adminID, fileStore) VALUES (1, 'FileStore');
 
 DELIMITER //
@@ -898,11 +899,12 @@ END//
 
 -- ================================================================== admin
 
--- Run when the service starts: makes sure the settings row and printer group 1 exist.
+-- Run when the service starts: makes sure the settings row and printer and user group 1 exist.
 CREATE PROCEDURE InitDB()
 BEGIN
     INSERT IGNORE INTO admin (adminID, fileStore) VALUES (1, 'FileStore');
     INSERT IGNORE INTO modelerGroups (modelerGroupID, groupName) VALUES (1, 'Default');
+    INSERT IGNORE INTO userGroups (userGroupID, groupName) VALUES (1, 'Default');
 END//
 
 CREATE PROCEDURE AdminDetails()

@@ -11,7 +11,7 @@ namespace OBDAVIA.Library
   /// whether the setup changed.
   /// </summary>
   [Serializable()]
-  internal class GetModelerStatusCommand : CommandBase<GetModelerSetupCommand>
+  internal class GetModelerStatusCommand : CommandBase<GetModelerStatusCommand>
   {
     private Modeler modeler;
     private bool statusUpdated = false;

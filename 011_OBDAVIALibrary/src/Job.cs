@@ -10,7 +10,6 @@ using Csla.Validation;
 using System.Net.NetworkInformation;
 using Csla.Core;
 using OBDAVIA.Library.Data;
-using OBDAVIA.Libary;
 using OBDAVIA.Library.Security;
 
 namespace OBDAVIA.Library
@@ -89,6 +88,9 @@ namespace OBDAVIA.Library
             Building = 1,
             Built = 2,
             Cancelled = 3,
+            // the same states as other callers spell them
+            NotStarted = NotBuilt,
+            Complete = Built,
         }
 
         public enum DownloadStates
@@ -96,6 +98,10 @@ namespace OBDAVIA.Library
             NotDownloaded = 0,
             Downloaded = 1,
             FailedToDownload = 2,
+            // a downloaded job sits in the printer's queue; a queue item taken into the schedule
+            // (mapped) is one too
+            InQueue = Downloaded,
+            Mapped = Downloaded,
         }
 
         /// <summary>

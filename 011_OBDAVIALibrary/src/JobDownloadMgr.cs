@@ -15,10 +15,8 @@ using OBDAVIA.Utilities.Logging;
 using ModelServerTypes;
 using System.IO;
 using System.Net;
-using OBDAVIA.Libary.Enums;
 using System.Net.NetworkInformation;
 using OBDAVIA.Library.Interop;
-using OBDAVIA.Libary;
 using OBDAVIA.Utilities.ErrorHandling;
 
 namespace OBDAVIA.Library

@@ -3,6 +3,7 @@ using System;
 using OBDAVIA.Library;
 using OBDAVIA.Library.Data;
 using System.Data.SqlClient;
+using Csla.Data;
 
 namespace OBDAVIA.Library
 {

@@ -4,6 +4,7 @@ using OBDAVIA.Library;
 using OBDAVIA.Library.Data;
 using System.Data.SqlClient;
 using System.Data;
+using Csla.Data;
 
 namespace OBDAVIA.Library
 {

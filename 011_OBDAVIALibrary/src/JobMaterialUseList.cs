@@ -72,13 +72,12 @@ namespace OBDAVIA.Library
                 using (SqlCommand cm = cn.CreateCommand())
                 {
                     cm.CommandType = System.Data.CommandType.StoredProcedure;
-                    // Only the get all criteria names a stored procedure; the filtered branch sets
-                    // an empty command text.
+                    // The filtered fetch matches the job and/or the container; a 0 matches any.
                     if (criteria.GetAll)
                         cm.CommandText = "JobMaterialUseGetAll";
                     else
                     {
-                        cm.CommandText = "";
+                        cm.CommandText = "JobMaterialUseGet";
                         cm.Parameters.AddWithValue("@jobID", criteria.JobID);
                         cm.Parameters.AddWithValue("@materialContainerID", criteria.MaterialContainerID);
                     }

@@ -16,12 +16,12 @@ using ModelServer;
 
 using OBDAVIA.Utilities;
 using OBDAVIA.Utilities.Logging;
-using OBDAVIA.Utilities.Common;
 
 using OBDAVIA.Utilities.ErrorHandling;
 
 using OBDAVIA.Library;
 using OBDAVIA.Library.Data;
+using NotifySettings = OBDAVIA.Library.Notification.NotifySettings;
 using commonnet;
 using StatusNotifyGUI;
 

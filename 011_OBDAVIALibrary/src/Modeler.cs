@@ -3,14 +3,14 @@ using System.Management;
 using System.Collections;
 using System.Collections.Generic;
 using ModelServerTypes;
+using ModelServer.Data;
 using OBDAVIA.Utilities.Logging;
 using OBDAVIA.Library.Data;
 using Csla;
 using Csla.Data;
-using OBDAVIA.Library.Properties;
 using OBDAVIA.Library.Interop;
-using OBDAVIA.Library.Runtime;
 using OBDAVIA.Library.License;
+using InsightDll = ModelServerTypes.InsightDll;
 
 namespace OBDAVIA.Library
 {

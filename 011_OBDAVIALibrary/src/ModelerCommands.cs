@@ -4,10 +4,8 @@ using Csla.Core;
 using Csla.Data;
 using OBDAVIA.Library.Data;
 using OBDAVIA.Utilities.ErrorHandling;
-using OBDAVIA.Library.Configuration.DAL;
 using System.IO;
 using OBDAVIA.Library.License;
-using OBDAVIA.Library.Runtime;
 using ModelServerTypes;
 
 namespace OBDAVIA.Library

@@ -7,11 +7,8 @@ using Csla;
 using commonnet;
 using OBDAVIA.Utilities;
 using OBDAVIA.Utilities.Logging;
-using OBDAVIA.Library.Configuration;
 using OBDAVIA.Library.Data;
-using OBDAVIA.Library.Runtime;
 using OBDAVIA.Library.License;
-using OBDAVIA.Library.Configuration.DAL;
 using System.Threading;
 
 #endregion

@@ -8,7 +8,6 @@ using System.Data;
 using OBDAVIA.Library.Interop;
 using OBDAVIA.Utilities;
 using OBDAVIA.Utilities.ErrorHandling;
-using OBDAVIA.Utilities.Common;
 using commonnet;
 using ModelServerTypes;
 

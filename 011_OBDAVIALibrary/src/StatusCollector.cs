@@ -8,15 +8,11 @@ namespace OBDAVIA.Library
     using System.IO;
     using System.Text;
     using Library.Data;
+    using ModelServer.Data;
     using OBDAVIA.Utilities;
     using OBDAVIA.Utilities.ErrorHandling;
     using OBDAVIA.Utilities.Logging;
 
-    #region Delegates
-
-    public delegate void ModelerStatusEventHandeler(object sender, ModelerStatusEventArgs e);
-
-    #endregion
 
     /// <summary>
     /// Process-wide singleton that takes modeler status files, keeps a per-modeler history of
@@ -1355,23 +1351,5 @@ namespace OBDAVIA.Library
                 }
             } // for job
         }
-    }
-
-    /// <summary>
-    /// Passed with ModelerStatusCollectedEvent. ModelerStatus is null when the status file was
-    /// missing or empty.
-    /// </summary>
-    public class ModelerStatusEventArgs : EventArgs
-    {
-        public ModelerStatusEventArgs(string modelerName, SafeModelerStatus modelerStatus, ModelerHistoryList changedHistories)
-        {
-            this.ModelerName = modelerName;
-            this.ModelerStatus = modelerStatus;
-            this.ChangedHistories = changedHistories;
-        }
-
-        public string ModelerName { get; private set; }
-        public SafeModelerStatus ModelerStatus { get; private set; }
-        public ModelerHistoryList ChangedHistories { get; private set; }
     }
 }

@@ -13,7 +13,6 @@ using ButtonPanel;
 
 using OBDAVIA.Library;
 using OBDAVIA.Utilities.ErrorHandling;
-using OBDAVIA.Utilities.TraceHandling;
 
 namespace OBDAVIA.UI
 {
@@ -279,7 +278,7 @@ namespace OBDAVIA.UI
                 if (bHalted == false)
                 {
                     int numberOfModels;
-                    string currentJob = OBDAVIA.Library.CmbUtils.GetCmbJobFile(this.cmbFile, out numberOfModels);
+                    JobFile currentJob = OBDAVIA.Library.CmbUtils.GetCmbJobFile(this.cmbFile, out numberOfModels);
 
                     if (scheduleJobControl1.CheckJobAgainstModeler(currentJob, this.CurrentModeler))
                     {
@@ -407,7 +406,7 @@ namespace OBDAVIA.UI
             this.btnCancelSchedule = new System.Windows.Forms.Button();
             this.btnAddToSchedule = new System.Windows.Forms.Button();
             this.printerSelectControl1 = new OBDAVIA.UI.PrinterSelectControl();
-            this.buttonPanelBase1 = new ButtonPanel.ButtonPanelBase();
+            this.buttonPanelBase1 = new OBDAVIA.UI.ButtonPanelBase();
             this.scheduleJobControl1 = new OBDAVIA.UI.ScheduleJobControl();
             this.SuspendLayout();
             // 

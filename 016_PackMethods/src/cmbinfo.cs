@@ -11,7 +11,7 @@ namespace PackMethods
     /// and both path strings start as the literal text "null". So a new or copied instance can be
     /// printed or appended to without null checks.
     /// </summary>
-    public class CmbInfo
+    public partial class CmbInfo
     {
         /// <summary>
         /// The literal text "null" marks a path that has not been set. Callers comparing against a

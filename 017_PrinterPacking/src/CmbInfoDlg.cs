@@ -69,6 +69,46 @@ namespace PrinterPacking
 		private BuildModeStringHandler _buildModeHandler = null;
 		#endregion
 		#region constructors
+		/// <summary>
+		/// Shows one part of the pack: its file, comment, layer thickness, materials and tips with
+		/// the amounts used, build mode (worded by buildModeHandler) and style, time estimate,
+		/// size, and the confidential and locking marks with who made it for which controller.
+		/// </summary>
+		public CmbInfoDlg(CmbInfo info, DisplayUnits units, BuildModeStringHandler buildModeHandler) : base()
+		{
+			InitializeComponent();
+			_buildModeHandler = buildModeHandler;
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(CmbInfoDlg));
+			string yes = resources.GetString("Yes");
+			string no = resources.GetString("No");
+
+			string comment = info.comment.ToString();
+			int userPart = comment.IndexOf("!!!!!");
+			lblFileName.Text = info.originalPath;
+			lblComment.Text = userPart >= 0 ? comment.Substring(userPart + 5) : comment;
+			string lengthUnits = units != null ? units.Units : "";
+			double slice = units != null ? units.LengthToDisplayUnits(info.sliceHeight) : info.sliceHeight;
+			lblSliceHeight.Text = String.Format("{0:F4} {1}", slice, lengthUnits);
+			lblModelMaterial.Text = info.partMaterial.ToString();
+			lblModelTip.Text = info.partTipLabel.Length > 0 ? info.partTipLabel.ToString() : info.partTip.ToString();
+			lblSupportMaterial.Text = info.supportMaterial.ToString();
+			lblSupportTip.Text = info.supportTipLabel.Length > 0 ? info.supportTipLabel.ToString() : info.supportTip.ToString();
+			string volumeUnits = units != null ? units.CubicVolumeUnits : "";
+			double partVolume = units != null ? units.VolumeToDisplayUnits(info.partVolume) : info.partVolume;
+			double supportVolume = units != null ? units.VolumeToDisplayUnits(info.supportVolume) : info.supportVolume;
+			lblModelMaterialAmount.Text = String.Format("{0:N2} {1}", partVolume, volumeUnits);
+			lblSupportMaterialAmount.Text = String.Format("{0:N2} {1}", supportVolume, volumeUnits);
+			lblBuildMode.Text = _buildModeHandler != null ? _buildModeHandler(info.buildMode.ToString()) : info.buildMode.ToString();
+			lblBuildStyle.Text = GetBuildStyleString(info);
+			TimeSpan ts = TimeSpan.FromSeconds(info.timeEstimate + 30);
+			lblTimeEstimate.Text = String.Format("{0:D1}{1}{2:D2}", (int)ts.TotalHours,
+				System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.TimeSeparator, ts.Minutes);
+			lblConfidential.Text = info.confidential ? yes : no;
+			lblCmbLock.Text = info.cmbLock ? yes : no;
+			lblUsername.Text = info.userName.ToString();
+			lblCtrlrSWVersion.Text = info.ctrlrVersion.ToString();
+			UpdateCmbSize(info, units);
+		}
 		#endregion constructors
 		#region methods
         

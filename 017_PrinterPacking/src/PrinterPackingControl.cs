@@ -237,9 +237,9 @@ namespace PrinterPacking
                 ButtonPanelControl.PartsInPackEvent += new ButtonPanelControl.PartsInPackEventHandler(getPackCount);
                 ButtonPanelControl.PackCompatibleEvent += new ButtonPanelControl.PackCompatibleEventHandler(isPackCompatible);
                 ButtonPanelControl.CmbInPackEvent += new ButtonPanelControl.CmbInPackEventHandler(isPartPacked);
-                PrinterOptionsControl.ClearPackEvent += new PrinterOptions.PrinterOptionsControl.ClearPackEventHandler(ClearPack);
-                PrinterOptionsControl.PartsInPackEvent += new PrinterOptionsControl.PartsInPackEventHandler(getPackCount);
-                PrinterOptionsControl.PackCompatibleEvent += new PrinterOptions.PrinterOptionsControl.PackCompatibleEventHandler(isPackCompatible);
+                PrinterOptionsEvents.ClearPackEvent += new PrinterOptions.PrinterOptionsEvents.ClearPackEventHandler(ClearPack);
+                PrinterOptionsEvents.PartsInPackEvent += new PrinterOptionsEvents.PartsInPackEventHandler(getPackCount);
+                PrinterOptionsEvents.PackCompatibleEvent += new PrinterOptions.PrinterOptionsEvents.PackCompatibleEventHandler(isPackCompatible);
                 PrinterSelectControl.ClearPackEvent += new PrinterSelect.PrinterSelectControl.ClearPackEventHandler(ClearPack);
                 PrinterSelectControl.PartsInPackEvent += new PrinterSelectControl.PartsInPackEventHandler(getPackCount);
                 PrinterSelectControl.PackCompatibleEvent += new PrinterSelect.PrinterSelectControl.PackCompatibleEventHandler(isPackCompatible);
@@ -301,9 +301,9 @@ namespace PrinterPacking
             set { _CMBmergeOrdersByMode = value; }
         }
 
-        public void set_allowDrop( bool allowGoDrop)
+        public bool allowDrop
         {
-            packingGridControl1.allowDrop = allowGoDrop;
+            set { packingGridControl1.allowDrop = value; }
         }
 
         private void resetPackVariables() {
@@ -4255,8 +4255,8 @@ namespace PrinterPacking
 			if (_dontShowPriorVersionDlg == false)
 			{
 				PriorVersionDlg priorVersionDlg = new PriorVersionDlg();
-				// Answering No means the prior-version file is added anyway; the dialog's
-				// don't-show choice then applies to later files.
+				// Answering No keeps the prior-version file out of the pack (a true return
+				// disallows it); the dialog's don't-show choice then applies to later files.
 				if (priorVersionDlg.ShowDialog() == DialogResult.No)
 				{
 					retVal = !DONT_COPY;

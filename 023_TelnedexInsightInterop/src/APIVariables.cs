@@ -3,7 +3,6 @@ using System.Security;
 using Telnedex.Extensions;
 using Telnedex.Insight;
 using Telnedex.Units;
-using Telnedex.Units.Computed;
 
 namespace Telnedex.Insight.Interop
 {

@@ -39,7 +39,8 @@ namespace Telnedex.Insight.Interop
 
         // A delegate type for hooking up change notifications.
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        internal delegate void InteropProgressHandler(int percent, [MarshalAs(UnmanagedType.LPTStr)]string message);
+        // The engine sends UTF-16 text; LPWStr says so on every platform (LPTStr is UTF-8 under Mono).
+        internal delegate void InteropProgressHandler(int percent, [MarshalAs(UnmanagedType.LPWStr)]string message);
 
         //Imports the dll call that sets up the callback function pointer
         [DllImport("insight.dll", EntryPoint = "SetInsightProgressCallback", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]

@@ -39,9 +39,9 @@ namespace Telnedex.Insight.Interop
                     {
                         if (line.Contains("-modelerType"))
                         {
-                            // The value is the last space-separated token on the line.
+                            // The value is the last space-separated token on the line, without braces.
                             string[] parts = line.Trim().Split(new char[] { ' ' });
-                            string machType = parts[parts.Length - 1];
+                            string machType = parts[parts.Length - 1].Trim(new char[] { '{', '}' });
                             // Only types in the API's list count as a modeler. An unknown type
                             // still adds to numberFound.
                             if (PrinterTypesExtensions.PrinterTypeInDictionary(machType, InsightAPI.API.Vars.PrinterTypeList))

@@ -3,7 +3,10 @@ namespace Telnedex.Insight.Interop
     public enum InsightUnitTypes
     {
         ProgressLengthUnits,
-        ProgressVolumeUnits
+        ProgressVolumeUnits,
+        // Spellings of the job processor
+        Position = ProgressLengthUnits,
+        Volume = ProgressVolumeUnits
     };
 
     /// <summary>

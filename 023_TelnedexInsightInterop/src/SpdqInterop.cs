@@ -27,7 +27,8 @@ namespace Telnedex.Insight.Interop
         static extern internal Int32 spdqMain(Int32 argc, string[] argv);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        internal delegate void SpdqInteropProgressHandler(int percent, [MarshalAs(UnmanagedType.LPTStr)]string message);
+        // UTF-16 text, as for the Insight progress callback.
+        internal delegate void SpdqInteropProgressHandler(int percent, [MarshalAs(UnmanagedType.LPWStr)]string message);
 
         /// <summary>
         /// Polled by native code during long work; returning true asks it to stop.

@@ -37,6 +37,11 @@ namespace Telnedex.Insight.Interop
             SpdqProgress.interrupt = true;
         }
 
+        public static void ClearInterrupt()
+        {
+            SpdqProgress.interrupt = false;
+        }
+
         /// <summary>
         /// Forces the class constructor to run, thus forcing the necessary callbacks to be created
         /// and handed to the Spodoq DLL.  Useful for Insight objects that don't actually use Spdq.

@@ -11,6 +11,10 @@ namespace Telnedex.Insight.Interop
         Insight,
         Spdq,
         Admin,
+        /// <summary>
+        /// Earlier name of the Insight library (the shared engine)
+        /// </summary>
+        Shared = Insight,
     }
 
 }

@@ -28,7 +28,10 @@ namespace Telnedex.Jobs {
 		public string CMBTempFilenameActual { get; protected set; }
 		public string CMBThumbnailFilename {get;protected set;}
 		public int NumLayers { get; protected set; }
-		public System.Windows.Media.Imaging.BitmapSource Image {get;set;}
+		// Kept in an object field so that the class loads where WPF is absent (Mono); only the
+		// property itself needs PresentationCore.
+		public System.Windows.Media.Imaging.BitmapSource Image { get { return (BitmapSource)image; } set { image = value; } }
+		private object image;
 		#endregion
 
 		#region constructor

@@ -1,3 +1,4 @@
+using Telnedex.Insight;
 using Telnedex.Insight.Interop;
 using Telnedex.Jobs.ProcessingHistory;
 using Telnedex.Units;
@@ -242,11 +243,11 @@ namespace Telnedex.Jobs {
             string lastMessage = apiVars.LastMessage;
             ProgressResultStates progressResult = apiVars.ProgressResult;
             switch (progressResult) {
-                case ProgressResultStates.Successful:
+                case ProgressResultStates.ok:
                 // A Canceled result takes the same path as Successful. The next step starts only
                 // if the event itself was not cancelled, so a cancelled run stops here without
                 // raising an error.
-                case ProgressResultStates.Canceled:
+                case ProgressResultStates.cancel:
                     if (!e.Cancelled) {
                         SetOperationProgressStart(JobOperations.Support);
                         OnOperationProgress();
@@ -282,8 +283,8 @@ namespace Telnedex.Jobs {
             string lastMessage = apiVars.LastMessage;
             ProgressResultStates progressResult = apiVars.ProgressResult;
             switch (progressResult) {
-                case ProgressResultStates.Successful:
-                case ProgressResultStates.Canceled:
+                case ProgressResultStates.ok:
+                case ProgressResultStates.cancel:
                     if (!e.Cancelled) {
                         // No progress comes from the toolpath operation, so the UI progress bar shows
                         // 'no progress' until the 'DoToolpathCompleted' message is received.
@@ -313,8 +314,8 @@ namespace Telnedex.Jobs {
             string lastMessage = apiVars.LastMessage;
             ProgressResultStates progressResult = apiVars.ProgressResult;
             switch (progressResult) {
-                case ProgressResultStates.Successful:
-                case ProgressResultStates.Canceled:
+                case ProgressResultStates.ok:
+                case ProgressResultStates.cancel:
                     if (!e.Cancelled) {
                         SetOperationProgressStart(JobOperations.WriteCMB);
                         OnOperationProgress();
@@ -372,8 +373,8 @@ namespace Telnedex.Jobs {
             string lastMessage = apiVars.LastMessage;
             ProgressResultStates progressResult = apiVars.ProgressResult;
             switch (progressResult) {
-                case ProgressResultStates.Successful:
-                case ProgressResultStates.Canceled:
+                case ProgressResultStates.ok:
+                case ProgressResultStates.cancel:
                     if (!e.Cancelled) {
                         // The estimates are read from Insight after the CMB is written and before
                         // the send begins. They are stored in both jobProgress and this job's
@@ -771,8 +772,8 @@ namespace Telnedex.Jobs {
             apiVars.SupportType = PrintOptions.SupportType;
 		Trace.WriteLine($"* PartOptions.  SliceHeight={PrintOptions.SliceHeight}, PartInteriorStyle={PrintOptions.PartInterior}, SupportType={PrintOptions.SupportType}");
             // STL units are fixed to millimetres at scale 1.0 for every job.
-            apiVars.StlUnits = StlUnitStringTypes.Millimeters;
-            apiVars.DefaultStlUnits = StlUnitStringTypes.Millimeters;
+            apiVars.StlUnits = StlUnitStringTypes.mm;
+            apiVars.DefaultStlUnits = StlUnitStringTypes.mm;
             apiVars.StlScale = 1.0f;
             apiVars.AutoMinWall = autoMinWall;
 

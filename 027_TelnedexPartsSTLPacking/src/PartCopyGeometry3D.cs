@@ -61,7 +61,7 @@ namespace Telnedex.Parts.STLPacking
       this.transGroupFinalSTL.Children.Add(newPartCopy.TranslateForPackingTransform);
       // The inverse of the coordinate-system rotation is appended last, so the returned points are
       // in the part's placed coordinates, not the rotated display frame.
-      this.transGroupFinalSTL.Children.Add(PartInPack.RotateCoordSystemTransform.Inverse);
+      this.transGroupFinalSTL.Children.Add((Transform3D)PartInPack.RotateCoordSystemTransform.Inverse);
 
       // The view rotation goes only into the display transform, so turning the view never moves
       // the points TransformedSTLPoints returns.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using Telnedex.Insight.Interop;
-using Telnedex.Insight.Interop.InsightAPI;
+using static Telnedex.Insight.InsightAPI;
 
 namespace Telnedex.Printers
 {

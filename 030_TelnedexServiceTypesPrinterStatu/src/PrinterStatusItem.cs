@@ -6,8 +6,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Windows.Media.Imaging;
 
-using Telnedex.Diagnostics;
-using Telnedex.Network;
 using Telnedex.ServiceTypes.GlobalResources;
 using Telnedex.Units;
 

@@ -7,8 +7,8 @@ namespace Telnedex.Units
     public class Dimension
     {
         public string Name { get; private set; }
-        public string BaseUnits { get; private set; }
-        public int[] Exponents { get; private set; }
+        private readonly string baseUnits;
+        private readonly int[] exponents;
         public UnitCollection Units { get; private set; }
 
         public Dimension(string name, string baseUnits,
@@ -16,8 +16,8 @@ namespace Telnedex.Units
             UnitCollection units)
         {
             this.Name = name;
-            this.BaseUnits = baseUnits;
-            this.Exponents = new int[] { m, s, kg, A, K, cd, mol, rad, sr };
+            this.baseUnits = baseUnits;
+            this.exponents = new int[] { m, s, kg, A, K, cd, mol, rad, sr };
             this.Units = units;
         }
 

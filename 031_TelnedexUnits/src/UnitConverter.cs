@@ -9,7 +9,7 @@ namespace Telnedex.Units
         /// The arguments are dynamic, so the result type follows the runtime operand types. An int
         /// value times a double Scale yields a double.
         /// </summary>
-        public object ConvertToSI(dynamic value, string srcUnits)
+        public dynamic ConvertToSI(dynamic value, string srcUnits)
         {
             Unit srcUnit = UnitTable.Dimensions.UnitByName(srcUnits);
             if (srcUnit == null) throw new ApplicationException(string.Format("Cannot convert to SI units.  Unknown unit type [{0}]", srcUnits));
@@ -18,14 +18,14 @@ namespace Telnedex.Units
             return (value * srcUnit.Scale) + srcUnit.Offset;
         }
 
-        public object ConvertToSI(dynamic value, Unit srcUnit)
+        public dynamic ConvertToSI(dynamic value, Unit srcUnit)
         {
             if (srcUnit == null) throw new ApplicationException("Cannot convert to SI units.  Source units not specified.");
 
             return (value * srcUnit.Scale) + srcUnit.Offset;
         }
 
-        public object ConvertFromSI(dynamic value, string destUnits)
+        public dynamic ConvertFromSI(dynamic value, string destUnits)
         {
             Unit destUnit = UnitTable.Dimensions.UnitByName(destUnits);
             if (destUnit == null) throw new ApplicationException(string.Format("Cannot convert from SI units.  Unknown unit type [{0}]", destUnits));
@@ -35,14 +35,14 @@ namespace Telnedex.Units
             return (value - destUnit.Offset) / destUnit.Scale;
         }
 
-        public object ConvertFromSI(dynamic value, Unit destUnit)
+        public dynamic ConvertFromSI(dynamic value, Unit destUnit)
         {
             if (destUnit == null) throw new ApplicationException("Cannot convert from SI units.  Destination units not specified.");
 
             return (value - destUnit.Offset) / destUnit.Scale;
         }
 
-        public object Convert(dynamic value, string srcUnits, string destUnits)
+        public dynamic Convert(dynamic value, string srcUnits, string destUnits)
         {
             Dimension srcDim;
             Unit srcUnit = UnitTable.Dimensions.UnitByName(srcUnits, out srcDim);
@@ -62,7 +62,7 @@ namespace Telnedex.Units
             return (siValue - destUnit.Offset) / destUnit.Scale;
         }
 
-        public object Convert(dynamic value, Unit srcUnit, Unit destUnit)
+        public dynamic Convert(dynamic value, Unit srcUnit, Unit destUnit)
         {
             if (srcUnit == null) throw new ApplicationException("Cannot do unit conversion.  Source units not specified.");
             if (destUnit == null) throw new ApplicationException("Cannot do unit conversion.  Destination units not specified.");

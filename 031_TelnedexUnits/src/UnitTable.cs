@@ -261,7 +261,13 @@ namespace Telnedex.Units {
         /// <summary>
         /// R stands for the Rankine temperature unit, and lbm stands for pound-mass.
         /// </summary>
-        English         // ft, lbm, s, R, mol
+        English,        // ft, lbm, s, R, mol
+        /// <summary>
+        /// Spellings of the later parts: Metric is SI; Other is the column of the units the
+        /// engines use internally (Internal).
+        /// </summary>
+        Metric = SI,
+        Other = Internal
     }
 
     /// <summary>

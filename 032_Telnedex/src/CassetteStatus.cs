@@ -7,6 +7,9 @@ namespace Telnedex
    /// </summary>
    public enum CassetteStatus
    {
+      // Unknown and the is* states (reported when a cassette is absent or out of place) rank
+      // below every working state in MoreActive.
+      Unknown, isNotPresent, isEjected, isInLimbo, isInZone2,
       Idle, Active, Loaded, NotLoaded, Empty, LoadWarming, Loading, Unloading,
       UnloadWarming
    }
@@ -36,6 +39,14 @@ namespace Telnedex
                return CassetteStatus.Unloading;
             case "unloadwarming":
                return CassetteStatus.UnloadWarming;
+            case "isnotpresent":
+               return CassetteStatus.isNotPresent;
+            case "isejected":
+               return CassetteStatus.isEjected;
+            case "isinlimbo":
+               return CassetteStatus.isInLimbo;
+            case "isinzone2":
+               return CassetteStatus.isInZone2;
             default:
                throw new ApplicationException(
                   string.Format("Unrecognized cassette status in Parse method: [{0}]", status));

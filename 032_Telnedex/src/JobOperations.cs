@@ -9,7 +9,14 @@ namespace Telnedex
    public enum JobOperations
    {
       UNKNOWN, DetectSupportBottom, FindInteriorArea, GenerateSupports, GenerateToolpaths,
-      MergeSTLs, SaveCMBFile, Slice, SendCMB
+      MergeSTLs, SaveCMBFile, Slice, SendCMB,
+      // Spellings of the other parts (the job processor, the engines' progress reports)
+      None = UNKNOWN, Merge = MergeSTLs, Support = GenerateSupports,
+      SupportBottom = DetectSupportBottom, Section = DetectSupportBottom,
+      InteriorArea = FindInteriorArea, Interior = FindInteriorArea,
+      GenToolpath = GenerateToolpaths, Toolpath = GenerateToolpaths,
+      WriteCMB = SaveCMBFile, Serialize = SaveCMBFile, CreateCMB = SaveCMBFile,
+      Send = SendCMB, CMB = SendCMB
    }
 
    public static class JobOperationsExtensions

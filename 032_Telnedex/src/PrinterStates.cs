@@ -12,7 +12,9 @@ namespace Telnedex
       AutoChangeover, Building, Calibrating, Connecting, CoolDown, Disconnected, 
       Error, Idle, InvalidModeler, Maintenance, ModelerNeedsSetup, NA, OutOfMaterial, 
       PartDone, Pause, PendingStart, Rebooting, RecheckingModelerType, 
-      UNKNOWN, Upgrade, WaitingForPart
+      UNKNOWN, Upgrade, WaitingForPart,
+      // Spellings of the printer status items
+      Paused = Pause, Alert = Error
    }
 
    public static class PrinterStatesExtensions

@@ -8,7 +8,8 @@ namespace Telnedex
    /// </summary>
    public enum PrinterTypes { kaia, kai, hana, kaila, paia, molokai, lanai, 
       kapalua, mala, maui, _200mc, quantum, caesara, caesarb,
-      caesarc, caesarx, lornedorreplicator, kiyo, lahaina }
+      caesarc, caesarx, lornedorreplicator, kiyo, lahaina,
+      Connex, AF2, Solo, Unknown, F900, F9002, F360MC, F360MC2 }
 
    public static class PrinterTypesExtensions
    {

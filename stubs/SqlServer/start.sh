@@ -18,7 +18,8 @@ log="${SQLSTANDIN_LOG:-/tmp/sqlserver-standin-$port.log}"
 
 # MariaDB
 if ! mysqladmin ping --silent >/dev/null 2>&1; then
-    service mariadb start >/dev/null 2>&1 || (mysqld_safe >/dev/null 2>&1 &)
+    # In a session of its own, so that it outlives the caller's process group
+    setsid -w service mariadb start </dev/null >/dev/null 2>&1 || (setsid mysqld_safe </dev/null >/dev/null 2>&1 &)
     for _ in $(seq 1 60); do mysqladmin ping --silent >/dev/null 2>&1 && break; sleep 0.5; done
     mysqladmin ping --silent >/dev/null
 fi

@@ -133,14 +133,15 @@ static int c_sendFile(Interp *in, int argc, char **argv, Str *res)
         str_printf(res, "Unable to establish connection with %s", argc > 1 ? argv[1] : "");
         return 0;
     }
-    if (access(argv[2], R_OK)) { str_printf(res, "Unable to read %s", argv[2]); return 0; }
+    if (host_access(argv[2], R_OK)) { str_printf(res, "Unable to read %s", argv[2]); return 0; }
     if (strcmp(argv[4], "software") && strcmp(argv[4], "license")) { str_printf(res, "Unknown file kind \"%s\"", argv[4]); return 0; }
     for (int p = 0; p <= 100; p += 50) {
         progress(in, p, "Sending file");
         if (interrupted(in)) { str_puts(res, "Interrupted"); return 0; }
     }
-    const char *base = strrchr(argv[2], '/');
-    printer_set(dir, argv[4], base ? base + 1 : argv[2]);
+    char hp[4096];
+    const char *base = strrchr(host_path(argv[2], hp, sizeof hp), '/');
+    printer_set(dir, argv[4], base ? base + 1 : hp);
     return 0;
 }
 

@@ -57,6 +57,12 @@ int list_split(const char *s, char ***argv);
 void argv_free(int argc, char **argv);
 
 const char *temp_dir(void);
+/* files named by the program: its backslash separators are "/" here */
+#include <stdio.h>
+char *host_path(const char *path, char *buf, size_t n);
+FILE *host_fopen(const char *path, const char *mode);
+int host_access(const char *path, int mode);
+int host_unlink(const char *path);
 int ensure_dir(const char *path);
 int copy_file(const char *from, const char *to);
 int write_text(const char *path, const char *text);
@@ -76,6 +82,7 @@ int type_has_class(const char *type, char cls);
 /* the simulated printers: <ENGINE_PRINTERS or $TMPDIR/engine-printers>/<name>/ */
 const char *printers_dir(void);
 int printer_by_name(const char *name, char *dir, size_t n);  /* 1 when that printer exists */
+int printer_names(char ***names);                          /* sorted; argv_free them */
 int printer_by_ip(const char *ip, const char *prefer, char *dir, size_t n, char *name, size_t nn);
 char *printer_get(const char *dir, const char *key);   /* malloc'd value, "" when unset */
 void printer_set(const char *dir, const char *key, const char *val);

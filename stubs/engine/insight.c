@@ -2,8 +2,9 @@
  * and keeps its size, units, scale and rotation; slices, adds supports and plans a toolpath by
  * measuring the part (layers from its height, volume from its facets); saves the result as a
  * .cmb file (a text header, see README) that getCmbInfo reads back; answers the printer-type
- * questions (isModeler*ClassChar, "$modelerType:buildLimit" ...) from the type table; and calls
- * the progress and STL-size callbacks. The 3D view commands are accepted and draw nothing. */
+ * questions (isModeler*ClassChar, "$modelerType:buildLimit", the default tower ...) from the type
+ * table; and calls the progress, message and STL-size callbacks. The 3D view commands are
+ * accepted and draw nothing. */
 #include "engine.h"
 #include <stdio.h>
 #include <stdlib.h>
@@ -22,6 +23,17 @@ static struct {
     Str log;                 /* the job log: what was done to the open part */
 } M;
 static void (*stlSizeCb)(float x, float y, float z);   /* the size in inches */
+static void (*messageCb)(int type, const wchar16 *msg);  /* type: 0 info, 1 warning, 2 error */
+
+/* keeps the message as lastMessage and shows it through the message callback */
+static void message(Interp *in, int type, const char *msg)
+{
+    var_set(in, "lastMessage", msg);
+    if (!messageCb || !*msg) return;
+    wchar16 w[512];
+    utf8_to_u16(msg, w, 512);
+    messageCb(type, w);
+}
 
 /* ---- the part ---- */
 
@@ -71,7 +83,7 @@ static void tell_size(void)
 
 static int read_stl(const char *path, Str *err)
 {
-    FILE *f = fopen(path, "rb");
+    FILE *f = host_fopen(path, "rb");
     if (!f) { str_printf(err, "Generic error: unable to open %s", path); return 1; }
     fseek(f, 0, SEEK_END);
     long size = ftell(f);
@@ -170,7 +182,7 @@ static int need_part(Str *res)
 {
     if (M.open) return 0;
     str_puts(res, "Generic error: no STL file is open");
-    var_set(&I, "lastMessage", str_c(res));
+    message(&I, 2, str_c(res));
     var_set(&I, "progressResult", "error");
     return 1;
 }
@@ -198,12 +210,12 @@ static int c_fileOpenJob(Interp *in, int argc, char **argv, Str *res)
     progress(in, 0, "Reading STL file");
     reset_part();
     if (read_stl(argv[1], res)) {
-        var_set(in, "lastMessage", str_c(res));
+        message(in, 2, str_c(res));
         var_set(in, "progressResult", "error");
         return 1;
     }
     M.open = 1;
-    snprintf(M.path, sizeof M.path, "%s", argv[1]);
+    host_path(argv[1], M.path, sizeof M.path);
     logf_(argv[1]);
     var_set(in, "lastMessage", "");
     progress(in, 100, "Reading STL file");
@@ -227,7 +239,7 @@ static int c_fileSaveAsJob(Interp *in, int argc, char **argv, Str *res)
 {
     (void)in;
     if (need_part(res)) return 1;
-    FILE *f = argc > 1 ? fopen(argv[1], "wb") : NULL;
+    FILE *f = argc > 1 ? host_fopen(argv[1], "wb") : NULL;
     if (!f) { str_printf(res, "Generic error: unable to write %s", argc > 1 ? argv[1] : ""); return 1; }
     unsigned char head[80] = "binary STL";
     uint32_t n = M.nv / 3;
@@ -292,7 +304,7 @@ static int long_step(Interp *in, const char *what, double height)
         progress(in, p, msg);
         if (interrupted(in)) {
             var_set(in, "progressResult", "cancel");
-            var_set(in, "lastMessage", "Interrupted by user");
+            message(in, 1, "Interrupted by user");
             return 1;
         }
     }
@@ -442,7 +454,7 @@ static int c_saveToolpathFile(Interp *in, int argc, char **argv, Str *res)
     if (argc < 2) { str_puts(res, "wrong # args: should be \"saveToolpathFile path\""); return 1; }
     if (!M.toolpath) {
         str_puts(res, "Generic error: no toolpath to save");
-        var_set(in, "lastMessage", str_c(res));
+        message(in, 2, str_c(res));
         var_set(in, "progressResult", "error");
         return 1;
     }
@@ -450,7 +462,7 @@ static int c_saveToolpathFile(Interp *in, int argc, char **argv, Str *res)
     size_in(d);
     if (write_cmb(argv[1], d, M.layers, var_num(in, "sliceHeight", 0.01), M.partVol, M.supVol, M.timeEst, 0, "0001")) {
         str_printf(res, "Generic error: unable to write %s", argv[1]);
-        var_set(in, "lastMessage", str_c(res));
+        message(in, 2, str_c(res));
         var_set(in, "progressResult", "error");
         return 1;
     }
@@ -502,6 +514,27 @@ static int c_sacTowerType(Interp *in, int argc, char **argv, Str *res)
     (void)in;
     const PrinterType *t = printer_type(argc > 1 ? argv[1] : "");
     str_puts(res, t && t->tab[0] > 0 ? "Purge" : "Sacrificial");
+    return 0;
+}
+
+/* isPurgePartRequired type modelMaterial supportMaterial tip: "true" when the type builds a purge
+ * tower beside every pack (the types with a tower tab), "false" otherwise */
+static int c_isPurgePartRequired(Interp *in, int argc, char **argv, Str *res)
+{
+    (void)in;
+    const PrinterType *t = printer_type(argc > 1 ? argv[1] : "");
+    str_puts(res, t && t->tab[0] > 0 ? "true" : "false");
+    return 0;
+}
+
+/* sacTowerHeightDefault type modelMaterial supportMaterial partBuildStyle tip: the tower a pack
+ * gets by default: "Full Height" for a purge tower (it purges the tip at every layer), "Support
+ * Top" for the other T-class types (a sacrificial tower up to the last support layer), "None" */
+static int c_sacTowerHeightDefault(Interp *in, int argc, char **argv, Str *res)
+{
+    (void)in;
+    const PrinterType *t = printer_type(argc > 1 ? argv[1] : "");
+    str_puts(res, !t ? "None" : t->tab[0] > 0 ? "Full Height" : strchr(t->classes, 'T') ? "Support Top" : "None");
     return 0;
 }
 
@@ -568,7 +601,8 @@ static const Cmd cmds[] = {
     {"supportsExist", c_exists}, {"toolpathsExist", c_exists}, {"saveToolpathFile", c_saveToolpathFile},
     {"fileCopyJobLog", c_fileCopyJobLog}, {"varDisplayValue", c_varDisplayValue},
     {"confirmModelerSetup", c_confirmModelerSetup}, {"fdmccReadDEFFile", c_fdmccReadDEFFile},
-    {"sacTowerType", c_sacTowerType}, {"cleanupScratchFiles", c_none}, {"view", c_none},
+    {"sacTowerType", c_sacTowerType}, {"isPurgePartRequired", c_isPurgePartRequired},
+    {"sacTowerHeightDefault", c_sacTowerHeightDefault}, {"cleanupScratchFiles", c_none}, {"view", c_none},
     {"viewCustomFit", c_none}, {"updateSupportTypes", c_none}, {NULL, NULL}
 };
 
@@ -608,6 +642,7 @@ EXPORT void doInsightCmd(const wchar16 *cmd, wchar16 *reply, int len) { run_cmd(
 EXPORT void getInsightString(const wchar16 *name, wchar16 *out, int len) { get_string(ins(), name, out, len); }
 EXPORT void SetInsightProgressCallback(void (*fp)(int, const wchar16 *)) { ins()->progress = fp; }
 EXPORT void SetStlSizeCallback(void (*fp)(float, float, float)) { ins(); stlSizeCb = fp; }
+EXPORT void SetInsightMessageCallback(void (*fp)(int, const wchar16 *)) { ins(); messageCb = fp; }
 
 static int has(const wchar16 *type, char cls)
 {

@@ -62,6 +62,8 @@ static const PrinterType types[] = {
 
 const PrinterType *printer_types(void) { return types; }
 
+static int strcmp_p(const char **a, const char **b) { return strcmp(*a, *b); }
+
 const PrinterType *printer_type(const char *type)
 {
     for (const PrinterType *t = types; type && t->type; t++)
@@ -125,6 +127,43 @@ static char *path_of(const char *dir, const char *file, char *buf, size_t n)
     return buf;
 }
 
+/* the start of a printer's UPnP device name (UDN), which names its type (018 pvtTypeFromUDN);
+ * a type with none found here gives its own name, which the program doesn't know */
+static const char *udn_prefix(const char *type)
+{
+    static const char *map[] = {
+        "dimension", "bst768", "schooner", "sst768", "spinnaker", "pp768", "oahu", "bst1200",
+        "kona", "sst1200", "bst1230", "bst1200es", "sst1230", "sst1200es", "kapaa", "telnedex1",
+        "waikiki", "telnedex2", "mercury", "telnedex3", "solo", "solo", "lahaina", "is1",
+        "kapalua", "is2", "hana", "uprint", "paia", "uprint2", "kaila", "uprint3", "molokai", "uprint4",
+        "lanai", "elite", "200mc", "200mc", "titanti", "titanti", "lffs", "900mc", "f900", "f900",
+        "mc360", "360mcs", "mc360l", "360mcl", "kahuku", "telnedex4", "vt2l", "400mcl", "vt2s", "400mcs",
+        "kula", "telnedex7", "tarpon1", "telnedexF1", NULL
+    };
+    for (int i = 0; map[i]; i += 2)
+        if (!strcmp(map[i], type)) return map[i + 1];
+    return type;
+}
+
+/* the names of the simulated printers (the directories), sorted; returns the count */
+int printer_names(char ***names)
+{
+    DIR *dd = opendir(printers_dir());
+    struct dirent *e;
+    char d[4096];
+    int n = 0;
+    *names = malloc(sizeof(char *));
+    while (dd && (e = readdir(dd))) {
+        if (e->d_name[0] == '.' || !printer_by_name(e->d_name, d, sizeof d)) continue;
+        *names = realloc(*names, (n + 2) * sizeof(char *));
+        (*names)[n++] = strdup(e->d_name);
+    }
+    if (dd) closedir(dd);
+    (*names)[n] = NULL;
+    qsort(*names, n, sizeof(char *), (int (*)(const void *, const void *))strcmp_p);
+    return n;
+}
+
 /* defaults of keys a printer file leaves out */
 static void printer_default(const char *dir, const char *key, Str *out)
 {
@@ -149,6 +188,11 @@ static void printer_default(const char *dir, const char *key, Str *out)
         for (b = b ? b + 1 : dir; *b; b++) h = h * 33 + (unsigned char)*b;
         str_printf(out, "%c%07u", !t ? 'P' : strchr(t->classes, 'S') ? 'J' : strchr(t->classes, 'Q') ? 'Q'
                                   : strchr(t->classes, 'T') ? 'T' : 'P', h % 10000000);
+    }
+    else if (!strcmp(key, "udn")) {                 /* <the type's UPnP prefix>D<serial number> */
+        char *sn = printer_get(dir, "serialNumber");
+        str_printf(out, "%sD%s", udn_prefix(type), sn);
+        free(sn);
     }
     else if (!strcmp(key, "speed")) str_puts(out, "1");
     else if (!strcmp(key, "timeOffset") || !strcmp(key, "autoStart")) str_puts(out, "0");

@@ -159,7 +159,7 @@ static int c_saveXmlJobLog(Interp *in, int argc, char **argv, Str *res)
 
 static int send_cmb(Interp *in, const char *dir, const char *cmb, const char *job, const char *owner, int (*fp)(float))
 {
-    if (access(cmb, R_OK)) return -5;
+    if (host_access(cmb, R_OK)) return -5;
     for (int p = 0; p <= 100; p += 50) {
         if (fp) fp((float)p);
         progress(in, p, "Sending job");
@@ -180,6 +180,44 @@ static int c_sendFileCMB(Interp *in, int argc, char **argv, Str *res)
     return 0;
 }
 
+/* getDeviceList: the UDNs of the printers found on the network (here: the simulated ones),
+ * comma-separated */
+static int c_getDeviceList(Interp *in, int argc, char **argv, Str *res)
+{
+    (void)in; (void)argc; (void)argv;
+    char **names, dir[4096];
+    int n = printer_names(&names);
+    for (int i = 0; i < n; i++) {
+        printer_by_name(names[i], dir, sizeof dir);
+        char *udn = printer_get(dir, "udn");
+        str_printf(res, "%s%s", i ? "," : "", udn);
+        free(udn);
+    }
+    argv_free(n, names);
+    return 0;
+}
+
+/* getDeviceInfo {udn}: "ip type serialNumber" of the printer found with that UDN; "" for none */
+static int c_getDeviceInfo(Interp *in, int argc, char **argv, Str *res)
+{
+    (void)in;
+    char **names, dir[4096];
+    int n = printer_names(&names);
+    for (int i = 0; i < n && argc > 1; i++) {
+        printer_by_name(names[i], dir, sizeof dir);
+        char *udn = printer_get(dir, "udn");
+        if (!strcmp(udn, argv[1])) {
+            char *ip = printer_get(dir, "ip"), *type = printer_get(dir, "type"), *sn = printer_get(dir, "serialNumber");
+            str_printf(res, "%s %s %s", ip, type, sn);
+            free(ip); free(type); free(sn);
+            i = n;
+        }
+        free(udn);
+    }
+    argv_free(n, names);
+    return 0;
+}
+
 static int c_none(Interp *in, int argc, char **argv, Str *res) { (void)in; (void)argc; (void)argv; (void)res; return 0; }
 
 static const Cmd cmds[] = {
@@ -188,7 +226,8 @@ static const Cmd cmds[] = {
     {"AddCmb", c_pack}, {"MoveCmb", c_pack}, {"makeConnection", c_makeConnection},
     {"establishConnection", c_none}, {"getStatus", c_getStatus}, {"raldeza_saveXmlStatus", c_saveXmlStatus},
     {"raldeza_saveXmlJobLog", c_saveXmlJobLog}, {"sendFileCMB", c_sendFileCMB},
-    {"setPingTimeout", c_none}, {"currentModelerChanged", c_none}, {NULL, NULL}
+    {"setPingTimeout", c_none}, {"currentModelerChanged", c_none},
+    {"getDeviceList", c_getDeviceList}, {"getDeviceInfo", c_getDeviceInfo}, {NULL, NULL}
 };
 
 static Interp *spdq(void)
@@ -293,7 +332,7 @@ EXPORT int ClientGetCameraImageFile(const wchar16 *wname, const wchar16 *ip, int
         hd[10] = 54; hd[14] = 40; hd[26] = 1; hd[28] = 24;
         memcpy(hd + 18, &w, 4);
         memcpy(hd + 22, &h, 4);
-        FILE *f = fopen(file, "wb");
+        FILE *f = host_fopen(file, "wb");
         if (f) {
             fwrite(hd, 1, 54, f);
             for (int y = 0; y < h; y++)

@@ -12,6 +12,7 @@
 #include <unistd.h>
 #include <dirent.h>
 #include <sys/stat.h>
+#include <time.h>
 
 void str_add(Str *b, const char *s, size_t n)
 {
@@ -280,6 +281,18 @@ void argv_free(int argc, char **argv)
 
 /* ---- files ---- */
 
+/* The program builds Windows paths (dir\part.cmb); on this machine a backslash is "/". Every file
+ * the engines open, write, test or remove goes through host_path. */
+char *host_path(const char *path, char *buf, size_t n)
+{
+    snprintf(buf, n, "%s", path ? path : "");
+    for (char *p = buf; *p; p++) if (*p == '\\') *p = '/';
+    return buf;
+}
+FILE *host_fopen(const char *path, const char *mode) { char b[4096]; return fopen(host_path(path, b, sizeof b), mode); }
+int host_access(const char *path, int mode) { char b[4096]; return access(host_path(path, b, sizeof b), mode); }
+int host_unlink(const char *path) { char b[4096]; return unlink(host_path(path, b, sizeof b)); }
+
 const char *temp_dir(void)
 {
     static char dir[1024];
@@ -295,7 +308,7 @@ const char *temp_dir(void)
 int ensure_dir(const char *path)
 {
     char tmp[4096];
-    snprintf(tmp, sizeof tmp, "%s", path);
+    host_path(path, tmp, sizeof tmp);
     for (char *p = tmp + 1; *p; p++)
         if (*p == '/') { *p = 0; mkdir(tmp, 0777); *p = '/'; }
     return mkdir(tmp, 0777) == 0 || errno == EEXIST ? 0 : -1;
@@ -303,9 +316,9 @@ int ensure_dir(const char *path)
 
 int copy_file(const char *from, const char *to)
 {
-    FILE *in = fopen(from, "rb"), *out;
+    FILE *in = host_fopen(from, "rb"), *out;
     if (!in) return -1;
-    if (!(out = fopen(to, "wb"))) { fclose(in); return -1; }
+    if (!(out = host_fopen(to, "wb"))) { fclose(in); return -1; }
     char buf[65536];
     size_t n;
     while ((n = fread(buf, 1, sizeof buf, in)) > 0) fwrite(buf, 1, n, out);
@@ -315,7 +328,7 @@ int copy_file(const char *from, const char *to)
 
 int write_text(const char *path, const char *text)
 {
-    FILE *f = fopen(path, "wb");
+    FILE *f = host_fopen(path, "wb");
     if (!f) return -1;
     fputs(text, f);
     return fclose(f) ? -1 : 0;
@@ -323,7 +336,7 @@ int write_text(const char *path, const char *text)
 
 char *read_text(const char *path)
 {
-    FILE *f = fopen(path, "rb");
+    FILE *f = host_fopen(path, "rb");
     if (!f) return NULL;
     Str b = {0};
     char buf[8192];
@@ -356,7 +369,7 @@ static int c_file(Interp *in, int argc, char **argv, Str *res)
         return 0;
     }
     if (argc == 3 && !strcmp(argv[1], "exists")) {
-        str_puts(res, access(argv[2], F_OK) == 0 ? "1" : "0");
+        str_puts(res, host_access(argv[2], F_OK) == 0 ? "1" : "0");
         return 0;
     }
     str_printf(res, "bad option \"%s\": must be join or exists", argc > 1 ? argv[1] : "");
@@ -368,13 +381,13 @@ static int c_tempFilename(Interp *in, int argc, char **argv, Str *res)
 {
     if (argc < 2) { str_puts(res, "wrong # args: should be \"tempFilename path ?create?\""); return 1; }
     char dir[4096];
-    snprintf(dir, sizeof dir, "%s", argv[1]);
+    host_path(argv[1], dir, sizeof dir);
     char *slash = strrchr(dir, '/');
     if (slash) { *slash = 0; ensure_dir(dir); }
     const char *dot = strrchr(argv[1], '.');
     if (dot && strchr(dot, '/')) dot = NULL;
     str_puts(res, argv[1]);
-    for (int i = 1; access(str_c(res), F_OK) == 0; i++) {
+    for (int i = 1; host_access(str_c(res), F_OK) == 0; i++) {
         str_clear(res);
         str_add(res, argv[1], dot ? (size_t)(dot - argv[1]) : strlen(argv[1]));
         str_printf(res, "-%d%s", i, dot ? dot : "");
@@ -395,7 +408,7 @@ static int c_cleanup(Interp *in, int argc, char **argv, Str *res)
     (void)argc; (void)res;
     char **files;
     int n = list_split(var_get(in, "engineTempFiles"), &files);
-    for (int i = 0; i < n; i++) unlink(files[i]);
+    for (int i = 0; i < n; i++) host_unlink(files[i]);
     argv_free(n, files);
     var_set(in, "engineTempFiles", "");
     if (!strcmp(argv[0], "cleanupTempDir")) {
@@ -487,12 +500,21 @@ void get_string(Interp *in, const wchar16 *name, wchar16 *out, int len)
     free(n);
 }
 
+/* each progress report takes ENGINE_STEP_MS milliseconds (default 0), so that the long steps
+ * last long enough for an interrupt to land during them */
 void progress(Interp *in, int percent, const char *msg)
 {
-    if (!in->progress) return;
-    wchar16 w[512];
-    utf8_to_u16(msg, w, 512);
-    in->progress(percent, w);
+    const char *step = getenv("ENGINE_STEP_MS");
+    int ms = step ? atoi(step) : 0;
+    if (in->progress) {
+        wchar16 w[512];
+        utf8_to_u16(msg, w, 512);
+        in->progress(percent, w);
+    }
+    if (ms > 0) {
+        struct timespec t = {ms / 1000, (long)(ms % 1000) * 1000000L};
+        while (nanosleep(&t, &t) && errno == EINTR) {}
+    }
 }
 
 int interrupted(Interp *in)

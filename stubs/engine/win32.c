@@ -1,5 +1,5 @@
-/* Stands in for the Windows entry points the program calls: opengl32.dll (wglMakeCurrent,
- * wglDeleteContext, glGetString), user32.dll (GetDC, GetForegroundWindow, SetActiveWindow,
+/* Stands in for the Windows entry points the program calls: opengl32.dll (wglCreateContext,
+ * wglMakeCurrent, wglDeleteContext, glGetString), gdi32.dll (ChoosePixelFormat, SetPixelFormat), user32.dll (GetDC, GetForegroundWindow, SetActiveWindow,
  * SwitchToThisWindow, MessageBeep, SystemParametersInfo), kernel32.dll (Sleep,
  * WaitForSingleObject, TerminateThread, CloseHandle, GetTempFileName, GetShortPathName) and
  * UxTheme.dll (IsThemeActive). There is no Windows desktop or OpenGL context under Mono here:
@@ -16,6 +16,11 @@
 static void *foreground;
 
 EXPORT void *GetDC(void *hwnd) { return hwnd; }               /* the window stands for its DC */
+/* the pixel format asked for is format 1 of every device context; the GL context is a token */
+EXPORT int ChoosePixelFormat(void *hdc, const void *pfd) { (void)hdc; return pfd ? 1 : 0; }
+EXPORT int SetPixelFormat(void *hdc, int format, const void *pfd) { (void)hdc; (void)pfd; return format > 0; }
+static int glContext;
+EXPORT void *wglCreateContext(void *hdc) { return hdc ? &glContext : NULL; }
 EXPORT int wglMakeCurrent(void *hdc, void *hglrc) { (void)hdc; (void)hglrc; return 1; }
 EXPORT int wglDeleteContext(void *hglrc) { (void)hglrc; return 1; }
 EXPORT const unsigned char *glGetString(unsigned name)
@@ -32,6 +37,12 @@ EXPORT void *GetForegroundWindow(void) { return foreground; }
 EXPORT void *SetActiveWindow(void *hwnd) { void *old = foreground; foreground = hwnd; return old; }
 EXPORT void SwitchToThisWindow(void *hwnd, int unknown) { (void)unknown; foreground = hwnd; }
 EXPORT int MessageBeep(int type) { (void)type; return 1; }
+/* no window surface to move here: succeeds and moves nothing */
+EXPORT int ScrollWindow(void *hwnd, int dx, int dy, const void *scroll, const void *clip)
+{
+    (void)hwnd; (void)dx; (void)dy; (void)scroll; (void)clip;
+    return 1;
+}
 /* SPI_GETDROPSHADOW (0x1024) reads FALSE: no drop shadows; other queries are refused */
 EXPORT int SystemParametersInfo(unsigned action, unsigned param, void *out, unsigned winIni)
 {

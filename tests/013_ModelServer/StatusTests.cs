@@ -21,6 +21,10 @@ namespace Tests.ModelServer
 
         public void Dispose() => Environment.SetEnvironmentVariable("ENGINE_PRINTERS", _oldPrinters);
 
+        // The program stops status only at exit, where Status closes StatusWorker's shared mutex;
+        // earlier tests in this process may have done so.
+        public StatusTests() => StatusWorker.mutStatus = new Mutex();
+
         static string Here([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
 
         static string NewDir()

@@ -17,8 +17,12 @@ namespace Tests.PrinterSelect
     /// its modeler.setup in a private data folder (XDG_DATA_HOME). Creates WinForms controls: run
     /// under xvfb-run.
     /// </summary>
-    public class PrinterSelectTests
+    public class PrinterSelectTests : IDisposable
     {
+        // The program stops status only at exit, where Status closes StatusWorker's shared mutex;
+        // the tests go on in the same process, so each gets a fresh one.
+        public void Dispose() => StatusWorker.mutStatus = new Mutex();
+
         private static string NewDir()
         {
             string d = Path.Combine(Path.GetTempPath(), "ps-" + Guid.NewGuid().ToString("N"));
@@ -168,6 +172,22 @@ namespace Tests.PrinterSelect
                 Assert.Equal(1, saved.Count);
                 Assert.Equal("Room 2", saved["Lab uPrint"].Location);
                 Assert.Equal("Lab uPrint", List(ctl).Items[0].Text);
+            }
+        }
+
+        [Fact]
+        public void FirstRunAddsThePrinterFoundOnTheNetwork()
+        {
+            Printers();
+            string lab = Path.Combine(Environment.GetEnvironmentVariable("ENGINE_PRINTERS"), "Lab");
+            Directory.CreateDirectory(lab);
+            File.WriteAllText(Path.Combine(lab, "printer"), "type hana\nserialNumber 1234567\n");
+            using (PrinterSelectControl ctl = new PrinterSelectControl())
+            {
+                Assert.True(ctl.AutoAddInitialUPnPModeler());
+                Modeler m = new ModelerSetupCollection(ctl.ModelerSetupPath).ModelerList.GetByIndex(0);
+                Assert.Equal(new[] { "hana", "127.0.0.1", "1234567" }, new[] { m.InternalModel, m.IPAddress, m.SerialNumber });
+                Assert.False(ctl.AutoAddInitialUPnPModeler());   // only into an empty list
             }
         }
 

@@ -27,7 +27,7 @@ namespace Tests.PrinterServices
             string engine = Path.Combine(Path.GetTempPath(), "svc-" + Guid.NewGuid().ToString("N"));
             _printer = Path.Combine(engine, "P1");
             Directory.CreateDirectory(_printer);
-            File.WriteAllText(Path.Combine(_printer, "printer"), "type titan\nip 127.0.0.1\nmodelerStatus Idle\nserialNumber T1234\n");
+            File.WriteAllText(Path.Combine(_printer, "printer"), "type titan\nip 127.0.0.1\nmodelerStatus Idle\nserialNumber T1234\nmodelMaterial ABS-M30\nmodelerExplanation {Door open}\n");
             Environment.SetEnvironmentVariable("ENGINE_PRINTERS", engine);
             Module1.doSpdqCmd("setVar currentModeler {P1}", null, 0);
             Module1.doAdminCmd("setVar currentModeler {P1}", null, 0);
@@ -45,6 +45,7 @@ namespace Tests.PrinterServices
                 if (f is TClassInfoForm) f.Close();
             _services.Dispose();
             _buttons.Dispose();
+            StatusWorker.mutStatus = new System.Threading.Mutex();   // see PrinterSelectTests.Dispose
         }
 
         private void Click(string handler)
@@ -63,13 +64,15 @@ namespace Tests.PrinterServices
                 if (f is TClassInfoForm) form = (TClassInfoForm)f;
             Assert.NotNull(form);
             Assert.Equal("P1", form.ModelerName);
+            Assert.Equal("ABS-M30", form.Controls.Find("lblModelMaterialTxt", true)[0].Text);
+            Assert.Equal("Door open", form.Controls.Find("lblPrinterStatusTxt", true)[0].Text);
         }
 
         [Fact]
         public void PrinterHistoryIsFetchedIntoTheGrid()
         {
             File.WriteAllText(Path.Combine(_printer, "history"),
-                "2024-01-02 10:00:00\t7\tbracket\tann\tCompleted\t3600\tJobReport_7.sjr\n");
+                "2024-01-02 10:00:00\t7\tbracket\tann\tUser abort\t3600\tJobReport_7.sjr\n");
 
             Click("bc3DPrinterLog_Click");
 
@@ -80,6 +83,7 @@ namespace Tests.PrinterServices
             DataView rows = (DataView)grid.DataSource;
             Assert.Equal(1, rows.Count);
             Assert.Equal("bracket", rows[0]["jobName"]);
+            Assert.Equal("Cancelled by user", rows[0]["status"]);
         }
 
         [Fact]

@@ -103,6 +103,13 @@ namespace commonnet
             SetOnlyStatusText(text, type);
         }
 
+        /// <summary>
+        /// Told of each progress SetProgress shows (the main window puts it in its title while
+        /// minimized); raised on the thread that called SetProgress.
+        /// </summary>
+        public delegate void ProgressEventHandler(int percentage, string msg);
+        public static event ProgressEventHandler ProgressEvent;
+
         /// <summary>Shows the progress of a task (0 to 100) with its description.</summary>
         public static void SetProgress(int percent, string description)
         {
@@ -113,6 +120,11 @@ namespace commonnet
                 _progressText = description ?? "";
             }
             RefreshAll();
+            ProgressEventHandler handler = ProgressEvent;
+            if (handler != null)
+            {
+                handler(percent, description ?? "");
+            }
         }
 
         /// <summary>Shows a moving progress for a task of unknown length.</summary>

@@ -13,10 +13,14 @@ namespace openGLWindow
 
             createParam.X = 0;
             createParam.Y = 0;
-            createParam.Height = iWidth;
-            createParam.Width = iHeight;
+            createParam.Height = iHeight;
+            createParam.Width = iWidth;
+            // Mono's X11 window creation needs a caption.
+            createParam.Caption = String.Empty;
             createParam.Parent = parentForm.Handle;
-            createParam.Style = (int)(WindowStyles.WS_CHILD | WindowStyles.WS_VISIBLE | WindowStyles.WS_CLIPSIBLINGS | WindowStyles.WS_CLIPCHILDREN);
+            // Not WS_VISIBLE: Mono maps a visible window only for a control, and the context's
+            // window needn't be seen.
+            createParam.Style = (int)(WindowStyles.WS_CHILD | WindowStyles.WS_CLIPSIBLINGS | WindowStyles.WS_CLIPCHILDREN);
             CreateHandle(createParam);
 
             m_hDC = Module1.GetDC((HWND__*)Handle.ToPointer());

@@ -33,12 +33,10 @@ using PrinterQueue;
 using PrinterSelect;
 using PrinterServices;
 using StatusBarProgress;
-using Bribevia.Windows.Forms.DynamicHelp.v2;
 using commonnet;
 using openGLWindow;
 using DynHelpControl;
 using RaldezaControls;
-using IPAddressControlLib;
 
 namespace raldeza
 {
@@ -3537,7 +3535,8 @@ namespace raldeza
                 e.Cancel = true;
             }
 
-            else
+            // exit() ends with Application.Exit, which raises Closing again.
+            else if (!_exitingAppl)
             {
                 exit();
             }

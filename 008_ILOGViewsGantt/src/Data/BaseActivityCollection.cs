@@ -3,8 +3,6 @@ using System.Collections;
 using System.Diagnostics;
 using System.Text;
 using ILOG.Views.Util.Collections;
-using ILOG.Diagnostics;
-using ILOG.Windows.Base;
 namespace ILOG.Views.Gantt.Data
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing.Design;
-using ILOG.Views.Gantt.Data.Design;
 using ILOG.Views.Internal.Collections;
 
 namespace ILOG.Views.Gantt.Data
@@ -316,7 +315,7 @@ namespace ILOG.Views.Gantt.Data
         [Category("Custom Properties"),
         Description("The list of custom activity properties."),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
-        Editor(typeof(BaseActivityPropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
+        Editor(typeof(ILOG.Views.Gantt.Data.Design.BaseActivityPropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
         public CustomPropertyDescriptorCollection CustomActivityProperties
         {
             get { return this._activityProperties; }
@@ -340,7 +339,7 @@ namespace ILOG.Views.Gantt.Data
         [Category("Custom Properties"),
         Description("The list of custom resource properties."),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
-        Editor(typeof(BaseResourcePropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
+        Editor(typeof(ILOG.Views.Gantt.Data.Design.BaseResourcePropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
         public CustomPropertyDescriptorCollection CustomResourceProperties
         {
             get { return this._resourceProperties; }
@@ -365,7 +364,7 @@ namespace ILOG.Views.Gantt.Data
         [Category("Custom Properties"),
         Description("The list of custom constraint properties."),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
-        Editor(typeof(BaseConstraintPropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
+        Editor(typeof(ILOG.Views.Gantt.Data.Design.BaseConstraintPropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
         public CustomPropertyDescriptorCollection CustomConstraintProperties
         {
             get { return this._constraintProperties; }
@@ -390,7 +389,7 @@ namespace ILOG.Views.Gantt.Data
         [Category("Custom Properties"),
         Description("The list of custom reservation properties."),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
-        Editor(typeof(BaseReservationPropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
+        Editor(typeof(ILOG.Views.Gantt.Data.Design.BaseReservationPropertyDescriptorCollectionEditor), typeof(UITypeEditor))]
         public CustomPropertyDescriptorCollection CustomReservationProperties
         {
             get { return this._reservationProperties; }

@@ -850,7 +850,7 @@ namespace ILOG.Views.Gantt.Data
             baseSet.CopyTo(deletedArray, 0);
             // Deletions are applied before any insertion or move, so the indexes read from the
             // rows are counted against collections that no longer hold the deleted activities.
-            Utilities.GanttModelUtil.RemoveActivities(deletedArray, false, false);
+            GanttModelUtil.RemoveActivities(deletedArray, false, false);
 
             {
                 // The comparer decides the order in which positions are applied. The default
@@ -930,7 +930,7 @@ namespace ILOG.Views.Gantt.Data
             baseSet.CopyTo(deletedArray, 0);
             // Deletions come before any insertion or move, so the row indexes are counted against
             // collections that no longer hold the deleted resources.
-            Utilities.GanttModelUtil.RemoveResources(deletedArray, false, false);
+            GanttModelUtil.RemoveResources(deletedArray, false, false);
 
             {
                 IComparer comparer = GetComparerForResources();

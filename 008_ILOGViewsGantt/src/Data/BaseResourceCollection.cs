@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using ILOG.Views.Util.Collections;
-using ILOG.Diagnostics;
-using ILOG.Windows.Base;
 namespace ILOG.Views.Gantt.Data
 {
     /// <summary>

@@ -106,7 +106,7 @@ namespace ILOG.Views.Gantt.Data
             ActivitiesAction action, 
             IActivity activity, 
             int index, 
-            IActivity[] children)
+            params IActivity[] children)
         {
             this._action = action;
             this._activity = activity;
@@ -381,7 +381,7 @@ namespace ILOG.Views.Gantt.Data
             ResourcesAction action, 
             IResource resource,
             int index, 
-            IResource[] children)
+            params IResource[] children)
         {
             this._action = action;
             this._resource = resource;

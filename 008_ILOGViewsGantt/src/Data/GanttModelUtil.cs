@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Collections;
 using System.Diagnostics;
-using ILOG.Diagnostics;
 
 using ILOG.Views.Internal.Collections;
 using System.Runtime.InteropServices;

@@ -30,6 +30,11 @@ namespace OBDAVIA.Library.CommServer {
                     oFileName = "";
                     _trace.TraceEvent(TraceEventType.Warning, 3, "OBDAVIA: Invalid file request type: " + reqType);
                 }
+                else {
+                    // A temp copy is sent (and deleted below), so the requested file stays free.
+                    oFileName = Path.GetTempFileName();
+                    File.Copy(reqFileName, oFileName, true);
+                }
 
                 if (!(oFileName.Equals(""))) {
                     bResult = SendFile(reqType, oFileName);

@@ -6,11 +6,8 @@ using System.Xml;
 using System.Security.Cryptography;
 using Csla;
 using Csla.Data;
-using OBDAVIA.Library.Types;
-using OBDAVIA.Library.Cost;
 using OBDAVIA.Utilities.Logging;
 using OBDAVIA.Utilities;
-using OBDAVIA.Library.JobGen;
 
 
 namespace OBDAVIA.Library.Data

@@ -1,5 +1,4 @@
 using System.Windows;
-using OBDAVIA.Library.Types;
 using System.Data;
 using System.Data.SqlClient;
 

@@ -2,6 +2,7 @@ using Csla.Data;
 using System.Text;
 using System.Data;
 using System.Data.SqlClient;
+using ModelServer.Data;
 
 namespace OBDAVIA.Library.Data
 {

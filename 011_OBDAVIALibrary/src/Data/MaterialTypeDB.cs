@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Data;
 using System.Data.SqlClient;
 using Csla;
-using OBDAVIA.Library.Types;
 using OBDAVIA.Utilities.Logging;
 using OBDAVIA.Utilities;
 

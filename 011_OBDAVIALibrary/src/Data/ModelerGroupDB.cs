@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Xml.Schema;
 using System.Data;
 using System.Data.SqlClient;
-using OBDAVIA.Library.Types;
 using OBDAVIA.Utilities.Logging;
 using OBDAVIA.Utilities;
 

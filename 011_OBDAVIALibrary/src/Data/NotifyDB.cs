@@ -25,5 +25,27 @@ namespace OBDAVIA.Library.Data
         }
         
         #endregion
+
+        #region GetNotifySettings
+
+        /// <summary>
+        /// The notification settings document saved by UpdateNotifySettings; empty when none
+        /// was saved.
+        /// </summary>
+        public static string GetNotifySettings()
+        {
+            Database db = new Database();
+            SqlDataReader dr;
+            db.RunProc("NotifyGet", out dr);
+            using (SafeDataReader sdr = new SafeDataReader(dr))
+            {
+                string xml = string.Empty;
+                if (sdr.Read())
+                    xml = sdr.GetString("StatusNotifySettings");
+                return xml;
+            }
+        }
+
+        #endregion
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Model;
 
 namespace OBDAVIA.UI.ILog {
     /// <summary>

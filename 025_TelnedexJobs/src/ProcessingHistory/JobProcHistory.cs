@@ -7,6 +7,7 @@ using System.Threading;
 
 using Telnedex.Jobs;
 using Telnedex.ProcessingHistory;
+using GartaDex;
 
 
 namespace Telnedex.Jobs.ProcessingHistory {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using GartaDex;
 using Telnedex.Jobs;
 using Telnedex.Printers;
 using Telnedex.ServiceTypes.General;

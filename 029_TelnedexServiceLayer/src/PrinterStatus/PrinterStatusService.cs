@@ -49,7 +49,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
     private SortedDictionary<string, int> printerNumberDictionary;
     private string statusDumpFile;
     private ObservableCollection<PrinterStatusItem> statusList;
-    private IDictionary<Telnedex.Printers.PrinterTypes, string> validPrinterTypes;
+    private IDictionary<Telnedex.PrinterTypes, string> validPrinterTypes;
     private SHA1CryptoServiceProvider crypto = new SHA1CryptoServiceProvider();
 
     /// <summary>
@@ -307,7 +307,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
       try
       {
-        Telnedex.Printers.PrinterTypes newType; // Verify printer returns type
+        Telnedex.PrinterTypes newType; // Verify printer returns type
         string newSerialNumber;
         if (Telnedex.Printers.PrinterInfo.VerifyPrinter(newIPAddress, out newType, out newSerialNumber))
         {
@@ -318,14 +318,14 @@ namespace Telnedex.ServiceLayer.PrinterStatus
           ModelServerTypes.Modeler newPrinter = 
             new ModelServerTypes.Modeler();
           newPrinter.IPAddress = newIPAddress.ToString();
-          newPrinter.InternalModel = Telnedex.Printers.PrinterTypesExtensions.ToUnmString(newType);
+          newPrinter.InternalModel = Telnedex.PrinterTypesExtensions.ToUnmString(newType);
           newPrinter.SerialNumber = newSerialNumber;
 
           // A serial number gives a UDN of model plus serial, which then becomes the name;
           // otherwise a numbered name is generated.
           if (newSerialNumber != "")
           {
-            newPrinter.UDN = string.Format("{0}{1}", Telnedex.Printers.PrinterGender.FromPrinterType(newType).Model, newSerialNumber);
+            newPrinter.UDN = string.Format("{0}{1}", Telnedex.PrinterGender.FromPrinterType(newType).Model, newSerialNumber);
           }
 
           newPrinter.Name =
@@ -477,7 +477,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
             // BuildPrinterDictionaryAndStatusList or inserted out of order break this pairing.
             ModelServerTypes.Modeler modeler = this.PrinterList.ModelerList.GetByIndex(index);
 
-            Telnedex.Constants.Constants.PrinterStates prevStatus = psi.Status;
+            Telnedex.PrinterStates prevStatus = psi.Status;
             DateTime? prevErrorOrPauseTime = psi.ErrorOrPauseTime;
             DateTime? prevOfflineTime = psi.OfflineDateTime;
 
@@ -490,11 +490,11 @@ namespace Telnedex.ServiceLayer.PrinterStatus
             {
               psi.ErrorOrPauseTime = null;
               psi.OfflineDateTime = null;
-              if (psi.Status == Telnedex.Constants.Constants.PrinterStates.Error || psi.Status == Telnedex.Constants.Constants.PrinterStates.PartPaused || psi.Status == Telnedex.Constants.Constants.PrinterStates.OOM)
+              if (psi.Status == Telnedex.PrinterStates.Error || psi.Status == Telnedex.PrinterStates.Paused || psi.Status == Telnedex.PrinterStates.OutOfMaterial)
               {
                 psi.ErrorOrPauseTime = psi.StatusDateTime;
               }
-              else if (psi.Status == Telnedex.Constants.Constants.PrinterStates.DisconnectedNoPrinterData)
+              else if (psi.Status == Telnedex.PrinterStates.Disconnected)
               {
                 psi.OfflineDateTime = psi.StatusDateTime;
               }
@@ -545,7 +545,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
     private void BuildPrinterDictionaryAndStatusList(
       ModelServerTypes.ModelersByName printerCollection,
-      IDictionary<Telnedex.Printers.PrinterTypes, string> validPrinterTypes)
+      IDictionary<Telnedex.PrinterTypes, string> validPrinterTypes)
     {
       try
       {
@@ -558,9 +558,9 @@ namespace Telnedex.ServiceLayer.PrinterStatus
           ModelServerTypes.Modeler printer = printerCollection.GetByIndex(i);
 
           // Only add printers we know about
-          if (Telnedex.Printers.PrinterTypesExtensions.PrinterTypeInDictionary(printer.InternalModel, validPrinterTypes))
+          if (Telnedex.PrinterTypesExtensions.PrinterTypeInDictionary(printer.InternalModel, validPrinterTypes))
           {
-            Telnedex.Printers.PrinterTypes enumPrinterType = Telnedex.Printers.PrinterTypesExtensions.Parse(printer.InternalModel);
+            Telnedex.PrinterTypes enumPrinterType = Telnedex.PrinterTypesExtensions.Parse(printer.InternalModel);
 
             PrinterStatusItem psi =
               CreatePrinterStatusItem(enumPrinterType, printer.Name, printer.Location,
@@ -611,7 +611,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
       foreach (var kvp in Telnedex.Printers.PrinterInfo.PrinterTypeList)
       {
-        this.printerNumberDictionary.Add(Telnedex.Printers.PrinterTypesExtensions.ToUnmString(kvp.Key), 0);
+        this.printerNumberDictionary.Add(Telnedex.PrinterTypesExtensions.ToUnmString(kvp.Key), 0);
       }
 
       for (int i = 0; i < this.PrinterList.ModelerList.Count; i ++)
@@ -633,7 +633,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
     }
 
     private static ServiceTypes.PrinterStatus.PrinterStatusItem CreatePrinterStatusItem(
-      Telnedex.Printers.PrinterTypes printerType,
+      Telnedex.PrinterTypes printerType,
       string name,
       string location,
       IPAddress ipAddress)
@@ -643,10 +643,10 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         new ServiceTypes.PrinterStatus.PrinterStatusItem(printerType, name, location, ipAddress)
         {
           ImageSmall = new Uri(string.Format("..\\Images\\Printer States\\64x64\\{0}_offline.png",
-            Telnedex.Printers.PrinterTypesExtensions.ToUnmString(printerType)), UriKind.Relative),
+            Telnedex.PrinterTypesExtensions.ToUnmString(printerType)), UriKind.Relative),
 
           ImageNoStatus = new Uri(string.Format("..\\Images\\Printer States\\128x128\\{0}.png",
-            Telnedex.Printers.PrinterTypesExtensions.ToUnmString(printerType)), UriKind.Relative),
+            Telnedex.PrinterTypesExtensions.ToUnmString(printerType)), UriKind.Relative),
           
           Printer =
           {
@@ -657,16 +657,16 @@ namespace Telnedex.ServiceLayer.PrinterStatus
           }
         };
 
-      Telnedex.Constants.Constants.SupportTypes enumSupportType;
-      IDictionary<Constants.Constants.SupportTypes, string> tempSupportTypes =
+      Telnedex.Insight.Interop.SupportTypes enumSupportType;
+      IDictionary<Telnedex.Insight.Interop.SupportTypes, string> tempSupportTypes =
         Telnedex.Printers.PrinterInfo.GetSupportTypeList(printerType, out enumSupportType);
       ServiceTypes.PrinterStatus.SupportStyleItem initSupportItem;
       psi.Printer.Gender.ValidSupportStyles = 
         Telnedex.ServiceTypes.PrinterStatus.SupportStyleItemFactory.CreateSupportStyleList(tempSupportTypes, enumSupportType, out initSupportItem);
       psi.Printer.Gender.DefaultSupportStyle = initSupportItem;
 
-      Telnedex.Constants.Constants.PartInteriorStyles enumPartInteriorStyle;
-      IDictionary<Constants.Constants.PartInteriorStyles, string> tempPartInteriorStyles =
+      Telnedex.Insight.Interop.PartInteriorStyles enumPartInteriorStyle;
+      IDictionary<Telnedex.Insight.Interop.PartInteriorStyles, string> tempPartInteriorStyles =
         Telnedex.Printers.PrinterInfo.GetPartInteriorStyleList(printerType, out enumPartInteriorStyle);
       ServiceTypes.PrinterStatus.PartInteriorStyleItem initInteriorStyleItem;
       psi.Printer.Gender.ValidPartInteriorStyles =
@@ -725,7 +725,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
         name =
           string.Format("{0}_{1}",
-          Telnedex.Printers.PrinterGender.FromPrinterType(Telnedex.Printers.PrinterTypesExtensions.Parse(internalModel)).Model,
+          Telnedex.PrinterGender.FromPrinterType(Telnedex.PrinterTypesExtensions.Parse(internalModel)).Model,
           this.printerNumberDictionary[internalModel].ToString(CultureInfo.InvariantCulture));
       }
 
@@ -740,7 +740,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
     private void MergeModelerSetupFiles(
       string modelerSetupDir,
       ModelServerTypes.ModelerSetupCollection printerList, 
-      IDictionary<Telnedex.Printers.PrinterTypes, string> validPrinterTypes
+      IDictionary<Telnedex.PrinterTypes, string> validPrinterTypes
       )
     {
       bool attemptMerge = true;
@@ -1000,11 +1000,11 @@ namespace Telnedex.ServiceLayer.PrinterStatus
               psi.SupportMaterialRemaining = Convert.ToDouble((float)dr["supportMatlRemainingSpool"]);
 
               // These are not fatal. We can still print OOM without these being fatal.
-              if (psi.Status == Telnedex.Constants.Constants.PrinterStates.PartPaused)
+              if (psi.Status == Telnedex.PrinterStates.Paused)
               {
                 if (psi.ModelMaterialRemaining == 0.0 || psi.SupportMaterialRemaining == 0.0)
                 {
-                  psi.Status = Telnedex.Constants.Constants.PrinterStates.OOM;
+                  psi.Status = Telnedex.PrinterStates.OutOfMaterial;
                 }
               }
 
@@ -1024,7 +1024,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                           UriKind.Relative);
 
               psi.PctComplete = Int32.Parse((string)dr["jobProgress"], CultureInfo.InvariantCulture);
-              if (psi.Status == Telnedex.Constants.Constants.PrinterStates.OOM)
+              if (psi.Status == Telnedex.PrinterStates.OutOfMaterial)
               {
                 // Always trace this one
                 Trace.WriteLine(string.Format("PW: UpdatePrinterStatusFromFile, Printer {0} OOM, JobName={1}, jobProgress={2}", modeler.Name, psi.JobName, psi.PctComplete.ToString(CultureInfo.InvariantCulture)));
@@ -1081,7 +1081,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
 
               if (validCassetteCount)
               {
-                psi.MaterialBayConfig = Telnedex.Printers.MaterialBayConfigurationExtensions.Parse(psi.Printer.Gender.Type, numberOfCassettes);
+                psi.MaterialBayConfig = Telnedex.MaterialBayConfigurationExtensions.Parse(psi.Printer.Gender.Type, numberOfCassettes);
 
                 for (int r = 0; r < dsPrinterStatus.Tables["Cassette"].Rows.Count; r++)
                 {
@@ -1105,7 +1105,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                     }
                     ServiceTypes.PrinterStatus.CassetteItem cassette =
                       new ServiceTypes.PrinterStatus.CassetteItem(cassNum,
-                        Telnedex.Printers.CassetteStatusExtensions.Parse((string)dr4["status"]), numberOfCassettes);
+                        Telnedex.CassetteStatusExtensions.Parse((string)dr4["status"]), numberOfCassettes);
 
                     if (dr4.Table.Columns.Contains("status"))
                     {
@@ -1131,7 +1131,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                       cassInitialMatl = System.Convert.ToDouble((float)dr4["initialMatl"]);
                       if (cassInitialMatl > 0.0)
                       {
-                        if (cassette.MaterialType != Telnedex.Constants.Constants.MaterialTypes.Support)
+                        if (cassette.MaterialType != ServiceTypes.PrinterStatus.MaterialTypes.Support)
                         {
                           totalModelCassetteMaterial += cassInitialMatl;
                           previousCassetteModelInitialMaterial = cassInitialMatl;
@@ -1144,7 +1144,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                       }
                       else
                       {
-                        if (cassette.MaterialType != Telnedex.Constants.Constants.MaterialTypes.Support)
+                        if (cassette.MaterialType != ServiceTypes.PrinterStatus.MaterialTypes.Support)
                         {
                           modelCassettesMissingInitialValue++;
                         }
@@ -1177,7 +1177,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
                     // Per material kind the displayed cassette is chosen by status rank: the first
                     // named one, then upgraded from "not loaded" to "loaded" or "active", then
                     // from "loaded" to "active".
-                    if (cassette.MaterialType == Telnedex.Constants.Constants.MaterialTypes.Support)
+                    if (cassette.MaterialType == ServiceTypes.PrinterStatus.MaterialTypes.Support)
                     {
                       // Update active support material
                       if (activeSupportMaterialName == "" && !string.IsNullOrEmpty(currentCassetteMaterialName))
@@ -1731,7 +1731,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
               psi.ChangeSupportMaterialWarning = false;
               psi.ChangeSupportTipWarning = false;
 
-              if (psi.Status == Telnedex.Constants.Constants.PrinterStates.Ready)
+              if (psi.Status == Telnedex.PrinterStates.PendingStart)
               {
                 // Call CheckForPendingStartWarnings()
                 this.CheckForPendingStartWarnings(psi);
@@ -1740,10 +1740,10 @@ namespace Telnedex.ServiceLayer.PrinterStatus
           }
 
           psi.Image = new Uri(string.Format("..\\Images\\Printer States\\128x128\\{0}_{1}.png", modeler.InternalModel, 
-            Telnedex.Printers.PrinterStatesExtensions.IconSuffix(psi.Status)), UriKind.Relative);
+            Telnedex.PrinterStatesExtensions.IconSuffix(psi.Status)), UriKind.Relative);
          
           psi.ImageSmall = new Uri(string.Format("..\\Images\\Printer States\\64x64\\{0}_{1}.png", modeler.InternalModel, 
-            Telnedex.Printers.PrinterStatesExtensions.IconSuffix(psi.Status)), UriKind.Relative);
+            Telnedex.PrinterStatesExtensions.IconSuffix(psi.Status)), UriKind.Relative);
           
         } // end if FileExists
       }
@@ -1769,7 +1769,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
     private void CheckForPendingStartWarnings(PrinterStatusItem psi)
     {
       // A ready printer without a queued job gives no next job to compare against.
-      if (psi.Status != Telnedex.Constants.Constants.PrinterStates.Ready ||
+      if (psi.Status != Telnedex.PrinterStates.PendingStart ||
         ((psi.Queue == null) || (psi.Queue.Count == 0)))
       {
         // Data is jacked. The printer is ready but there
@@ -1828,7 +1828,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
       }
     }
 
-    private string FixSupportTipName(string supportTip, string supportMaterial, Telnedex.Printers.PrinterTypes printerType)
+    private string FixSupportTipName(string supportTip, string supportMaterial, Telnedex.PrinterTypes printerType)
     {
       string newSupportTip = supportTip;
 
@@ -1836,10 +1836,10 @@ namespace Telnedex.ServiceLayer.PrinterStatus
       // a tip read with SR-100 gains "SR100"; other inputs pass through unchanged.
       if (supportTip.Length == 3)  // "000" are too may
       {
-        if (printerType == Printers.PrinterTypes.F900 ||
-          printerType == Printers.PrinterTypes.F9002 ||
-          printerType == Printers.PrinterTypes.F360MC ||
-          printerType == Printers.PrinterTypes.F360MC2)
+        if (printerType == Telnedex.PrinterTypes.F900 ||
+          printerType == Telnedex.PrinterTypes.F9002 ||
+          printerType == Telnedex.PrinterTypes.F360MC ||
+          printerType == Telnedex.PrinterTypes.F360MC2)
         {
           switch (supportMaterial.ToLower())
           {

@@ -3,6 +3,7 @@ using ModelServerTypes;
 using System.Net;
 
 using Telnedex.Media3D;
+using Telnedex.Jobs;
 using Telnedex.Parts.STLPacking;
 using Telnedex.ServiceTypes;
 using Telnedex.ServiceTypes.PrinterStatus;

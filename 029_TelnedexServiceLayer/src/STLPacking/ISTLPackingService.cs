@@ -1,4 +1,5 @@
 using System.Net;
+using Telnedex.Jobs;
 using Telnedex.Parts.STLPacking;
 using Telnedex.Media3D;
 using Telnedex.ServiceTypes.PrinterStatus;

@@ -2,7 +2,6 @@ using System.Drawing.Design;
 using System.Resources;
 using System.Windows.Forms.Design;
 
-using ILOG.Views.Gantt.Data.Adapters;
 using System.ComponentModel.Design;
 
 namespace ILOG.Views.Gantt.Data.Design {

@@ -8,9 +8,7 @@ using ILOG.Views.Web.UI;
 using ILOG.Views.Internal;
 using ILOG.Views.Gantt.Data;
 using ILOG.Views.Gantt.Windows.Forms;
-using ILOG.Views.Gantt.Web.UI.Forms;
 using System.Drawing.Design;
-using ILOG.Views.Data;
 
 namespace ILOG.Views.Gantt.Web.UI {
     /// <summary>

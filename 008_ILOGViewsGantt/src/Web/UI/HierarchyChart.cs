@@ -776,8 +776,8 @@ namespace ILOG.Views.Gantt.Web.UI
         [Description("The drawing mode for headers.")]
         public FlatStyle FlatStyle
         { 
-            get { return InnerControl.FlatStyle; }
-            set { InnerControl.FlatStyle = value; 
+            get { return (FlatStyle)InnerControl.FlatStyle; }
+            set { InnerControl.FlatStyle = (System.Windows.Forms.FlatStyle)value; 
                 }
         }
 
@@ -1127,7 +1127,7 @@ namespace ILOG.Views.Gantt.Web.UI
 		 * The collection of vertical grids 
 		 */
 		[Description("The collection of vertical grids of the Gantt sheet.")]
-		[Editor(typeof(Design.TimeGridCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]		        
+		[Editor(typeof(ILOG.Views.Gantt.Windows.Forms.Design.TimeGridCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]		        
 		[Category("Appearance")]
 		[ViewStateProperty(typeof(HtmlTextCollectionConverter), typeof(string))]
 		[PersistenceModeAttribute(PersistenceMode.InnerProperty)]
@@ -1170,7 +1170,7 @@ namespace ILOG.Views.Gantt.Web.UI
 		}
 
 		[ViewStateProperty(typeof(HtmlTextCollectionConverter), typeof(string))]
-		[Editor(typeof(Design.DateIndicatorCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]		        
+		[Editor(typeof(ILOG.Views.Gantt.Windows.Forms.Design.DateIndicatorCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]		        
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		[PersistenceModeAttribute(PersistenceMode.InnerProperty)]
 		[Category("Appearance")]
@@ -1406,7 +1406,7 @@ namespace ILOG.Views.Gantt.Web.UI
 
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[Browsable(false)]
-		public ILOG.Views.Gantt.Windows.Forms.ITimeRange TimeBounds
+		public ILOG.Views.Gantt.ITimeRange TimeBounds
 		{
 			get
 			{
@@ -1849,7 +1849,7 @@ namespace ILOG.Views.Gantt.Web.UI
             InnerControl.EnsureRowVisible(rowIndex);
         }
 
-        public GanttSheet.HitTestInfo HitTestSheet(Point point)
+        public ILOG.Views.Gantt.Windows.Forms.GanttSheet.HitTestInfo HitTestSheet(Point point)
         {
 			// The sheet hit test uses sheet-local coordinates. X is made relative to the scrolling
 			// sheet container, and Y relative to the sheet itself.
@@ -1858,7 +1858,7 @@ namespace ILOG.Views.Gantt.Web.UI
 			return InnerControl.GanttSheet.HitTest (point);
 		}
 
-        public TreeTable.HitTestInfo HitTestTable(Point point)
+        public ILOG.Views.Windows.Forms.TreeTable.HitTestInfo HitTestTable(Point point)
         {
 			// Points outside the table return a result of type Nothing instead of being passed to
 			// the table.
@@ -1866,7 +1866,7 @@ namespace ILOG.Views.Gantt.Web.UI
 				return InnerControl.GanttTable.HitTest (point);
 			
 			// Points outside the table bounds return a HitTestInfo of type Nothing.
-			return new TreeTable.HitTestInfo() { type = TreeTable.HitTestType.Nothing };
+			return new ILOG.Views.Windows.Forms.TreeTable.HitTestInfo() { type = ILOG.Views.Windows.Forms.TreeTable.HitTestType.Nothing };
         }
 
 		// ToolTips
@@ -2015,7 +2015,7 @@ namespace ILOG.Views.Gantt.Web.UI
 		            ArrayList selectedNodes,
 		            Hashtable rowHeights)
 		{
-			GanttTable table = InnerControl.GanttTable;
+			ILOG.Views.Gantt.Windows.Forms.GanttTable table = InnerControl.GanttTable;
 			if (node != null) {
 				string nodeID = GetIDFromValue(node);
 				if (nodeID == null) {
@@ -2094,7 +2094,7 @@ namespace ILOG.Views.Gantt.Web.UI
 		/// </summary>
 		internal void LoadDataRelatedViewState()
 		{
-			GanttTable table = InnerControl.GanttTable;
+			ILOG.Views.Gantt.Windows.Forms.GanttTable table = InnerControl.GanttTable;
 			ExpandAll();
 
 			// Row heights are keyed by node ID, not by row index, so they still apply when the row

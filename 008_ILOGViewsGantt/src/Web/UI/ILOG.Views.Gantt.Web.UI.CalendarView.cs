@@ -19,7 +19,6 @@ using ILOG.Views.Gantt.Data.Design;
 using ILOG.Views.Windows.Forms;
 using ILOG.Views.Web.UI;
 using ILOG.Views.Internal;
-using ILOG.Views.Gantt.Internal;
 
 namespace ILOG.Views.Gantt.Web.UI {
   /**
@@ -477,10 +476,10 @@ namespace ILOG.Views.Gantt.Web.UI {
     ViewStateProperty]
     public ILOG.Views.Web.UI.FlatStyle FlatStyle
     {
-      get { return InnerControl.FlatStyle; }
+      get { return (ILOG.Views.Web.UI.FlatStyle)InnerControl.FlatStyle; }
       set
       { 
-        InnerControl.FlatStyle = value; 
+        InnerControl.FlatStyle = (System.Windows.Forms.FlatStyle)value; 
       }
     }
 

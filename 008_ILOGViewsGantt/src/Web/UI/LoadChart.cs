@@ -3,7 +3,6 @@ namespace ILOG.Views.Gantt.Web.UI {
     using System.ComponentModel;
     using System.Drawing;
     using System.Web.UI;
-    using ILOG.Views.Windows.Design;
     using ILOG.Views.Windows;
     using ILOG.Views.Internal;
     using ILOG.Views.Gantt.Data;

@@ -20,7 +20,7 @@ namespace ILOG.Views.Gantt.Web.UI {
   // <summary>
   // Displays a TimeScale and a ActivitySheet synchronized in time in a Web page.
   // </summary>
-  [LicenseProvider(typeof(ILOGWinFormsLicenseProvider))]
+  [LicenseProvider(typeof(ILOG.Views.Gantt.ILOGWinFormsLicenseProvider))]
   [ToolboxData("<{0}:ScrollActivitySheet runat=server></{0}:ScrollActivitySheet>")]
   [Designer("ILOG.Views.Gantt.Web.UI.Design.ScrollActivitySheetDesigner")]
   [Description("Displays a TimeScale and a ActivitySheet synchronized in time.")]

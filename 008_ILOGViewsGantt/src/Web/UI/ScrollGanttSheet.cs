@@ -15,7 +15,6 @@ using System.Web.UI.WebControls;
 using ILOG.Views;
 using ILOG.Views.Gantt.Windows.Forms;
 using ILOG.Views.Gantt.Windows.Forms.Design;
-using ILOG.Views.Gantt.Windows.Forms.Internal;
 using ILOG.Views.Gantt.Data;
 using ILOG.Views.Gantt.Web.UI;
 using ILOG.Views.Gantt.Web.UI.Design;
@@ -403,7 +402,7 @@ namespace ILOG.Views.Gantt.Web.UI {
 	// back to this control.
 	if (Site != null && Site.DesignMode)
 	  {
-	    TimeControl.CheckForTimeLineCycles(this, value);
+	    ILOG.Views.Gantt.Windows.Forms.TimeControl.CheckForTimeLineCycles(this, value);
 	  }
 	InnerControl.TimeLine = value;
       }
@@ -795,10 +794,10 @@ namespace ILOG.Views.Gantt.Web.UI {
     public FlatStyle FlatStyle
     {
       get {
-	return InnerControl.FlatStyle;
+	return (FlatStyle)InnerControl.FlatStyle;
       }
       set {
-	InnerControl.FlatStyle = value;
+	InnerControl.FlatStyle = (System.Windows.Forms.FlatStyle)value;
       }
     }
 
@@ -1066,7 +1065,7 @@ namespace ILOG.Views.Gantt.Web.UI {
     /// offset, which the time scale height occupies. Example: sheet top 40 and click at Y 100 gives
     /// Y 60 on the sheet.
     /// </summary>
-    public GanttSheet.HitTestInfo HitTestSheet(Point point)
+    public ILOG.Views.Gantt.Windows.Forms.GanttSheet.HitTestInfo HitTestSheet(Point point)
     {
       point.Y -= InnerControl.GanttSheet.Top;
       return InnerControl.GanttSheet.HitTest(point);

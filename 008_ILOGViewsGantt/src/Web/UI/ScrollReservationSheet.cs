@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Xml.Serialization;
 
-using ILOG.Diagnostics;
 using ILOG.Views.Gantt.Windows.Forms;
 using ILOG.Views.Gantt.Data;
 

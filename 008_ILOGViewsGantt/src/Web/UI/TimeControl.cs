@@ -96,7 +96,7 @@ namespace ILOG.Views.Gantt.Web.UI
 
     void
     TimeLineIsChanging(object sender,
-                       ILOG.Views.Gantt.Windows.Forms.TimeLineChangeEventArgs e)
+                       ILOG.Views.Gantt.TimeLineChangeEventArgs e)
     {
       // Changes made while the inner control is initializing, such as those applied from the
       // constructor or from restored view state, are swallowed here and never reach page handlers.
@@ -114,7 +114,7 @@ namespace ILOG.Views.Gantt.Web.UI
 
     void
     TimeLineHasChanged(object sender,
-                       ILOG.Views.Gantt.Windows.Forms.TimeLineChangeEventArgs e)
+                       ILOG.Views.Gantt.TimeLineChangeEventArgs e)
     {
       if (!InnerControl.IsInitializing)
       {

@@ -212,11 +212,11 @@ namespace ILOG.Views.Gantt.Web.UI
 		{
 			get
 			{
-				return InnerControl.FlatStyle;
+				return (FlatStyle)InnerControl.FlatStyle;
 			}
 			set
 			{
-				InnerControl.FlatStyle = value;
+				InnerControl.FlatStyle = (System.Windows.Forms.FlatStyle)value;
 			}
 		}
 

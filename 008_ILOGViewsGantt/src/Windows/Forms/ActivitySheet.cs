@@ -46,6 +46,8 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 		private GanttEvaluationContext _constraintTooltipContext;
 		private ushort _flags;
 		private ConstraintsCache _cache;
+		// From this many constraints or reservations changed together, the whole sheet is repainted.
+		private const int _invalidationThreshold = 20;
 
 		private ActivityBarStyle.EditAction _activityInteractionMode;
 		private int _selectionAnchor = -1;

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 using System.Collections;
-using System.Web.Caching;
 
-using ILOG.Diagnostics;
 using ILOG.Views;
 using ILOG.Views.Internal;
 using ILOG.Views.Gantt.Windows.Forms;

@@ -108,10 +108,10 @@ namespace ILOG.Views.Gantt.Windows.Forms
 				switch (_borderStyle)
 				{
 					case BorderStyle.Fixed3D:
-						cp.ExStyle |= ILOG.Views.Internal.Drawing.WinFormsInternal.safe_NativeMethods.WS_EX_CLIENTEDGE;
+						cp.ExStyle |= 0x00000200 /*WS_EX_CLIENTEDGE*/;
 						break;
 					case BorderStyle.FixedSingle:
-						cp.Style |= ILOG.Views.Internal.Drawing.WinFormsInternal.safe_NativeMethods.WS_BORDER;
+						cp.Style |= 0x00800000 /*WS_BORDER*/;
 						break;
 					default:
 						break;

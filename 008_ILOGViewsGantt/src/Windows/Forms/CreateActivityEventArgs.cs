@@ -30,6 +30,19 @@ namespace ILOG.Views.Gantt.Windows.Forms {
         }
 
         // Gets the time interval of the new activity.
-        public TimeInterval_Placeholder_Never_Used_Do_Not_Emit TimeIntervalUnused;
+        public DateTimeInterval TimeInterval {
+            get { return interval; }
+        }
+
+        // Creates the activity over the time interval, and its reservation of the resource when
+        // there is one. Used when no handler is attached to the CreateActivity event.
+        public void DefaultCreateActivity() {
+            IActivity activity = model.NewActivity();
+            activity.TimeInterval = interval;
+            model.Activities.Add(activity);
+            if (resource != null) {
+                model.Reservations.Add(model.NewReservation(activity, resource));
+            }
+        }
     }
 }

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
-using ILOG.Diagrams;
-using ILOG.Diagrams.GDI;
 using ILOG.Views.Windows.Forms;
 using System.Diagnostics;
 

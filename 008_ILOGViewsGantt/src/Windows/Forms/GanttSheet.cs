@@ -10,11 +10,9 @@ using System.Drawing.Design;
 using System.Runtime.CompilerServices;
 using ILOG.Views.Gantt.Windows.Forms.Printing;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Web;
 using ILOG.Views.Internal.Drawing;
 using ILOG.Views.Internal;
 using ILOG.Views.Internal.Expressions;
-using ILOG.Views.Gantt.Windows.Forms.Design;
 using ILOG.Views.Windows.Forms;
 using System.Drawing.Imaging;
 

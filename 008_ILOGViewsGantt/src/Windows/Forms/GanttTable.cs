@@ -1,12 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Collections;
-using System.Web.Caching;
 using System.Runtime.CompilerServices;
 using System.Security.Permissions;
 using System.Security;
 
-using ILOG.Diagnostics;
 using ILOG.Views.Windows;
 using ILOG.Views.Windows.Forms;
 using ILOG.Views.Gantt.Data;

@@ -6,11 +6,15 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Security.Permissions;
 using System.Globalization;
+using System.Drawing.Text;
+using System.Resources;
 using System.Windows.Forms;
+using ILOG.Views;
+using ILOG.Views.Internal;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Windows.Forms.Design;
 using ILOG.Views.Internal.Drawing;
 using ILOG.Views.Windows.Forms;
+using ILOG.Views.Gantt.Windows.Forms;
 
 namespace ILOG.Views.Gantt.Windows.Forms
 {
@@ -846,7 +850,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
     /// </remarks>
     [
       MergableProperty(false),
-      Editor(typeof(TimeGridCollectionEditor),
+      Editor(typeof(ILOG.Views.Gantt.Windows.Forms.Design.TimeGridCollectionEditor),
           typeof(System.Drawing.Design.UITypeEditor)),
       DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
       Description("The collection of vertical grids."),
@@ -934,7 +938,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
     [
       DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
       MergableProperty(false),
-      Editor(typeof(DateIndicatorCollectionEditor),
+      Editor(typeof(ILOG.Views.Gantt.Windows.Forms.Design.DateIndicatorCollectionEditor),
           typeof(System.Drawing.Design.UITypeEditor)),
       Description("The collection of date indicators."),
       Category("Appearance")

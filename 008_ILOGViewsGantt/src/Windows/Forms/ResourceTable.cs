@@ -1,9 +1,6 @@
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Internal;
-using ILOG.Views.Graphics;
 using ILOG.Views.Internal;
 using ILOG.Views.Internal.Collections;
-using ILOG.Views.Text;
 using ILOG.Views.Windows.Forms;
 using System;
 using System.Collections;

@@ -3,10 +3,7 @@ using System.ComponentModel;
 using Rectangle = System.Drawing.Rectangle;
 using ILOG.Views.Internal;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Internal;
 using ILOG.Views.Windows.Forms;
-using ILOG.Views.Windows.Interactors;
-using ILOG.Views.Graphics;
 
 namespace ILOG.Views.Gantt.Windows.Forms {
 /// <summary>

@@ -10,7 +10,6 @@ using System.Security.Permissions;
 using ILOG.Views;
 using ILOG.Views.Internal;
 using ILOG.Views.Internal.Collections;
-using ILOG.Views.Internal.Data;
 using ILOG.Views.Internal.Drawing;
 using ILOG.Views.Gantt.Data;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using ILOG.Views;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Windows.Forms.Internal;
 
 namespace ILOG.Views.Gantt.Windows.Forms {
     /// <summary>

@@ -8,15 +8,12 @@ using System.ComponentModel;
 using ILOG.Views.Windows.Forms;
 using ILOG.Views.Internal;
 using System.Runtime.CompilerServices;
-using ILOG.Views.Windows.Forms.PlatformInvoke;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Windows.Forms.Design;
-using ILOG.Views.Gantt.Drawing;
 
 namespace ILOG.Views.Gantt.Windows.Forms {
   /// <include file='../Doc/ScrollGanttSheet.xml' path='doc/class[@name="ScrollGanttSheet"]/*'/>
   /// <internalonly /> 
-  [Designer(typeof(Design.ScrollGanttSheetDesigner)),
+  [Designer(typeof(ILOG.Views.Gantt.Windows.Forms.Design.ScrollGanttSheetDesigner)),
   DefaultProperty("RowController"),
   DefaultEvent("GanttSheetClick"),
   LicenseProvider(typeof(ILOGWinFormsLicenseProvider)),
@@ -608,7 +605,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
     /// <include file='../Doc/ScrollGanttSheet.xml' path='doc/property[@name="ActivityBarStyles"]/*'/>
     [MergableProperty(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    [Editor(typeof(ActivityBarStyleCollectionEditor), typeof(UITypeEditor))]
+    [Editor(typeof(ILOG.Views.Gantt.Windows.Forms.Design.ActivityBarStyleCollectionEditor), typeof(UITypeEditor))]
     [Category("Appearance")]
     [Description("The collection of styles for activities.")]
     public ActivityBarStyleCollection ActivityBarStyles {
@@ -752,7 +749,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
     }
 
     /// <include file='../Doc/ScrollGanttSheet.xml' path='doc/property[@name="TimeGrids"]/*'/>
-    [Editor(typeof(TimeGridCollectionEditor), typeof(UITypeEditor))]
+    [Editor(typeof(ILOG.Views.Gantt.Windows.Forms.Design.TimeGridCollectionEditor), typeof(UITypeEditor))]
     [MergableProperty(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
     [Category("Appearance")]
@@ -789,7 +786,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
     /// <include file='../Doc/ScrollGanttSheet.xml' path='doc/property[@name="DateIndicators"]/*'/>
     [MergableProperty(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    [Editor(typeof(DateIndicatorCollectionEditor), typeof(UITypeEditor))]
+    [Editor(typeof(ILOG.Views.Gantt.Windows.Forms.Design.DateIndicatorCollectionEditor), typeof(UITypeEditor))]
     [Category("Appearance")]
     [Description("The collection of date indicators.")]
     public DateIndicatorCollection DateIndicators {

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Internal;
 using ILOG.Views.Gantt.Windows.Forms;
-using ILOG.Views.Graphics;
 using ILOG.Views.Internal;
 
 namespace ILOG.Views.Gantt.Windows.Forms

@@ -1,12 +1,10 @@
 using Rectangle = System.Drawing.Rectangle;
 using ILOG.Views;
 using ILOG.Views.Gantt.Data;
-using ILOG.Views.Gantt.Internal;
 using ILOG.Views.Internal;
 using ILOG.Views.Windows.Forms;
 using System;
 using System.ComponentModel;
-using ILOG.Views.Graphics;
 using System.Drawing.Text;
 using System.Runtime.CompilerServices;
 using ILOG.Views.Gantt.Windows.Forms;

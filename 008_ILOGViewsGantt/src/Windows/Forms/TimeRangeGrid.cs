@@ -3,10 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
-using ILOG.Diagrams;
-using ILOG.Diagrams.GDI;
 using ILOG.Views;
-using ILOG.Views.Gantt.Windows.Forms.Design;
 using ILOG.Views.Windows.Forms;
 
 namespace ILOG.Views.Gantt.Windows.Forms

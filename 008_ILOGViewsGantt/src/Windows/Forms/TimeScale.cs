@@ -1296,13 +1296,13 @@ namespace ILOG.Views.Gantt.Windows.Forms
       // scaled by 0.33, otherwise it is tripled and capped at 1. For example, 0.8 becomes 0.264
       // and 0.2 becomes 0.6.
       GenericColor gc = GenericColor.FromColor(BackColor);
-      float l = gc.GetColorComponent(ColorComponentType.L);
+      float l = gc.GetColorComponent(ColorComponentType.Luminance);
       // A lightness of zero is treated as 1, so a black background gets a 0.33 lightness overlay
       // instead of staying black.
       if (l == 0)
         l = 1f;
       gc = gc.SetColorComponent(
-        ColorComponentType.L, (float) 
+        ColorComponentType.Luminance, (float) 
         (l > 0.5 ? l * 0.33 : Math.Min(l * 3.0, 1.0)));
       // An alpha of 50 out of 255 keeps the rows readable under the overlay.
       Color c = Color.FromArgb(50, gc.ToColor());

@@ -8,8 +8,6 @@ using System.Security;
 using System.Security.Permissions;
 using System.Windows.Forms;
 
-using ILOG.Views.Gantt.Windows.Forms.Design;
-
 using ILOG.Views;
 using ILOG.Views.Internal;
 using ILOG.Views.Internal.Drawing;

@@ -583,8 +583,10 @@ namespace Telnedex.Insight
         //Set progressResult to "ok"
         public void ClearInterrupts()
         {
-            // Resets the Spdq interrupt and marks the last result as ok.
+            // Resets the Spdq interrupt (the native one and the flag its interrupt callback
+            // answers with) and marks the last result as ok.
             InteropHelper.DoSpdqCommand("resetInterrupt");
+            SpdqProgress.ClearInterrupt();
             InteropHelper.DoInsightCommand( 
                 String.Format("set progressResult {0}", ProgressResultStates.ok));
         }

@@ -7,7 +7,6 @@ namespace ILOG.Views.Gantt.Web.UI.Design {
     using System.Web.UI.Design;
     using ILOG.Views.Gantt.Data;
     using ILOG.Views.Web.UI.Design;
-    using ILOG.Views.Design;
 
     /// <summary>
     /// Keeps the GanttModel designer property as a data-binding expression that names a component,

@@ -656,7 +656,7 @@ namespace ILOG.Views.Gantt.Web.UI.Design
                 }
                 // The edited styles are applied to the chart between the changing and changed
                 // notifications, so the edit is recorded as a single change.
-                GanttSheet.SetDesignTimeBarStyles(chart, oldValue, editor.Styles);
+                ILOG.Views.Gantt.Windows.Forms.GanttSheet.SetDesignTimeBarStyles(chart, oldValue, editor.Styles);
                 if (componentChangeService != null)
                 {
                     componentChangeService.OnComponentChanged(chart, prop,

@@ -7,7 +7,6 @@ using System.Web.Caching;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 
-using ILOG.Diagnostics;
 using ILOG.Views.Internal;
 using ILOG.Views.Gantt.Data;
 

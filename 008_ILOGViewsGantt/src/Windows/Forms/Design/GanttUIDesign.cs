@@ -8,7 +8,6 @@ using ILOG.Views.Windows.Forms;
 using ILOG.Views.Gantt.Windows.Forms;
 using ILOG.Views.Gantt.Windows.Forms.Design;
 using ILOG.Views.Gantt.Web.UI;
-using ILOG.Views.Gantt.Web.UI.WebControls;
 
 namespace ILOG.Views.Gantt.Windows.Forms.Design
 {
@@ -756,7 +755,7 @@ namespace ILOG.Views.Gantt.Web.UI.Design
                 if (changeService != null)
                     changeService.OnComponentChanging(c, prop);
 
-                GanttSheet.SetDesignTimeBarStyles (c, coll, editor.Styles);
+                ILOG.Views.Gantt.Windows.Forms.GanttSheet.SetDesignTimeBarStyles (c, coll, editor.Styles);
 
                 // The collection is changed in place, so the same instance is passed as both the
                 // old and the new value.

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using ILOG.Views;
-using ILOG.Views.Design;
 using ILOG.Views.Internal;
 
 namespace ILOG.Views.Gantt.Windows.Forms.Design {

@@ -4,7 +4,6 @@ using System.Web.Caching;
 using System.Windows.Forms.Design;
 using System.Windows.Forms;
 
-using ILOG.Diagnostics;
 using ILOG.Views.Gantt.Windows.Forms;
 using ILOG.Views.Internal;
 

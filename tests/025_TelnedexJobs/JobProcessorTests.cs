@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Telnedex;
+using Telnedex.Insight.Interop;
+using Telnedex.Jobs;
+using Telnedex.Printers;
+using Telnedex.ProcessingHistory;
+using Xunit;
+
+namespace Tests.TelnedexJobs
+{
+    // JobProcessor drives the engine stand-in (stubs/engine): the simulated printers live in
+    // ENGINE_PRINTERS, one folder each.
+    [Collection("engine")]
+    public class JobProcessorTests : IDisposable
+    {
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "telnedex-jobs-" + Guid.NewGuid().ToString("N"));
+        readonly string oldPrinters = Environment.GetEnvironmentVariable("ENGINE_PRINTERS");
+        readonly string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+        // The simulated printer "Lab" (quantum at 127.0.0.1); the processing history goes below Root.
+        public JobProcessorTests()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, "printers", "Lab"));
+            File.WriteAllText(Path.Combine(Root, "printers", "Lab", "printer"), "type quantum\nip 127.0.0.1\n");
+            Environment.SetEnvironmentVariable("ENGINE_PRINTERS", Path.Combine(Root, "printers"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+            global::Telnedex.Insight.InsightAPI.API.Vars.PrinterType = PrinterTypes.quantum;   // see PrinterInfoTests
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("ENGINE_PRINTERS", oldPrinters);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+        }
+
+        static JobInfo NewJob(string name)
+        {
+            string folder = Path.Combine(Root, name);
+            Directory.CreateDirectory(folder);
+            var job = new JobInfo(folder, 1, name, name);
+            File.WriteAllText(job.STLTempFilename,
+                "solid cube\n facet normal 0 0 1\n  outer loop\n   vertex 0 0 1\n   vertex 20 0 1\n   vertex 0 20 1\n  endloop\n endfacet\n" +
+                " facet normal 0 0 -1\n  outer loop\n   vertex 0 0 0\n   vertex 0 20 0\n   vertex 20 0 0\n  endloop\n endfacet\nendsolid cube\n");
+            return job;
+        }
+
+        // Runs one job to the printer at ip and returns the event that ended the run.
+        static string Run(JobInfo job, IPAddress ip, List<OperationProgressInfo> progress, out ProcessingErrorEventArgs error)
+        {
+            var gender = PrinterGender.FromPrinterType(PrinterTypes.quantum);
+            gender.Envelope = PrinterInfo.GetBuildEnvelope(PrinterTypes.quantum);
+            var printer = new Printer(gender, "Lab", "lab", ip);
+            var options = new PrintOptions { SliceHeight = 0.01f, PartInterior = PartInteriorStyles.solid, SupportType = SupportTypes.basic };
+            var done = new ManualResetEvent(false);
+            string end = null;
+            ProcessingErrorEventArgs err = null;
+            OperationProgressEventHandler onProgress = (s, e) => { lock (progress) progress.Add(new OperationProgressInfo { Operation = e.OperationProgress.Operation, TotalPctCompl = e.OperationProgress.TotalPctCompl }); };
+            ProcessingCompletedEventHandler onDone = (s, e) => { end = "completed"; done.Set(); };
+            ProcessingErrorEventHandler onError = (s, e) => { end = "error"; err = e; done.Set(); };
+            JobProcessor.OperationProgress += onProgress;
+            JobProcessor.ProcessingCompleted += onDone;
+            JobProcessor.ProcessingError += onError;
+            try
+            {
+                JobProcessor.ProcessJobs(new List<JobInfo> { job }, options, printer, new List<ProcHistPart>(),
+                    new List<ProcHistPack> { new ProcHistPack() }, false);
+                Assert.True(done.WaitOne(60000), "the run did not end");
+            }
+            finally
+            {
+                JobProcessor.OperationProgress -= onProgress;
+                JobProcessor.ProcessingCompleted -= onDone;
+                JobProcessor.ProcessingError -= onError;
+            }
+            error = err;
+            return end;
+        }
+
+        [Fact]
+        public void JobIsSlicedSavedAndQueuedOnPrinter()
+        {
+            var progress = new List<OperationProgressInfo>();
+            ProcessingErrorEventArgs error;
+            string end = Run(NewJob("part1"), IPAddress.Loopback, progress, out error);
+
+            Assert.True(end == "completed", error == null ? end : error.Operation + ": " + error.Error);
+            string queue = File.ReadAllText(Path.Combine(Root, "printers", "Lab", "queue"));
+            Assert.Contains("part1", queue);
+            Assert.Contains(progress, p => p.Operation == JobOperations.WriteCMB);
+            Assert.Equal(100.0, progress[progress.Count - 1].TotalPctCompl, 6);
+        }
+
+        [Fact]
+        public void UnreachablePrinterRaisesRecoverableSendError()
+        {
+            ProcessingErrorEventArgs error;
+            string end = Run(NewJob("part2"), IPAddress.Parse("127.0.0.9"), new List<OperationProgressInfo>(), out error);
+
+            Assert.Equal("error", end);
+            Assert.Equal((JobOperations.Send, true), (error.Operation, error.Recoverable));
+        }
+
+        [Fact]
+        public void CancelDuringSlicingAbortsTheRun()
+        {
+            var gender = PrinterGender.FromPrinterType(PrinterTypes.quantum);
+            gender.Envelope = PrinterInfo.GetBuildEnvelope(PrinterTypes.quantum);
+            var options = new PrintOptions { SliceHeight = 0.01f, PartInterior = PartInteriorStyles.solid, SupportType = SupportTypes.basic };
+            ProcessingAbortedEventArgs aborted = null;
+            var ended = new ManualResetEvent(false);
+            ProcessingAbortedEventHandler onAbort = (s, e) => aborted = e;
+            ProcessingCompletedEventHandler onDone = (s, e) => ended.Set();
+            ProcessingErrorEventHandler onError = (s, e) => ended.Set();
+            JobProcessor.ProcessingAborted += onAbort;
+            JobProcessor.ProcessingCompleted += onDone;
+            JobProcessor.ProcessingError += onError;
+            // Each progress report of the engine's long steps takes 150 ms, so the cancel below
+            // lands while the slice is running.
+            Environment.SetEnvironmentVariable("ENGINE_STEP_MS", "150");
+            try
+            {
+                JobProcessor.ProcessJobs(new List<JobInfo> { NewJob("part3") }, options, new Printer(gender, "Lab", "", IPAddress.Loopback),
+                    new List<ProcHistPart>(), new List<ProcHistPack> { new ProcHistPack() }, false);
+                JobProcessor.CancelProcessing();
+
+                Assert.True(aborted != null && aborted.DoneEvent.WaitOne(10000));
+                Assert.False(ended.WaitOne(2000), "the run went on after the cancel");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ENGINE_STEP_MS", null);
+                JobProcessor.ProcessingAborted -= onAbort;
+                JobProcessor.ProcessingCompleted -= onDone;
+                JobProcessor.ProcessingError -= onError;
+            }
+        }
+    }
+}
