@@ -614,7 +614,8 @@ static Interp *ins(void)
             {"stlScale", "1"}, {"sliceHeight", "0.0100"}, {"progressResult", "ok"}, {"lastMessage", ""},
             {"modelerType", "hana"}, {"shadeToolpath", "false"}, {"viewSTL", "true"},
             {"showToolpath", "true"}, {"showContours", "true"}, {"viewTheseLayers", "all"},
-            {"autoCenterToolpath", "true"}, {"supportOnEveryLayerOfPurgeTower", "false"}};
+            {"autoCenterToolpath", "true"}, {"supportOnEveryLayerOfPurgeTower", "false"},
+            {"partInteriorStyle", "solid"}, {"supportType", "basic"}};
         interp_init(&I, cmds);
         for (size_t i = 0; i < sizeof seed / sizeof seed[0]; i++) var_set(&I, seed[i][0], seed[i][1]);
         if (getenv("ENGINE_MODELER_TYPE")) var_set(&I, "modelerType", getenv("ENGINE_MODELER_TYPE"));

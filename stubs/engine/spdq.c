@@ -258,13 +258,15 @@ static int named(const wchar16 *wname, char *dir, char **name)
 
 EXPORT int ClientGetStatusFile(const wchar16 *wname, const wchar16 *ip, int timeoutMS, const wchar16 *wfile)
 {
-    (void)ip; (void)timeoutMS;
-    char dir[4096], *name, *file = u16_to_utf8(wfile);
+    (void)timeoutMS;
+    char dir[4096], *name, *file = u16_to_utf8(wfile), *sip = u16_to_utf8(ip), nm[256];
     int rc = -1;
     interp_lock(spdq());
     if (named(wname, dir, &name)) rc = write_status(dir, name, file, NULL) ? -5 : 0;
+    /* a printer checked by its address alone (name = address) answers at that address */
+    else if (!strcmp(name, sip) && find_ip(&S, sip, dir, nm)) rc = write_status(dir, nm, file, NULL) ? -5 : 0;
     interp_unlock(&S);
-    free(name); free(file);
+    free(name); free(file); free(sip);
     return rc;
 }
 

@@ -8,8 +8,28 @@ namespace Tests.ButtonPanel
 {
     // Creates WinForms controls (run under xvfb-run) and needs the engine stand-in (stubs/engine)
     // beside the tests.
-    public class ButtonPanelTests
+    public class ButtonPanelTests : System.IDisposable
     {
+        // The pack events are static: controls other tests made (a packing control, the main
+        // window) may still listen, and would answer for the pack. Set aside while a test runs.
+        private readonly System.Collections.Generic.Dictionary<FieldInfo, object> _listeners = new System.Collections.Generic.Dictionary<FieldInfo, object>();
+
+        public ButtonPanelTests()
+        {
+            foreach (FieldInfo f in typeof(ButtonPanelControl).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                if (typeof(System.Delegate).IsAssignableFrom(f.FieldType))
+                {
+                    _listeners[f] = f.GetValue(null);
+                    f.SetValue(null, null);
+                }
+        }
+
+        public void Dispose()
+        {
+            foreach (var l in _listeners)
+                l.Key.SetValue(null, l.Value);
+        }
+
         private static string Engine(System.Action<StringBuilder> ask)
         {
             StringBuilder sb = new StringBuilder(256);
@@ -74,6 +94,9 @@ namespace Tests.ButtonPanel
                 Assert.True(panel.printCanceled());
                 Assert.False(panel.printCanceled());
             }
+            Module1.doInsightCmd("resetInterrupt", null, 0);
+            Module1.doSpdqCmd("resetInterrupt", null, 0);
+            Module1.doAdminCmd("resetInterrupt", null, 0);
         }
 
         [Fact]

@@ -5,11 +5,26 @@ using Xunit;
 namespace Tests.commonnet
 {
     // Needs the engine stand-in (stubs/engine) beside the tests.
-    public class DisplayUnitsTests
+    public class DisplayUnitsTests : System.IDisposable
     {
         private static string Ask(System.Func<StringBuilder, string> ask)
         {
             return ask(new StringBuilder(64));
+        }
+
+        // The engines' units and scale are one per process: put back as they were.
+        private readonly string[] _was = {
+            Ask(sb => { Module1.doInsightCmd("set displayUnits", sb, sb.Capacity); return sb.ToString(); }),
+            Ask(sb => { Module1.doSpdqCmd("set displayUnits", sb, sb.Capacity); return sb.ToString(); }),
+            Ask(sb => { Module1.doAdminCmd("set displayUnits", sb, sb.Capacity); return sb.ToString(); }),
+            Ask(sb => { Module1.doInsightCmd("set stlScale", sb, sb.Capacity); return sb.ToString(); }) };
+
+        public void Dispose()
+        {
+            Module1.doInsightCmd("set displayUnits {" + _was[0] + "}", null, 0);
+            Module1.doSpdqCmd("set displayUnits {" + _was[1] + "}", null, 0);
+            Module1.doAdminCmd("set displayUnits {" + _was[2] + "}", null, 0);
+            Module1.doInsightCmd("set stlScale {" + _was[3] + "}", null, 0);
         }
 
         [Fact]

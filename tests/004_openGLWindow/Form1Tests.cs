@@ -57,6 +57,9 @@ namespace Tests.openGLWindow
                 _form.Dispose();
             }
             Form1._exitingAppl = false;
+            // The window's printer selector stopped status, which closes StatusWorker's shared
+            // mutex (the program does so only at exit): the next test gets a fresh one.
+            StatusWorker.mutStatus = new Mutex();
         }
 
         private Form1 Start(params string[] args)
@@ -177,6 +180,8 @@ namespace Tests.openGLWindow
             }
             // The menu keeps Windows separators.
             Assert.Equal(part.Replace('/', '\\'), ((Form1Settings)section).MruNames[0]);
+            // The frame too, which the next start sizes the window from.
+            Assert.False(((Form1Settings)section).WindowSize.IsEmpty);
         }
 
         [Fact]
@@ -260,9 +265,38 @@ namespace Tests.openGLWindow
             string outDir = Directory.CreateDirectory(Path.Combine(_dir, "out")).FullName;
             // A value starting with "/" would read as an option: the folder is given Windows-style.
             Assert.True(RunProgram(string.Format("/modeler P2 /stlscale 2 /cmbpath \"{0}\" /print download \"{1}\" /exit", outDir.Replace('/', '\\'), Stl("gear.stl", 1, 1, 1))));
-            Assert.Single(Directory.GetFiles(outDir, "gear*.cmb*"));
+            string cmb = Assert.Single(Directory.GetFiles(outDir, "gear*.cmb*"));
+            Assert.Matches(@"boundingBox \{[^}]* 2\.000000\}", File.ReadAllText(cmb));   // the 1 inch cube, scaled twice
             Assert.Contains("gear", File.ReadAllText(Path.Combine(_dir, "printers", "P2", "queue")));
             Assert.False(File.Exists(Path.Combine(_dir, "printers", "P1", "queue")) && File.ReadAllText(Path.Combine(_dir, "printers", "P1", "queue")).Contains("gear"));
+        }
+
+        [Fact]
+        public void ScheduleTabLoadsTheSystemViewWhenStatusStartsAndItStaysBehindTheGanttLicence()
+        {
+            FieldInfo id = typeof(RaldezaUtil).GetField("_appId", BindingFlags.NonPublic | BindingFlags.Static);
+            FieldInfo read = typeof(RaldezaUtil).GetField("_appIdRead", BindingFlags.NonPublic | BindingFlags.Static);
+            object oldId = id.GetValue(null), oldRead = read.GetValue(null);
+            id.SetValue(null, ApplicationID.OBDAVIA);
+            read.SetValue(null, true);
+            // The refusal is only logged.
+            StringWriter log = new StringWriter();
+            System.Diagnostics.TextWriterTraceListener listener = new System.Diagnostics.TextWriterTraceListener(log);
+            System.Diagnostics.Debug.Listeners.Add(listener);
+            try
+            {
+                // Showing the window starts status (printers are listed), which starts the view.
+                Form1 form = Start();
+                Assert.Matches("StartOBDAVIAStatus: \\[[^\\]]*LicenseException", log.ToString());
+                Assert.Null(Get<UserControl>(form, "obdaviaView"));
+                Assert.Empty(Get<TabbedDocument>(form, "scheduleTab").Controls.OfType<UserControl>());
+            }
+            finally
+            {
+                System.Diagnostics.Debug.Listeners.Remove(listener);
+                id.SetValue(null, oldId);
+                read.SetValue(null, oldRead);
+            }
         }
 
         // ---- File, View, Tools, Help ----

@@ -16,9 +16,13 @@ namespace Tests.OBDAVIAUI
     /// </summary>
     static class Fixtures
     {
-        /// <summary>Printers as "name type", all at 127.0.0.1; ModelerMgr lists them afresh.</summary>
+        private static string oldPrinters;
+
+        /// <summary>Printers as "name type", all at 127.0.0.1; ModelerMgr lists them afresh.
+        /// LogOut puts the engine's printers back.</summary>
         public static void Printers(params string[] printers)
         {
+            oldPrinters = Environment.GetEnvironmentVariable("ENGINE_PRINTERS");
             string engine = Path.Combine(Path.GetTempPath(), "obdavia-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("ENGINE_PRINTERS", engine);
             StringBuilder setup = new StringBuilder();
@@ -62,6 +66,7 @@ namespace Tests.OBDAVIAUI
         {
             OBDAVIAPrincipal.Logout();
             Database.UseDB = false;
+            Environment.SetEnvironmentVariable("ENGINE_PRINTERS", oldPrinters);
         }
 
         public static T Find<T>(Control parent, string name) where T : Control

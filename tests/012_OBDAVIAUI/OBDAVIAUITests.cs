@@ -63,11 +63,13 @@ namespace Tests.OBDAVIAUI
                 Assert.Equal("Scheduled Job", stored.Type);
                 Assert.Equal(control.Job.JobFile.BuildTime, stored.Duration);
 
-                // the modeler's next free start is where this job ends
+                // the modeler's next free start is where this job ends, as the job list holds
+                // it (the database keeps times to 1/300 s, so its copy may end a little later)
                 using (ScheduleJobControl next = new ScheduleJobControl())
                 {
                     next.InitScheduleJob(q1, true);
-                    Assert.True(next.StartTime >= stored.EndTime);
+                    Job held = JobMgr.Instance.Jobs.Single(j => j.JobID == stored.JobID);
+                    Assert.True(next.StartTime >= held.EndTime);
                 }
             }
         }

@@ -83,7 +83,11 @@ namespace Tests.PrinterSelect
                 Assert.Equal(new[] { "P1", "P2" }, new[] { lv.Items[0].Text, lv.Items[1].Text });
                 Assert.Equal("P1", ctl.selectedName());
 
+                int started = 0;
+                ctl.StatusStartedEvent += s => started++;
                 ctl.StartStatus();
+                ctl.StartStatus();
+                Assert.Equal(1, started);
                 DateTime end = DateTime.Now.AddSeconds(30);
                 while ((lv.Items[0].SubItems[2].Text.Length == 0 || lv.Items[1].SubItems[2].Text.Length == 0) && DateTime.Now < end)
                 {
@@ -138,35 +142,51 @@ namespace Tests.PrinterSelect
         [Fact]
         public void AddByAddressReplacesThePrinterAtThatAddress()
         {
-            Printers("P1 uprint");
+            Printers("P1 hana");
             using (Form form = new Form())
             using (PrinterSelectControl ctl = new PrinterSelectControl())
             {
                 form.Controls.Add(ctl);
                 form.Show();
+                // Any other dialog (a failed printer check) is noted and closed, not left open.
+                string unexpected = null;
+                bool answered = false;
                 System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
                 t.Interval = 200;
                 t.Tick += (s, e) =>
                 {
-                    foreach (Form f in Application.OpenForms)
+                    foreach (Form f in new ArrayList(Application.OpenForms))
                     {
                         AddPrinterManualDialog dlg = f as AddPrinterManualDialog;
-                        if (dlg == null) continue;
-                        t.Stop();
+                        if (dlg == null)
+                        {
+                            if (f.Modal) { unexpected = f.Text; f.Close(); }
+                            continue;
+                        }
+                        if (answered) continue;
+                        answered = true;
                         dlg.Controls["txtName"].Text = "Lab uPrint";
                         dlg.Controls["txtIPAddress"].Text = "127.0.0.1";
                         dlg.Controls["txtLocation"].Text = "Room 2";
                         ComboBox types = (ComboBox)dlg.Controls["cmbType"];
                         foreach (object item in types.Items)
-                            if (item.ToString() == Modeler.DisplayTypeFromInternalMType("uprint")) types.SelectedItem = item;
+                            if (item.ToString() == Modeler.DisplayTypeFromInternalMType("hana")) types.SelectedItem = item;
                         ((Button)dlg.AcceptButton).PerformClick();
                         return;
                     }
                 };
+                int listChanged = 0, settingsChanged = 0;
+                ctl.PrinterListChangedEvent += s => listChanged++;
+                ctl.SettingsChangedEvent += s => settingsChanged++;
                 t.Start();
                 Control addManual = List(ctl).Parent.Controls["btnAddManual"];
                 ((Button)addManual).PerformClick();
+                t.Dispose();
                 ctl.StopStatus();
+
+                Assert.Null(unexpected);
+                // The printer at the current one's address replaced it, so the current printer changed too.
+                Assert.Equal(new[] { 1, 1 }, new[] { listChanged, settingsChanged });
 
                 ModelersByName saved = new ModelerSetupCollection(ctl.ModelerSetupPath).ModelerList;
                 Assert.Equal(1, saved.Count);

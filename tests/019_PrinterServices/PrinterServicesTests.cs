@@ -21,6 +21,16 @@ namespace Tests.PrinterServices
         private readonly PrinterServicesControl _services = new PrinterServicesControl();
         private readonly ModelerInfo _info = new ModelerInfo();
         private readonly string _printer;
+        // the engines' printers and current printer, put back by Dispose
+        private readonly string _oldPrinters = Environment.GetEnvironmentVariable("ENGINE_PRINTERS");
+        private readonly string[] _oldModeler = { Current(Module1.doSpdqCmd), Current(Module1.doAdminCmd) };
+
+        private static string Current(Action<string, System.Text.StringBuilder, int> engine)
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder(256);
+            engine("set currentModeler", sb, sb.Capacity);
+            return sb.ToString();
+        }
 
         public PrinterServicesTests()
         {
@@ -46,6 +56,9 @@ namespace Tests.PrinterServices
             _services.Dispose();
             _buttons.Dispose();
             StatusWorker.mutStatus = new System.Threading.Mutex();   // see PrinterSelectTests.Dispose
+            Environment.SetEnvironmentVariable("ENGINE_PRINTERS", _oldPrinters);
+            Module1.doSpdqCmd("setVar currentModeler {" + _oldModeler[0] + "}", null, 0);
+            Module1.doAdminCmd("setVar currentModeler {" + _oldModeler[1] + "}", null, 0);
         }
 
         private void Click(string handler)

@@ -27,6 +27,7 @@ namespace raldeza
         private Module1.ProgressCallback _progressCallback;
         private Module1.InterruptedCallback _interruptedCallback;
         private Module1.StlSizeCallback _stlSizeCallback;
+        private Module1.MessageCallback _messageCallback;
 
         public Form1(string[] args)
         {
@@ -93,6 +94,12 @@ namespace raldeza
             printerPackingControl1.AddToScheduleEvent += new PrinterPacking.PrinterPackingControl.AddToScheduleHandler(printerPackingControl1_AddToSchedule);
             printerPackingControl1.PrintScreenEvent += new PrinterPacking.PrinterPackingControl.PrintScreenEventHandler(PrintScreenEventHandler);
             printerPackingControl1.FileInsertCMBEvent += new PrinterPacking.PrinterPackingControl.FileInsertCmbEnabledHandler(FileInsertMenu);
+            gbcSelect3DPrinter.StatusStartedEvent += new PrinterSelect.PrinterSelectControl.StatusStartedEventHandler(StatusStartedHandler);
+            gbcSelect3DPrinter.PrinterListChangedEvent += new PrinterSelect.PrinterSelectControl.PrinterListChangedEventHandler(PrinterListChangedHandler);
+            gbcSelect3DPrinter.SettingsChangedEvent += new PrinterSelect.PrinterSelectControl.SettingsChangedEventHandler(SettingsChangedHandler);
+            // The status bar is shared by every window: this one stops listening when it goes.
+            RaldezaStatusBar.ProgressEvent += new RaldezaStatusBar.ProgressEventHandler(ProgressEventHandler);
+            this.Disposed += delegate { RaldezaStatusBar.ProgressEvent -= new RaldezaStatusBar.ProgressEventHandler(ProgressEventHandler); };
 
             RegisterEngineCallbacks();
 
@@ -112,7 +119,7 @@ namespace raldeza
         }
 
         /// <summary>
-        /// Hands the engines the progress, interrupt and STL-size callbacks; exit() clears them and
+        /// Hands the engines the progress, interrupt, STL-size and message callbacks; exit() clears them and
         /// frees the handles.
         /// </summary>
         private unsafe void RegisterEngineCallbacks()
@@ -131,6 +138,11 @@ namespace raldeza
             _stlSizeCallback = new Module1.StlSizeCallback(updateRaldezaStlSize);
             Module1.stlSizeCallbackHandle = GCHandle.Alloc(_stlSizeCallback);
             Module1.SetStlSizeCallback(_stlSizeCallback);
+
+            // The engine's message is handed on as the pointer it is (message takes it boxed).
+            _messageCallback = new Module1.MessageCallback(delegate(int type, IntPtr msg) { message(type, msg); });
+            Module1.messageCallbackHandle = GCHandle.Alloc(_messageCallback);
+            Module1.SetInsightMessageCallback(_messageCallback);
         }
 
         /// <summary>
@@ -149,6 +161,14 @@ namespace raldeza
                 // Menu text has the form "&n path".
                 string text = items[i].Text;
                 sf.MruNames[i] = (items[i].Visible && text.Length > 3) ? text.Substring(3) : "";
+            }
+            // The normal frame as it is now, as Form1_Resize records it (a window never resized
+            // since the start has no record yet, and the next start sets its size from this one).
+            if (this.WindowState == FormWindowState.Normal)
+            {
+                sf.Location = this.Location;
+                sf.WindowSize = this.Size;
+                sf.DocSize = this.doc.Size;
             }
             sf.WindowState = (this.WindowState == FormWindowState.Minimized) ? FormWindowState.Normal : this.WindowState;
             sf.ShadeToolpaths = _shadeToolpaths;

@@ -2390,6 +2390,8 @@ namespace raldeza
             Module1.interruptedCallbackHandle.Free();
             Module1.SetStlSizeCallback(null);
             Module1.stlSizeCallbackHandle.Free();
+            Module1.SetInsightMessageCallback(null);
+            Module1.messageCallbackHandle.Free();
             
             StringBuilder sb = new StringBuilder(16);
             // Shade state is read while the engine still answers; insightExit below ends that.

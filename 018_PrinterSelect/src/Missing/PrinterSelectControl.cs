@@ -61,6 +61,49 @@ namespace PrinterSelect
 
 		#endregion
 
+		#region events (answered by the main window)
+
+		/// <summary>The status server started: the main window starts the fleet's system view.</summary>
+		public delegate void StatusStartedEventHandler(object sender);
+		public event StatusStartedEventHandler StatusStartedEvent;
+
+		/// <summary>The printer list was edited and saved.</summary>
+		public delegate void PrinterListChangedEventHandler(object sender);
+		public event PrinterListChangedEventHandler PrinterListChangedEvent;
+
+		/// <summary>What SaveSettings writes changed (current printer, notification settings).</summary>
+		public delegate void SettingsChangedEventHandler(object sender);
+		public event SettingsChangedEventHandler SettingsChangedEvent;
+
+		protected void raise_StatusStartedEvent()
+		{
+			StatusStartedEventHandler handler = StatusStartedEvent;
+			if (handler != null)
+			{
+				handler(this);
+			}
+		}
+
+		protected void raise_PrinterListChangedEvent()
+		{
+			PrinterListChangedEventHandler handler = PrinterListChangedEvent;
+			if (handler != null)
+			{
+				handler(this);
+			}
+		}
+
+		protected void raise_SettingsChangedEvent()
+		{
+			SettingsChangedEventHandler handler = SettingsChangedEvent;
+			if (handler != null)
+			{
+				handler(this);
+			}
+		}
+
+		#endregion
+
 		/// <summary>
 		/// The settings section this control writes into the main window's settings stream.
 		/// </summary>
@@ -208,6 +251,7 @@ namespace PrinterSelect
 				{
 					_status.GetXmlStatusAsynch(mdls.GetByIndex(i).Name, mdls.GetByIndex(i).IPAddress);
 				}
+				raise_StatusStartedEvent();
 			}
 			catch (Exception ex)
 			{
@@ -260,6 +304,7 @@ namespace PrinterSelect
 				dlg.SaveSettings(settings);
 				pvtSetNotifySettings(settings);
 				pvtApplyNotifySettings();
+				raise_SettingsChangedEvent();
 			}
 		}
 
@@ -410,6 +455,7 @@ namespace PrinterSelect
 		private void printerList1_CurrentModelerChanged(string sModelerName)
 		{
 			pvtSetCurrentModeler(sModelerName);
+			raise_SettingsChangedEvent();
 		}
 
 		/// <summary>
@@ -424,7 +470,9 @@ namespace PrinterSelect
 			if (bCurrNeedsRefresh || !string.Equals(sCurrentModelerName, _currentModelerName))
 			{
 				pvtSetCurrentModeler(sCurrentModelerName);
+				raise_SettingsChangedEvent();
 			}
+			raise_PrinterListChangedEvent();
 		}
 
 		/// <summary>
