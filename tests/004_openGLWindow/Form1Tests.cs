@@ -135,7 +135,7 @@ namespace Tests.openGLWindow
 
         /// <summary>
         /// Runs the program itself (Program.Main) with a command line, as a user would start it;
-        /// true when it ended by itself within a minute.
+        /// true when it ended by itself within a minute, with exit code 0.
         /// </summary>
         private static bool RunProgram(string arguments)
         {
@@ -147,7 +147,7 @@ namespace Tests.openGLWindow
             {
                 if (p.WaitForExit(60000))
                 {
-                    return true;
+                    return p.ExitCode == 0;
                 }
                 p.Kill();
                 return false;

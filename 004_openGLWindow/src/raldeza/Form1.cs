@@ -3105,7 +3105,10 @@ namespace raldeza
                     }
                     case CommandOpcode.EXIT:
                     {
-                        exit();
+                        // The startup command line runs inside OnLoad, while the window is still
+                        // being created: exit() waits for the message loop, since Mono's
+                        // Application.Exit disposes the window at once.
+                        BeginInvoke(new MethodInvoker(exit));
                         break;
                     }
                     case CommandOpcode.MINIMIZE:
