@@ -176,6 +176,7 @@ namespace Tests.OBDAVIALibrary
         {
             AdminSettings settings = AdminSettings.GetAdminSettings(false);
             byte[] read = (byte[])settings.AdminSettingsLastModified.Clone();
+            var was = (settings.FileStore, settings.MinutesBeforeDownload, settings.AutoDownload);
             settings.FileStore = Path.Combine(Path.GetTempPath(), "obdavia-filestore");
             settings.MinutesBeforeDownload = settings.MinutesBeforeDownload + 5;
             settings.AutoDownload = !settings.AutoDownload;
@@ -184,6 +185,10 @@ namespace Tests.OBDAVIALibrary
             AdminSettings stored = AdminSettings.GetAdminSettings(false);
             Assert.Equal((settings.FileStore, settings.MinutesBeforeDownload, settings.AutoDownload), (stored.FileStore, stored.MinutesBeforeDownload, stored.AutoDownload));
             Assert.NotEqual(read, stored.AdminSettingsLastModified);
+
+            // the settings are the database's, shared with the other tests: put back
+            (stored.FileStore, stored.MinutesBeforeDownload, stored.AutoDownload) = was;
+            stored.Save();
         }
 
         [Fact]

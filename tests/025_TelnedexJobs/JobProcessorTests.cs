@@ -20,6 +20,14 @@ namespace Tests.TelnedexJobs
         static readonly string Root = Path.Combine(Path.GetTempPath(), "telnedex-jobs-" + Guid.NewGuid().ToString("N"));
         readonly string oldPrinters = Environment.GetEnvironmentVariable("ENGINE_PRINTERS");
         readonly string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        // The engine is one per process: the printer type and part settings the runs set are put back.
+        static readonly string[] EngineVars = { "modelerType", "stlUnits", "defaultStlUnits", "stlScale", "sliceHeight", "partInteriorStyle", "supportType", "autoMinWall" };
+        readonly string[] engineWas = Array.ConvertAll(EngineVars, v =>
+        {
+            var sb = new System.Text.StringBuilder(256);
+            Module1.doInsightCmd("set " + v, sb, sb.Capacity);
+            return sb.ToString();
+        });
 
         // The simulated printer "Lab" (quantum at 127.0.0.1); the processing history goes below Root.
         public JobProcessorTests()
@@ -35,6 +43,8 @@ namespace Tests.TelnedexJobs
         {
             Environment.SetEnvironmentVariable("ENGINE_PRINTERS", oldPrinters);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+            for (int i = 0; i < EngineVars.Length; i++)
+                Module1.doInsightCmd("set " + EngineVars[i] + " {" + engineWas[i] + "}", null, 0);
         }
 
         static JobInfo NewJob(string name)
@@ -48,8 +58,10 @@ namespace Tests.TelnedexJobs
             return job;
         }
 
-        // Runs one job to the printer at ip and returns the event that ended the run.
-        static string Run(JobInfo job, IPAddress ip, List<OperationProgressInfo> progress, out ProcessingErrorEventArgs error)
+        // Runs one job to the printer at ip and returns the event that ended the run. The reports
+        // come on pool threads in no set order: the run ends with the last one made on the thread
+        // that reports its end (ending).
+        static string Run(JobInfo job, IPAddress ip, List<OperationProgressInfo> progress, out ProcessingErrorEventArgs error, out OperationProgressInfo ending)
         {
             var gender = PrinterGender.FromPrinterType(PrinterTypes.quantum);
             gender.Envelope = PrinterInfo.GetBuildEnvelope(PrinterTypes.quantum);
@@ -58,8 +70,14 @@ namespace Tests.TelnedexJobs
             var done = new ManualResetEvent(false);
             string end = null;
             ProcessingErrorEventArgs err = null;
-            OperationProgressEventHandler onProgress = (s, e) => { lock (progress) progress.Add(new OperationProgressInfo { Operation = e.OperationProgress.Operation, TotalPctCompl = e.OperationProgress.TotalPctCompl }); };
-            ProcessingCompletedEventHandler onDone = (s, e) => { end = "completed"; done.Set(); };
+            OperationProgressInfo last = null;
+            var lastHere = new ThreadLocal<OperationProgressInfo>();
+            OperationProgressEventHandler onProgress = (s, e) =>
+            {
+                lastHere.Value = new OperationProgressInfo { Operation = e.OperationProgress.Operation, TotalPctCompl = e.OperationProgress.TotalPctCompl };
+                lock (progress) progress.Add(lastHere.Value);
+            };
+            ProcessingCompletedEventHandler onDone = (s, e) => { end = "completed"; last = lastHere.Value; done.Set(); };
             ProcessingErrorEventHandler onError = (s, e) => { end = "error"; err = e; done.Set(); };
             JobProcessor.OperationProgress += onProgress;
             JobProcessor.ProcessingCompleted += onDone;
@@ -77,6 +95,7 @@ namespace Tests.TelnedexJobs
                 JobProcessor.ProcessingError -= onError;
             }
             error = err;
+            ending = last;
             return end;
         }
 
@@ -85,20 +104,21 @@ namespace Tests.TelnedexJobs
         {
             var progress = new List<OperationProgressInfo>();
             ProcessingErrorEventArgs error;
-            string end = Run(NewJob("part1"), IPAddress.Loopback, progress, out error);
+            OperationProgressInfo ending;
+            string end = Run(NewJob("part1"), IPAddress.Loopback, progress, out error, out ending);
 
             Assert.True(end == "completed", error == null ? end : error.Operation + ": " + error.Error);
             string queue = File.ReadAllText(Path.Combine(Root, "printers", "Lab", "queue"));
             Assert.Contains("part1", queue);
             Assert.Contains(progress, p => p.Operation == JobOperations.WriteCMB);
-            Assert.Equal(100.0, progress[progress.Count - 1].TotalPctCompl, 6);
+            Assert.Equal(100.0, ending.TotalPctCompl, 6);
         }
 
         [Fact]
         public void UnreachablePrinterRaisesRecoverableSendError()
         {
             ProcessingErrorEventArgs error;
-            string end = Run(NewJob("part2"), IPAddress.Parse("127.0.0.9"), new List<OperationProgressInfo>(), out error);
+            string end = Run(NewJob("part2"), IPAddress.Parse("127.0.0.9"), new List<OperationProgressInfo>(), out error, out _);
 
             Assert.Equal("error", end);
             Assert.Equal((JobOperations.Send, true), (error.Operation, error.Recoverable));
@@ -112,19 +132,30 @@ namespace Tests.TelnedexJobs
             var options = new PrintOptions { SliceHeight = 0.01f, PartInterior = PartInteriorStyles.solid, SupportType = SupportTypes.basic };
             ProcessingAbortedEventArgs aborted = null;
             var ended = new ManualResetEvent(false);
+            var slicing = new ManualResetEvent(false);
             ProcessingAbortedEventHandler onAbort = (s, e) => aborted = e;
             ProcessingCompletedEventHandler onDone = (s, e) => ended.Set();
             ProcessingErrorEventHandler onError = (s, e) => ended.Set();
+            EventHandler<InsightProgressChangedEventArgs> onProgress = (s, e) => { if (e.Operation == JobOperations.Slice) slicing.Set(); };
             JobProcessor.ProcessingAborted += onAbort;
             JobProcessor.ProcessingCompleted += onDone;
             JobProcessor.ProcessingError += onError;
-            // Each progress report of the engine's long steps takes 150 ms, so the cancel below
-            // lands while the slice is running.
+            global::Telnedex.Insight.InsightAPI.API.Job.InsightProgressChanged += onProgress;
+            // The engine has one progress callback per process and the main window's tests take
+            // it over: this layer's own is put back, as it reports the slice and passes the cancel on.
+            Type progress = typeof(global::Telnedex.Insight.InsightAPI).Assembly.GetType("Telnedex.Insight.Interop.InsightProgress");
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(progress.TypeHandle);
+            typeof(global::Telnedex.Insight.InsightAPI).Assembly.GetType("Telnedex.Insight.Interop.InsightInterop")
+                .GetMethod("SetInsightProgressCallback", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new[] { progress.GetField("progDelegate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null) });
+            // Each progress report of the engine's long steps takes 150 ms, so the cancel below,
+            // made once the engine reports the slice, lands while the slice is running.
             Environment.SetEnvironmentVariable("ENGINE_STEP_MS", "150");
             try
             {
                 JobProcessor.ProcessJobs(new List<JobInfo> { NewJob("part3") }, options, new Printer(gender, "Lab", "", IPAddress.Loopback),
                     new List<ProcHistPart>(), new List<ProcHistPack> { new ProcHistPack() }, false);
+                Assert.True(slicing.WaitOne(10000), "the slice did not start");
                 JobProcessor.CancelProcessing();
 
                 Assert.True(aborted != null && aborted.DoneEvent.WaitOne(10000));
@@ -133,9 +164,12 @@ namespace Tests.TelnedexJobs
             finally
             {
                 Environment.SetEnvironmentVariable("ENGINE_STEP_MS", null);
+                // the cancel interrupted the printer engine too: cleared for what comes next
+                global::Telnedex.Insight.InsightAPI.API.Vars.ClearInterrupts();
                 JobProcessor.ProcessingAborted -= onAbort;
                 JobProcessor.ProcessingCompleted -= onDone;
                 JobProcessor.ProcessingError -= onError;
+                global::Telnedex.Insight.InsightAPI.API.Job.InsightProgressChanged -= onProgress;
             }
         }
     }

@@ -9,11 +9,19 @@ namespace Tests.TelnedexPrinters
 {
     // PrinterInfo asks the engine stand-in (stubs/engine) about each printer type.
     [Collection("engine")]
-    public class PrinterInfoTests
+    public class PrinterInfoTests : IDisposable
     {
+        readonly System.Text.StringBuilder typeWas = new System.Text.StringBuilder(256);
+
         // The engine is shared by all tests of the process: other parts' tests leave it on
-        // printer types this service layer doesn't list.
-        public PrinterInfoTests() => InsightAPI.API.Vars.PrinterType = PrinterTypes.hana;
+        // printer types this service layer doesn't list. Their type is put back after.
+        public PrinterInfoTests()
+        {
+            Module1.doInsightCmd("set modelerType", typeWas, typeWas.Capacity);
+            InsightAPI.API.Vars.PrinterType = PrinterTypes.hana;
+        }
+
+        public void Dispose() => Module1.doInsightCmd("set modelerType {" + typeWas + "}", null, 0);
 
         [Fact]
         public void PrinterTypeHasEnvelopeAndPrintSettings()
