@@ -24,6 +24,7 @@ namespace Tests.OBDAVIALibrary
             Assert.NotNull(AdminCache.AdminSettings);
             Database.UseDB = true;
             Assert.True(OBDAVIAPrincipal.Login("admin", "obdavia-admin"));
+            Tests.OBDAVIAUI.Fixtures.ForgetJobs();
         }
 
         public void Dispose()

@@ -60,7 +60,13 @@ namespace Tests.OBDAVIAUI
             Assert(AdminCache.AdminSettings != null);
             Database.UseDB = true;
             Assert(OBDAVIAPrincipal.Login("admin", "obdavia-admin"));
+            ForgetJobs();
         }
+
+        /// <summary>JobMgr reads its job list afresh, as its refresh timer does in the program:
+        /// an earlier test may have left jobs in it that the database has changed since.</summary>
+        public static void ForgetJobs() =>
+            typeof(JobMgr).GetField("jobs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(JobMgr.Instance, null);
 
         public static void LogOut()
         {
