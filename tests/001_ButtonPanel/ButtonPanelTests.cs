@@ -37,31 +37,12 @@ namespace Tests.ButtonPanel
             return sb.ToString();
         }
 
-        private static string CubeStl(string dir)
-        {
-            StringBuilder stl = new StringBuilder("solid cube\n");
-            float[][] tri = {
-                new float[] { 0, 0, 0, 1, 0, 0, 1, 1, 0 }, new float[] { 0, 0, 0, 1, 1, 0, 0, 1, 0 },
-                new float[] { 0, 0, 1, 1, 0, 1, 1, 1, 1 }, new float[] { 0, 0, 1, 1, 1, 1, 0, 1, 1 } };
-            foreach (float[] t in tri)
-            {
-                stl.Append(" facet normal 0 0 1\n  outer loop\n");
-                for (int i = 0; i < 9; i += 3)
-                    stl.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "   vertex {0} {1} {2}\n", t[i], t[i + 1], t[i + 2]);
-                stl.Append("  endloop\n endfacet\n");
-            }
-            stl.Append("endsolid cube\n");
-            string path = Path.Combine(dir, "cube.stl");
-            File.WriteAllText(path, stl.ToString());
-            return path;
-        }
-
         [Fact]
         public void ProcessTurnsTheOpenStlIntoAToolpathFile()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
-            string stl = CubeStl(dir);
+            string stl = Tests.openGLWindow.Form1Tests.StlBox(Path.Combine(dir, "cube.stl"), 1, 1, 1);
             Module1.doInsightCmd(string.Format("fileOpenJob {{{0}}}", stl), null, 0);
             using (ButtonPanelControl panel = new ButtonPanelControl())
             {

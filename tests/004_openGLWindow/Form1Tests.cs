@@ -107,8 +107,10 @@ namespace Tests.openGLWindow
             return text;
         }
 
-        /// <summary>An ASCII STL box of the given size (in the file's units).</summary>
-        private string Stl(string name, double x, double y, double z)
+        private string Stl(string name, double x, double y, double z) => StlBox(Path.Combine(_dir, name), x, y, z);
+
+        /// <summary>Writes an ASCII STL box of the given size (in the file's units) to path.</summary>
+        internal static string StlBox(string path, double x, double y, double z)
         {
             double[][] v = new double[8][];
             for (int i = 0; i < 8; i++)
@@ -128,7 +130,6 @@ namespace Tests.openGLWindow
                 sb.Append("  endloop\n endfacet\n");
             }
             sb.Append("endsolid box\n");
-            string path = Path.Combine(_dir, name);
             File.WriteAllText(path, sb.ToString());
             return path;
         }
