@@ -230,46 +230,21 @@ namespace Northwoods.Go
     }
 
     /// <summary>Walks a copy of a collection (a selection), in either direction.</summary>
-    public class GoCollectionEnumerator : IEnumerator<GoObject>
+    public class GoCollectionEnumerator : GoLayerCollectionObjectEnumerator
     {
-        private readonly List<GoObject> _items;
-        private int _index = -1;
-
         internal GoCollectionEnumerator(IEnumerable<GoObject> items, bool forward)
+            : base(Copy(items, forward))
         {
-            _items = new List<GoObject>(items);
+        }
+
+        private static List<GoObject> Copy(IEnumerable<GoObject> items, bool forward)
+        {
+            List<GoObject> copy = new List<GoObject>(items);
             if (!forward)
             {
-                _items.Reverse();
+                copy.Reverse();
             }
-        }
-
-        public GoObject Current
-        {
-            get { return _index >= 0 && _index < _items.Count ? _items[_index] : null; }
-        }
-
-        object IEnumerator.Current
-        {
-            get { return Current; }
-        }
-
-        public bool MoveNext()
-        {
-            if (_index < _items.Count)
-            {
-                _index++;
-            }
-            return _index < _items.Count;
-        }
-
-        public void Reset()
-        {
-            _index = -1;
-        }
-
-        public void Dispose()
-        {
+            return copy;
         }
     }
 }
