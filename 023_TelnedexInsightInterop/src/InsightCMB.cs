@@ -94,6 +94,7 @@ namespace Telnedex.Insight.Interop
             InsightInvoker.Instance.Invoke(
                 new APIDelegates.GetCmbInfoDelegate(InsightInterop.getCmbInfo), parameters);
             
+            packStringRef = (IntPtr)parameters[1];
             sliceHeight = (double)parameters[12];
             majorVersion = (int)parameters[13];
             minorVersion = (int)parameters[14];

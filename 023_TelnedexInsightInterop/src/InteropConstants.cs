@@ -118,15 +118,15 @@ namespace Telnedex.Insight.Interop
                                              out Int32 numPts,
                                              out IntPtr contourPts,
                                              out Int32 numLayers,
-                                             out String color,
+                                             StringBuilder color,
                                              out Double xShrink,
                                              out Double yShrink,
                                              out Double zShrink,
                                              out Double xShift,
                                              out Double yShift,
                                              out Double zShift,
-                                             out String partTipLabel,
-                                             out String supportTipLabel,
+                                             StringBuilder partTipLabel,
+                                             StringBuilder supportTipLabel,
                                              out Int32 hasVarWidth,
                                              out Int32 errCode);
 

@@ -739,14 +739,6 @@ static void *bstr(const char *s)
     return b + 4;
 }
 
-static wchar16 *cotask_str(const char *s)
-{
-    size_t n = strlen(s) + 1;
-    wchar16 *w = malloc(n * 2);
-    utf8_to_u16(s, w, n);
-    return w;
-}
-
 typedef struct {
     double sliceHeight, timeEstimate, partVolume, supportVolume, shrink[3], shift[3];
     int slicerType, major, minor, confidential, cmbLock, hasVarWidth, towerType, numContour, numPts, numLayers, err;
@@ -834,29 +826,25 @@ EXPORT void getCmbInfo(const wchar16 *path, void **packString, wchar16 *comment,
     if (!err) argv_free(c.n, c.kv);
 }
 
-/* the form 023's InsightInterop declares (no slicerType; hasVarWidth near the end; color and the
- * tip labels handed back as allocated strings); reached there through a dllmap entry, see README */
+/* the form 023's InsightInterop declares (no slicerType; hasVarWidth near the end); reached there
+ * through a dllmap entry, see README */
 EXPORT void getCmbInfoTelnedex(const wchar16 *path, void **packString, wchar16 *comment, wchar16 *machineType,
     wchar16 *partMaterial, wchar16 *partTip, wchar16 *supportMaterial, wchar16 *supportTip,
     wchar16 *buildVersion, wchar16 *buildMode, wchar16 *partBuildStyle, wchar16 *guidOut,
     double *sliceHeight, int *majorVersion, int *minorVersion, int *confidential, int *cmbLock,
     wchar16 *userName, wchar16 *ctrlrVersion, wchar16 *mdlrSerialNum, double *timeEstimate,
     double *partVolume, double *supportVolume, int *towerType, double *boundingBox, int *numContour,
-    int **contourCounts, int *numPts, float **contourPts, int *numLayers, wchar16 **color,
+    int **contourCounts, int *numPts, float **contourPts, int *numLayers, wchar16 *color,
     double *xShrink, double *yShrink, double *zShrink, double *xShift, double *yShift, double *zShift,
-    wchar16 **partTipLabel, wchar16 **supportTipLabel, int *hasVarWidth, int *errCode)
+    wchar16 *partTipLabel, wchar16 *supportTipLabel, int *hasVarWidth, int *errCode)
 {
     int slicerType;
-    wchar16 c[100], pl[100], sl[100];
     getCmbInfo(path, packString, comment, machineType, partMaterial, partTip, supportMaterial, supportTip,
                buildVersion, buildMode, partBuildStyle, guidOut, sliceHeight, &slicerType, majorVersion,
                minorVersion, confidential, cmbLock, hasVarWidth, userName, ctrlrVersion, mdlrSerialNum,
                timeEstimate, partVolume, supportVolume, towerType, boundingBox, numContour, contourCounts,
-               numPts, contourPts, numLayers, c, xShrink, yShrink, zShrink, xShift, yShift, zShift, pl, sl, errCode);
-    char *s;
-    *color = cotask_str(s = u16_to_utf8(c)); free(s);
-    *partTipLabel = cotask_str(s = u16_to_utf8(pl)); free(s);
-    *supportTipLabel = cotask_str(s = u16_to_utf8(sl)); free(s);
+               numPts, contourPts, numLayers, color, xShrink, yShrink, zShrink, xShift, yShift, zShift, partTipLabel,
+               supportTipLabel, errCode);
 }
 
 /* writes the sacrificial (or purge) tower of a pack whose first part is cmbPath */

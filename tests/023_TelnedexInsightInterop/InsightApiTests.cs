@@ -35,6 +35,31 @@ namespace Tests.TelnedexInsightInterop
         }
 
         [Fact]
+        public void CmbHeaderIsReadWithColorAndTipLabels()
+        {
+            string cmb = Path.Combine(Path.GetTempPath(), "telnedex-cmb-" + Guid.NewGuid().ToString("N") + ".cmb");
+            File.WriteAllText(cmb, "majorVersion 9\nminorVersion 2\npackString {0001}\nmachineType {quantum}\npartTip {T16}\n" +
+                "partTipLabel {T16 model}\nsupportTipLabel {T12 support}\ncolor {ivory}\nnumLayers 40\ncontour {1 2 4 2 4 6}\n");
+            try
+            {
+                PrinterTypes type;
+                string pack, partTip, color, partLabel, supportLabel;
+                int layers, errCode;
+                float[][,] contours;
+                InsightAPI.API.CMB.GetCmbInfo(cmb, out pack, out _, out type, out _, out partTip, out _, out _, out _, out _, out _,
+                    out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _,
+                    out _, out _, out _, out contours, out layers, out color, out _, out _, out _, out _, out _, out _,
+                    out partLabel, out supportLabel, out errCode);
+                Assert.Equal((0, "0001", PrinterTypes.quantum, "T16", 40, 3), (errCode, pack, type, partTip, layers, contours[0].GetLength(0)));
+                Assert.Equal(("ivory", "T16 model", "T12 support"), (color, partLabel, supportLabel));
+            }
+            finally
+            {
+                File.Delete(cmb);
+            }
+        }
+
+        [Fact]
         public void OutOfRangeValuesAreRefusedBeforeTheEngine()
         {
             Assert.Throws<ArgumentOutOfRangeException>(() => InsightAPI.API.STL.RotateSTL(RotationDirections.XPos, 361f));
