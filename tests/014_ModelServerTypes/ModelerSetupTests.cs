@@ -11,7 +11,7 @@ namespace Tests.ModelServerTypes
             Path.Combine(Path.GetDirectoryName(path), "..", "013_ModelServer", "modeler.setup");
 
         [Fact]
-        public void ModelerSetupReadChangedAndSaved()
+        public void ModelerSetupReadChangedAndSavedIntoANewFolder()
         {
             var setup = new ModelerSetupCollection(Sample());
             ModelersByName list = setup.ModelerList;
@@ -22,13 +22,15 @@ namespace Tests.ModelServerTypes
 
             list.Remove("P1");
             list.Add(new Modeler { Name = "P3", InternalModel = "lanai", IPAddress = "127.0.0.1", Location = "Lab 2", UDN = "uuid:1-lanaiP12345" });
-            string saved = Path.GetTempFileName();
+            string dir = Path.Combine(Path.GetTempPath(), "setup-" + System.Guid.NewGuid().ToString("N"));
+            string saved = Path.Combine(dir, "modelers", "modeler.setup");
             setup.SaveModelerList(saved);
 
             var again = new ModelerSetupCollection(saved);
             Assert.Equal(new[] { "P2", "P3" }, new[] { again.ModelersIList[0].Name, again.ModelersIList[1].Name });
             Assert.Equal("Lab 2", again.ModelerList["P3"].Location);
             Assert.Equal("12345", again.ModelerList["P3"].SerialNumber);
+            Directory.Delete(dir, true);
         }
 
         [Fact]

@@ -66,7 +66,7 @@ namespace ModelServerTypes
 		}
 
 		/// <summary>
-		/// Writes the list to sModelerSetupPath, replacing the file.
+		/// Writes the list to sModelerSetupPath, replacing the file; its folder is made if missing.
 		/// </summary>
 		public void SaveModelerList(string sModelerSetupPath)
 		{
@@ -78,6 +78,7 @@ namespace ModelServerTypes
 				sb.AppendFormat("{0}\t{1}\t{2}\t{3}\t{4}\r\n",
 					pvtClean(m.Name), pvtClean(m.InternalModel), pvtClean(m.IPAddress), pvtClean(m.Location), pvtClean(m.UDN));
 			}
+			Directory.CreateDirectory(Path.GetDirectoryName(sModelerSetupPath));
 			File.WriteAllText(sModelerSetupPath, sb.ToString());
 		}
 
