@@ -1,12 +1,14 @@
 // Stands in for SQL Server's execution of stored procedures and batches: each call is run on
 // MariaDB (through MySqlConnector) as CALL proc(...), binding the client's parameters by name
 // to the procedure's parameters (named p_<name>), and the result sets, OUTPUT values, row counts
-// and errors are written back as TDS tokens.
+// and errors are written back as TDS tokens. It also tells which tables a call reads and writes,
+// from the procedure's body, for the query notifications of Broker.cs.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using MySqlConnector;
 
 namespace SqlServerStandIn
@@ -83,6 +85,98 @@ namespace SqlServerStandIn
             }
             procedures[name] = list;
             return list;
+        }
+
+        // ---------------------------------------------------------------- tables a call reads and writes
+
+        /// <summary>The tables a call names (all taken as read), and those named in its INSERT,
+        /// REPLACE, UPDATE, DELETE and TRUNCATE statements (taken as written: table -> "insert",
+        /// "update", "delete" or "truncate"), with the procedures it calls and the triggers of the
+        /// tables it writes. More than it reads or writes at times, never less.</summary>
+        internal sealed class TableUse
+        {
+            public readonly HashSet<string> Read = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            public readonly Dictionary<string, string> Written = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+            public void Add(TableUse other)
+            {
+                Read.UnionWith(other.Read);
+                foreach (var w in other.Written)
+                    if (!Written.ContainsKey(w.Key)) Written[w.Key] = w.Value;
+            }
+        }
+
+        private HashSet<string> tables;
+        private readonly Dictionary<string, TableUse> procedureUses = new Dictionary<string, TableUse>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, TableUse> triggerUses = new Dictionary<string, TableUse>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The tables a stored procedure call reads and writes (none for a system procedure).</summary>
+        public TableUse ProcedureTables(string rpcName)
+        {
+            string name = ProcedureName(rpcName);
+            TableUse use;
+            if (procedureUses.TryGetValue(name, out use)) return use;
+            procedureUses[name] = use = new TableUse();   // a procedure that calls itself adds nothing more
+            if (name.StartsWith("#")) return use;
+            using (var cmd = new MySqlCommand(
+                "SELECT ROUTINE_DEFINITION FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_NAME = @name AND ROUTINE_TYPE = 'PROCEDURE'", con))
+            {
+                cmd.Parameters.AddWithValue("@name", name);
+                use.Add(Tables(Convert.ToString(cmd.ExecuteScalar())));
+            }
+            return use;
+        }
+
+        /// <summary>The tables the statements of a text read and write.</summary>
+        public TableUse Tables(string text)
+        {
+            if (tables == null)
+            {
+                tables = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                using (var cmd = new MySqlCommand("SELECT TABLE_NAME FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE()", con))
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read()) tables.Add(r.GetString(0));
+            }
+            var use = new TableUse();
+            foreach (Match m in Regex.Matches(text, @"\w+"))
+                if (tables.Contains(m.Value)) use.Read.Add(m.Value);
+            foreach (Match m in Regex.Matches(text, @"\b(INSERT|REPLACE|UPDATE|DELETE|TRUNCATE)\b[^;]*", RegexOptions.IgnoreCase))
+            {
+                string kind = m.Groups[1].Value.ToLowerInvariant() == "replace" ? "insert" : m.Groups[1].Value.ToLowerInvariant();
+                foreach (Match t in Regex.Matches(m.Value, @"\w+"))
+                    if (tables.Contains(t.Value) && !use.Written.ContainsKey(t.Value))
+                    {
+                        use.Written[t.Value] = kind;
+                        use.Add(TriggerTables(t.Value));
+                    }
+            }
+            foreach (Match m in Regex.Matches(text, @"\bCALL\s+`?(\w+)", RegexOptions.IgnoreCase))
+                use.Add(ProcedureTables(m.Groups[1].Value));
+            return use;
+        }
+
+        private TableUse TriggerTables(string table)
+        {
+            TableUse use;
+            if (triggerUses.TryGetValue(table, out use)) return use;
+            triggerUses[table] = use = new TableUse();
+            var statements = new List<string>();
+            using (var cmd = new MySqlCommand(
+                "SELECT ACTION_STATEMENT FROM information_schema.TRIGGERS WHERE EVENT_OBJECT_SCHEMA = DATABASE() AND EVENT_OBJECT_TABLE = @table", con))
+            {
+                cmd.Parameters.AddWithValue("@table", table);
+                using (MySqlDataReader r = cmd.ExecuteReader())
+                    while (r.Read()) statements.Add(r.GetString(0));
+            }
+            foreach (string s in statements) use.Add(Tables(s));
+            return use;
+        }
+
+        /// <summary>START TRANSACTION, COMMIT or ROLLBACK on this session's connection.</summary>
+        public void Transaction(string statement)
+        {
+            using (var cmd = new MySqlCommand(statement, con))
+                cmd.ExecuteNonQuery();
         }
 
         /// <summary>Runs one stored procedure call and writes its reply (ending in DONEPROC).</summary>
@@ -172,14 +266,7 @@ namespace SqlServerStandIn
                 for (int i = 0; i < outputs.Count; i++)
                 {
                     RpcParameter a = args[outputs[i].Key];
-                    reply.Byte(TdsConst.ReturnValue);
-                    reply.UShort(outputs[i].Key);
-                    reply.BVarChar(a.Name);
-                    reply.Byte(0x01);
-                    reply.UInt(0);
-                    reply.UShort(0x0001);
-                    reply.TypeInfo(a.Type);
-                    reply.Value(a.Type, FromMySql(values[i], a.Type));
+                    reply.ReturnValue(outputs[i].Key, a.Name, a.Type, FromMySql(values[i], a.Type));
                 }
                 reply.Done(TdsConst.DoneProc, more ? TdsConst.DoneMore : TdsConst.DoneFinal, TdsConst.CmdExecute, 0);
                 log($"  -> {name}: {affected} row(s) affected, {outputs.Count} output(s)");

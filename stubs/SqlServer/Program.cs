@@ -1,6 +1,7 @@
 // Stands in for Microsoft SQL Server, which can't run here: a TDS endpoint on 127.0.0.1 that
 // System.Data.SqlClient connects to. Each login is checked against MariaDB and each stored
-// procedure call or batch is run there (Session.cs, Bridge.cs).
+// procedure call or batch is run there (Session.cs, Bridge.cs); SqlDependency's Service Broker
+// statements and query notifications are answered by Broker.cs.
 //
 //   mono SqlServerStandIn.exe [--port 1433] [--mariadb "Server=127.0.0.1;Port=3306"]
 //                             [--database OBDAVIA] [--verbose]

@@ -1,6 +1,8 @@
 // Stands in for one client connection to Microsoft SQL Server: pre-login, LOGIN7 (checked by
 // logging in to MariaDB with the same user and password), RPC calls of stored procedures and
-// SQL batches, each handed on to MariaDB by Bridge.cs, and the reply as TDS packets.
+// SQL batches, each handed on to MariaDB by Bridge.cs, transactions, and the reply as TDS packets.
+// Service Broker statements (sent as batches or through sp_executesql) go to Broker.cs, and so do a
+// request's query-notification header and the tables each call writes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +22,8 @@ namespace SqlServerStandIn
         private byte packetId;
         private uint tdsVersion = 0x74000004;
         private Bridge bridge;
+        private string database;
+        private byte[] transaction;
 
         public Session(TcpClient client, Options options, int spid)
         {
@@ -47,6 +51,7 @@ namespace SqlServerStandIn
                             break;
                         case TdsConst.Rpc: Rpc(new TdsReader(message), reply); break;
                         case TdsConst.SqlBatch: Batch(new TdsReader(message), reply); break;
+                        case TdsConst.TransactionManager: TransactionManager(new TdsReader(message), reply); break;
                         case TdsConst.Attention: reply.Done(TdsConst.Done, TdsConst.DoneAttn, 0, 0); break;
                         default:
                             reply.Error(40000, 1, 16, $"Requests of TDS packet type 0x{type:X2} are not supported by this server.", ServerName, "", 1);
@@ -193,6 +198,7 @@ namespace SqlServerStandIn
                 return false;
             }
 
+            this.database = database;
             packetSize = requested >= 512 && requested <= 32767 ? requested : 4096;
             reply.EnvChange(1, database, "master");
             reply.EnvChangeBytes(7, TdsConst.Collation);
@@ -212,20 +218,35 @@ namespace SqlServerStandIn
 
         // ---------------------------------------------------------------- requests
 
-        private void SkipAllHeaders(TdsReader r)
+        /// <summary>Reads a request's ALL_HEADERS; returns its query-notification header (type 1:
+        /// notify id, then the SSB deployment options, each a USHORT byte count and UCS-2) if any.</summary>
+        private NotificationRequest ReadAllHeaders(TdsReader r)
         {
+            NotificationRequest notification = null;
             if (tdsVersion >= 0x72000000 && r.Length >= 4)
             {
                 int start = r.Pos;
                 int total = r.Int();
+                while (r.Pos < start + total)
+                {
+                    int header = r.Pos;
+                    int length = r.Int();
+                    if (r.UShort() == 0x0001)
+                        notification = new NotificationRequest { Id = r.UcsChars(r.UShort() / 2), Options = r.UcsChars(r.UShort() / 2) };
+                    r.Pos = header + length;
+                }
                 r.Pos = start + total;
             }
+            return notification;
         }
+
+        /// <summary>Whether the client has sent something (an attention) or gone while a request waits.</summary>
+        private bool Interrupted() => client.Client.Poll(0, SelectMode.SelectRead);
 
         /// <summary>One or more RPC calls (stored procedures by name) in one request.</summary>
         private void Rpc(TdsReader r, TdsWriter reply)
         {
-            SkipAllHeaders(r);
+            NotificationRequest notification = ReadAllHeaders(r);
             while (!r.AtEnd)
             {
                 string name;
@@ -251,8 +272,47 @@ namespace SqlServerStandIn
                 Log($"session {spid}: RPC {name}({string.Join(", ", parameters.ConvertAll(p => p.Name + (p.Output ? " out" : "") + "=" + Show(p.Value)))})");
                 bool more = !r.AtEnd;
                 if (more) r.Byte();   // batch separator
+                if (name == "#10" && parameters.Count > 0 && Broker.Handles(Convert.ToString(parameters[0].Value)))
+                {
+                    ExecuteSql(parameters, reply, more);
+                    continue;
+                }
+                Bridge.TableUse tables = bridge.ProcedureTables(name);
+                if (notification != null)
+                {
+                    Log($"  notification request {notification.Id} ({notification.Options}) on {string.Join(", ", tables.Read)}");
+                    Broker.Subscribe(database, notification, tables.Read);
+                }
                 bridge.CallProcedure(name, parameters, reply, more);
+                Broker.Changed(database, tables.Written);
             }
+        }
+
+        /// <summary>sp_executesql (@stmt, @params, then the statement's parameters) of Service Broker
+        /// statements: run by Broker.cs, with their OUTPUT parameters sent back.</summary>
+        private void ExecuteSql(List<RpcParameter> parameters, TdsWriter reply, bool more)
+        {
+            var variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 2; i < parameters.Count; i++) variables[parameters[i].Name] = parameters[i].Value;
+            try
+            {
+                Broker.Run(database, Convert.ToString(parameters[0].Value), variables, reply, TdsConst.DoneInProc, Interrupted);
+            }
+            catch (InvalidOperationException e)
+            {
+                Log("  -> sp_executesql: " + e.Message);
+                reply.Error(40000, 1, 16, e.Message, ServerName, "", 1);
+                reply.Byte(TdsConst.ReturnStatus);
+                reply.Int(-6);
+                reply.Done(TdsConst.DoneProc, (ushort)(TdsConst.DoneError | (more ? TdsConst.DoneMore : 0)), TdsConst.CmdExecute, 0);
+                return;
+            }
+            reply.Byte(TdsConst.ReturnStatus);
+            reply.Int(0);
+            for (int i = 2; i < parameters.Count; i++)
+                if (parameters[i].Output)
+                    reply.ReturnValue(i, parameters[i].Name, parameters[i].Type, variables[parameters[i].Name]);
+            reply.Done(TdsConst.DoneProc, more ? TdsConst.DoneMore : TdsConst.DoneFinal, TdsConst.CmdExecute, 0);
         }
 
         private static string Show(object v)
@@ -266,10 +326,65 @@ namespace SqlServerStandIn
         /// <summary>A plain SQL batch: run as it is on MariaDB.</summary>
         private void Batch(TdsReader r, TdsWriter reply)
         {
-            SkipAllHeaders(r);
+            NotificationRequest notification = ReadAllHeaders(r);
             string text = r.UcsChars((r.Length - r.Pos) / 2);
             Log($"session {spid}: batch {text}");
+            if (Broker.Handles(text))
+            {
+                try
+                {
+                    Broker.Run(database, text, new Dictionary<string, object>(), reply, TdsConst.Done, Interrupted);
+                    reply.Done(TdsConst.Done, TdsConst.DoneFinal, 0, 0);
+                }
+                catch (InvalidOperationException e)
+                {
+                    Log("  -> batch: " + e.Message);
+                    reply.Error(40000, 1, 16, e.Message, ServerName, "", 1);
+                    reply.Done(TdsConst.Done, TdsConst.DoneError, 0, 0);
+                }
+                return;
+            }
+            Bridge.TableUse tables = bridge.Tables(text);
+            if (notification != null) Broker.Subscribe(database, notification, tables.Read);
             bridge.RunBatch(text, reply);
+            Broker.Changed(database, tables.Written);
+        }
+
+        /// <summary>A transaction manager request: begin, commit or roll back a transaction, on
+        /// MariaDB too; the reply's ENVCHANGE gives the client the transaction's descriptor.</summary>
+        private void TransactionManager(TdsReader r, TdsWriter reply)
+        {
+            ReadAllHeaders(r);
+            ushort request = r.UShort();
+            Log($"session {spid}: transaction request {request}");
+            try
+            {
+                switch (request)
+                {
+                    case TdsConst.TmBeginXact:
+                        bridge.Transaction("START TRANSACTION");
+                        transaction = BitConverter.GetBytes(((long)spid << 32) | (uint)Environment.TickCount);
+                        reply.EnvChangeBytes(8, transaction);
+                        break;
+                    case TdsConst.TmCommitXact:
+                    case TdsConst.TmRollbackXact:
+                        bridge.Transaction(request == TdsConst.TmCommitXact ? "COMMIT" : "ROLLBACK");
+                        reply.EnvChangeBytes((byte)(request == TdsConst.TmCommitXact ? 9 : 10), new byte[0], transaction);
+                        transaction = null;
+                        break;
+                    default:
+                        reply.Error(40000, 1, 16, $"Transaction manager request {request} is not supported by this server.", ServerName, "", 1);
+                        reply.Done(TdsConst.Done, TdsConst.DoneError, 0, 0);
+                        return;
+                }
+            }
+            catch (MySqlException e)
+            {
+                reply.Error(100000 + e.Number, 1, 16, e.Message, ServerName, "", 1);
+                reply.Done(TdsConst.Done, TdsConst.DoneError, 0, 0);
+                return;
+            }
+            reply.Done(TdsConst.Done, TdsConst.DoneFinal, 0, 0);
         }
     }
 

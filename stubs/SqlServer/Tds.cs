@@ -14,6 +14,9 @@ namespace SqlServerStandIn
         public const byte SqlBatch = 0x01, Rpc = 0x03, Reply = 0x04, Attention = 0x06,
             TransactionManager = 0x0E, Login7 = 0x10, PreLogin = 0x12;
 
+        // Transaction manager requests
+        public const ushort TmBeginXact = 5, TmCommitXact = 7, TmRollbackXact = 8;
+
         // Tokens
         public const byte ColMetadata = 0x81, Row = 0xD1, Done = 0xFD, DoneProc = 0xFE, DoneInProc = 0xFF,
             ReturnStatus = 0x79, ReturnValue = 0xAC, Error = 0xAA, LoginAck = 0xAD, EnvChange = 0xE3;
@@ -251,10 +254,24 @@ namespace SqlServerStandIn
             Byte(TdsConst.EnvChange); UShort((int)body.Length); Bytes(body.ToArray());
         }
 
-        public void EnvChangeBytes(byte type, byte[] newValue)
+        public void EnvChangeBytes(byte type, byte[] newValue, byte[] oldValue = null)
         {
-            Byte(TdsConst.EnvChange); UShort(3 + newValue.Length);
-            Byte(type); Byte((byte)newValue.Length); Bytes(newValue); Byte(0);
+            oldValue = oldValue ?? new byte[0];
+            Byte(TdsConst.EnvChange); UShort(3 + newValue.Length + oldValue.Length);
+            Byte(type); Byte((byte)newValue.Length); Bytes(newValue); Byte((byte)oldValue.Length); Bytes(oldValue);
+        }
+
+        /// <summary>RETURNVALUE: the value of the OUTPUT parameter at ordinal of an RPC call.</summary>
+        public void ReturnValue(int ordinal, string name, TdsType type, object value)
+        {
+            Byte(TdsConst.ReturnValue);
+            UShort(ordinal);
+            BVarChar(name);
+            Byte(0x01);
+            UInt(0);
+            UShort(0x0001);
+            TypeInfo(type);
+            Value(type, value);
         }
 
         public void Error(int number, byte state, byte severity, string message, string server, string proc, int line)

@@ -32,6 +32,9 @@ CREATE USER IF NOT EXISTS 'obdavia'@'localhost' IDENTIFIED BY 'obdavia';
 CREATE USER IF NOT EXISTS 'obdavia'@'127.0.0.1' IDENTIFIED BY 'obdavia';
 GRANT ALL ON \`$db\`.* TO 'obdavia'@'localhost';
 GRANT ALL ON \`$db\`.* TO 'obdavia'@'127.0.0.1';
+-- The procedures' bodies, which tell the stand-in what tables a call reads and writes
+GRANT SELECT ON mysql.proc TO 'obdavia'@'localhost';
+GRANT SELECT ON mysql.proc TO 'obdavia'@'127.0.0.1';
 SQL
 mysql -uroot "$db" < "$root/011_OBDAVIALibrary/sql/obdavia.sql"
 

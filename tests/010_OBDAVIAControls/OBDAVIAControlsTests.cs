@@ -1,10 +1,15 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
+using ILOG.Views.Gantt.Data;
 using OBDAVIA.Controls;
 using OBDAVIA.Library;
+using OBDAVIA.UI;
 using OBDAVIA.UI.ILog;
+using Tests.OBDAVIALibrary;
 using Tests.OBDAVIAUI;
 using Xunit;
 
@@ -68,6 +73,58 @@ namespace Tests.OBDAVIAControls
                 page.FloatForm.Close();
             }
             Assert.Equal(job.JobID, picked.JobID);
+        }
+
+        [Fact]
+        public void DownloadOnTheScheduleReturnsOnTheUIThreadAndMarksTheJobDownloaded()
+        {
+            Job job = JobDownloadTests.Scheduled("C1");
+            GanttModelMgr.Instance.UpdateModelers();
+            IReservation bar = GanttModelMgr.Instance.GanttModel.Activities.Cast<IActivity>().OfType<JobActivity>()
+                .Single(a => a.Job.JobID == job.JobID).Reservations.Cast<IReservation>().Single();
+
+            // The Schedule view's Download menu, on a UI thread: one with Windows Forms' context.
+            var ui = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                UIController.Instance.DownloadJob(bar);
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(ui.Join(TimeSpan.FromSeconds(30)), "Download did not return");
+
+            Assert.Contains("__!OBDAVIA" + job.JobID, File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("ENGINE_PRINTERS"), "C1", "queue")));
+            Assert.Equal(Job.DownloadStates.Downloaded, Job.GetJobFromID(job.JobID).DownloadState);
+        }
+
+        [Fact]
+        public void ASettingSavedInTheAdminFormIsWhatTheAdminCacheReadsNext()
+        {
+            AdminCache.GetCurrentAdminSettings();   // what the database holds, as the form shows it
+            var changed = new AutoResetEvent(false);
+            EventHandler onChange = (s, e) => changed.Set();
+            AdminCache.AdminSettingsChangedEvent += onChange;
+            UIController.Instance.ShowAdmin(null);
+            AdminForm form = Application.OpenForms.OfType<AdminForm>().Single();
+            Fixtures.Find<TabControl>(form, "tabControl1").SelectedTab = Fixtures.Find<TabPage>(form, "tabSettings");
+            NumericUpDown minutes = Fixtures.Find<NumericUpDown>(form, "nudMinutesBeforeDownload");
+            decimal old = minutes.Value;
+            try
+            {
+                minutes.Value = old + 7;
+                Fixtures.Find<Button>(form, "btnSaveSettings").PerformClick();
+                // The database's change notification clears the cache (the Schedule view reloads on it).
+                Assert.True(changed.WaitOne(TimeSpan.FromSeconds(30)), "no change notification");
+                Assert.Equal((int)old + 7, AdminCache.AdminSettings.MinutesBeforeDownload);
+            }
+            finally
+            {
+                minutes.Value = old;
+                Fixtures.Find<Button>(form, "btnSaveSettings").PerformClick();
+                changed.WaitOne(TimeSpan.FromSeconds(2));   // its notification, before the next test reads the cache
+                AdminCache.AdminSettingsChangedEvent -= onChange;
+                form.Close();
+            }
         }
 
         [Fact]

@@ -18,10 +18,6 @@ namespace Tests.OBDAVIALibrary
     {
         public DatabaseTests()
         {
-            // AdminCache starts SQL Server change notifications when it first runs with the
-            // database on; the stand-in has none to give, so it is started with it off.
-            Database.UseDB = false;
-            Assert.NotNull(AdminCache.AdminSettings);
             Database.UseDB = true;
             Assert.True(OBDAVIAPrincipal.Login("admin", "obdavia-admin"));
             Tests.OBDAVIAUI.Fixtures.ForgetJobs();

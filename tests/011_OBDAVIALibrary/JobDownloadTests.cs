@@ -20,15 +20,16 @@ namespace Tests.OBDAVIALibrary
             Fixtures.Printers("D1 hana", "D2 hana");
             printers = Environment.GetEnvironmentVariable("ENGINE_PRINTERS");
             Fixtures.LogIn();
-            AdminCache.AdminSettings.FileStore = Path.Combine(Path.GetTempPath(), "obdavia-filestore");
         }
 
         public void Dispose() => Fixtures.LogOut();
 
-        /// <summary>A job scheduled on the printer, its .cmb uploaded to the file store, read back
-        /// from the database (the download marks the copy it is given, not JobMgr's list).</summary>
-        static Job Scheduled(string modeler)
+        /// <summary>A job scheduled on the printer, its .cmb uploaded to the file store (a temp
+        /// folder), read back from the database (the download marks the copy it is given, not
+        /// JobMgr's list).</summary>
+        internal static Job Scheduled(string modeler)
         {
+            AdminCache.AdminSettings.FileStore = Path.Combine(Path.GetTempPath(), "obdavia-filestore");
             string cmb = Fixtures.Cmb("hana", TimeSpan.FromHours(1));
             Assert.NotNull(JobMgr.Instance.Jobs);   // loaded before a job is added, as the screens do
             Job job = JobMgr.Instance.AddJob();

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
@@ -54,11 +55,10 @@ namespace Tests.OBDAVIAUI
         /// <summary>The database on, the administrator logged in.</summary>
         public static void LogIn()
         {
-            // As 011's tests do: admin settings are read first with the database off, since the
-            // stand-in has no change notifications to give.
-            Database.UseDB = false;
-            Assert(AdminCache.AdminSettings != null);
             Database.UseDB = true;
+            // The change notifications AdminCache starts when the program first reads the admin
+            // settings (with the database on); a test without the database may have read them first.
+            SqlDependency.Start(Database.ConnectionString);
             Assert(OBDAVIAPrincipal.Login("admin", "obdavia-admin"));
             ForgetJobs();
         }

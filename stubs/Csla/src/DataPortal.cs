@@ -1,8 +1,10 @@
 // Stand-in for CSLA .NET (Csla.dll): the data portal, run locally in this process. It makes the
 // object (private constructors included) and calls the object's own DataPortal_Create / _Fetch /
-// _Update / _Execute method that takes the criteria given, private ones included.
+// _Update / _Execute method that takes the criteria given, private ones included. As on a data
+// portal server, those methods run without the caller's synchronization context (a UI thread's).
 using System;
 using System.Reflection;
+using System.Threading;
 
 namespace Csla
 {
@@ -21,7 +23,7 @@ namespace Csla
             Core.BusinessBase bb = obj as Core.BusinessBase;
             if (bb != null)
                 bb.CallMarkNew();
-            Call(obj, "DataPortal_Create", criteria);
+            OnServer(() => Call(obj, "DataPortal_Create", criteria));
             return obj;
         }
 
@@ -47,7 +49,7 @@ namespace Csla
         public static T Fetch<T>(object criteria)
         {
             T obj = NewObject<T>();
-            Call(obj, "DataPortal_Fetch", criteria);
+            OnServer(() => Call(obj, "DataPortal_Fetch", criteria));
             Core.BusinessBase bb = obj as Core.BusinessBase;
             if (bb != null)
                 bb.CallMarkOld();
@@ -59,16 +61,32 @@ namespace Csla
         {
             Core.BusinessBase bb = obj as Core.BusinessBase;
             if (bb != null)
-                bb.SaveToDataPortal();
+                OnServer(bb.SaveToDataPortal);
             else
-                Call(obj, "DataPortal_Update", null);
+                OnServer(() => Call(obj, "DataPortal_Update", null));
             return obj;
         }
 
         public static T Execute<T>(T command) where T : CommandBase<T>
         {
-            command.Execute();
+            OnServer(command.Execute);
             return command;
+        }
+
+        /// <summary>Runs a server-side call with no synchronization context, as a data portal
+        /// server has none; the caller's is put back afterwards.</summary>
+        internal static void OnServer(Action call)
+        {
+            SynchronizationContext caller = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                call();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(caller);
+            }
         }
 
         private static T NewObject<T>()

@@ -73,7 +73,7 @@ namespace Csla
                 throw new Csla.Validation.ValidationException("List is not valid and can not be saved");
             if (!IsDirty)
                 return (T)this;
-            DataPortal_Update();
+            DataPortal.OnServer(DataPortal_Update);
             return (T)this;
         }
 
