@@ -1,5 +1,6 @@
 /* Stands in for insight.dll, the slicing and preview engine: it opens an STL (ASCII or binary)
- * and keeps its size, units, scale and rotation; slices, adds supports and plans a toolpath by
+ * and keeps its facets, path, units, scale and rotation, and counts what the STL report shows
+ * (unique vertices and edges, free edges, degenerate facets); slices, adds supports and plans a toolpath by
  * measuring the part (layers from its height, volume from its facets); saves the result as a
  * .cmb file (a text header, see README) that getCmbInfo reads back; answers the printer-type
  * questions (isModeler*ClassChar, "$modelerType:buildLimit", the default tower ...) from the type
@@ -21,6 +22,10 @@ static struct {
     char path[4096];
     double partVol, supVol, timeEst;
     Str log;                 /* the job log: what was done to the open part */
+    /* the mesh checks, made when the part is read: unique vertices and edges, edges of one
+     * facet only, facets of three distinct but collinear vertices (bad) and facets with a vertex
+     * repeated (very bad) */
+    long uniqueVertices, uniqueEdges, freeEdges, badFacets, veryBadFacets;
 } M;
 static void (*stlSizeCb)(float x, float y, float z);   /* the size in inches */
 static void (*messageCb)(int type, const wchar16 *msg);  /* type: 0 info, 1 warning, 2 error */
@@ -37,12 +42,16 @@ static void message(Interp *in, int type, const char *msg)
 
 /* ---- the part ---- */
 
-static double unit_factor(void)     /* STL units to inches */
+static double units_factor(void)    /* STL units to inches, before scaling */
 {
     const char *u = var_get(&I, "stlUnits");
-    double f = u && !strcmp(u, "mm") ? 1 / 25.4 : u && !strcmp(u, "cm") ? 1 / 2.54 : 1;
+    return u && !strcmp(u, "mm") ? 1 / 25.4 : u && !strcmp(u, "cm") ? 1 / 2.54 : 1;
+}
+
+static double unit_factor(void)     /* STL units to inches */
+{
     double s = var_num(&I, "stlScale", 1);
-    return f * (s > 0 ? s : 1);
+    return units_factor() * (s > 0 ? s : 1);
 }
 
 static void bbox_raw(double lo[3], double hi[3])
@@ -56,12 +65,14 @@ static void bbox_raw(double lo[3], double hi[3])
         }
 }
 
-static void size_in(double d[3])      /* the part's size in inches */
+static void size_in_f(double d[3], double f)
 {
-    double lo[3], hi[3], f = unit_factor();
+    double lo[3], hi[3];
     bbox_raw(lo, hi);
     for (int k = 0; k < 3; k++) d[k] = (hi[k] - lo[k]) * f;
 }
+
+static void size_in(double d[3]) { size_in_f(d, unit_factor()); }    /* the part's size in inches */
 
 static double volume_in(void)         /* enclosed volume from the facets, cubic inches */
 {
@@ -79,6 +90,60 @@ static void tell_size(void)
     double d[3];
     size_in(d);
     stlSizeCb((float)d[0], (float)d[1], (float)d[2]);
+}
+
+static int cmp_vertex(const void *a, const void *b)
+{
+    const float *p = M.v + *(const size_t *)a * 3, *q = M.v + *(const size_t *)b * 3;
+    for (int k = 0; k < 3; k++) if (p[k] != q[k]) return p[k] < q[k] ? -1 : 1;
+    return 0;
+}
+
+static int cmp_u64(const void *a, const void *b)
+{
+    uint64_t x = *(const uint64_t *)a, y = *(const uint64_t *)b;
+    return x < y ? -1 : x > y;
+}
+
+/* the mesh checks of the part just read: vertices equal in all three coordinates are one */
+static void check_mesh(void)
+{
+    size_t nf = M.nv / 3, *order = malloc((M.nv + 1) * sizeof(size_t));
+    uint32_t *id = malloc((M.nv + 1) * sizeof(uint32_t));
+    uint64_t *edges = malloc((nf * 3 + 1) * sizeof(uint64_t));
+    size_t ne = 0;
+    M.uniqueVertices = M.uniqueEdges = M.freeEdges = M.badFacets = M.veryBadFacets = 0;
+    for (size_t i = 0; i < M.nv; i++) order[i] = i;
+    qsort(order, M.nv, sizeof(size_t), cmp_vertex);
+    for (size_t i = 0; i < M.nv; i++) {
+        if (i == 0 || cmp_vertex(&order[i - 1], &order[i])) M.uniqueVertices++;
+        id[order[i]] = (uint32_t)(M.uniqueVertices - 1);
+    }
+    for (size_t f = 0; f < nf; f++) {
+        uint32_t *t = id + f * 3;
+        if (t[0] == t[1] || t[1] == t[2] || t[2] == t[0]) M.veryBadFacets++;
+        else {
+            const float *a = M.v + f * 9, *b = a + 3, *c = a + 6;
+            double u[3], w[3], x[3], len = 0;
+            for (int k = 0; k < 3; k++) { u[k] = b[k] - a[k]; w[k] = c[k] - a[k]; }
+            x[0] = u[1] * w[2] - u[2] * w[1]; x[1] = u[2] * w[0] - u[0] * w[2]; x[2] = u[0] * w[1] - u[1] * w[0];
+            for (int k = 0; k < 3; k++) len += fabs(u[k]) + fabs(w[k]);
+            if (fabs(x[0]) + fabs(x[1]) + fabs(x[2]) <= 1e-9 * len * len) M.badFacets++;
+        }
+        for (int k = 0; k < 3; k++) {
+            uint32_t p = t[k], q = t[(k + 1) % 3];
+            if (p != q) edges[ne++] = p < q ? (uint64_t)p << 32 | q : (uint64_t)q << 32 | p;
+        }
+    }
+    qsort(edges, ne, sizeof(uint64_t), cmp_u64);
+    for (size_t i = 0, j; i < ne; i = j) {
+        for (j = i; j < ne && edges[j] == edges[i]; j++) ;
+        M.uniqueEdges++;
+        if (j - i == 1) M.freeEdges++;      /* an edge of one facet only: the mesh is open there */
+    }
+    free(order);
+    free(id);
+    free(edges);
 }
 
 static int read_stl(const char *path, Str *err)
@@ -116,6 +181,7 @@ static int read_stl(const char *path, Str *err)
     }
     fclose(f);
     if (M.nv < 3) { str_printf(err, "Generic error: %s holds no facets", path); return 1; }
+    check_mesh();
     return 0;
 }
 
@@ -164,9 +230,24 @@ static int getvar(Interp *in, const char *name, Str *out)
         if (u && !strcmp(u, "mm") && d[0] < 0.25 && d[1] < 0.25 && d[2] < 0.25) str_puts(out, "small");
         else if (t && (!u || strcmp(u, "mm")) && (d[0] > t->limit[0] || d[1] > t->limit[1] || d[2] > t->limit[2]))
             str_puts(out, "large");
-        else str_puts(out, "normal");
+        else str_puts(out, "ok");
         return 1;
     }
+    if (!strcmp(name, "originalStlSize")) {     /* inches, before stlScale */
+        double d[3];
+        size_in_f(d, units_factor());
+        str_printf(out, "%g %g %g", d[0], d[1], d[2]);
+        return 1;
+    }
+    if (!strcmp(name, "stlPath")) { str_puts(out, M.path); return 1; }
+    /* the checks not made here (flipped normals, open islands, self intersections) answer 0 */
+    static const char *checks[] = {"stlFacetCount", "stlUniqueVertices", "stlUniqueEdges", "stlFreeEdges",
+                                   "stlBadFacets", "stlVeryBadFacets", "stlFlipNormal", "stlOpenIsle", "stlSelfIntersect"};
+    long counts[] = {M.open ? (long)(M.nv / 3) : 0, M.uniqueVertices, M.uniqueEdges, M.freeEdges, M.badFacets,
+                     M.veryBadFacets, 0, 0, 0};
+    for (size_t i = 0; i < sizeof checks / sizeof checks[0]; i++)
+        if (!strcmp(name, checks[i])) { str_printf(out, "%ld", counts[i]); return 1; }
+    if (!strcmp(name, "stlMemory")) { str_printf(out, "%zu", M.open ? M.nv * 3 * sizeof(float) : 0); return 1; }   /* bytes */
     return 0;
 }
 
@@ -191,6 +272,7 @@ static void reset_part(void)
 {
     M.open = M.slices = M.supports = M.toolpath = M.layers = 0;
     M.partVol = M.supVol = M.timeEst = 0;
+    M.uniqueVertices = M.uniqueEdges = M.freeEdges = M.badFacets = M.veryBadFacets = 0;
     M.path[0] = 0;
     str_clear(&M.log);
 }
@@ -238,9 +320,11 @@ static int c_fileCloseJob(Interp *in, int argc, char **argv, Str *res)
 static int c_fileSaveAsJob(Interp *in, int argc, char **argv, Str *res)
 {
     (void)in;
+    const char *path = argc > 1 ? argv[1] : "";
+    for (int i = 1; i + 1 < argc; i++) if (!strcmp(argv[i], "-path")) path = argv[i + 1];   /* writeStlFile ... -path {file} */
     if (need_part(res)) return 1;
-    FILE *f = argc > 1 ? host_fopen(argv[1], "wb") : NULL;
-    if (!f) { str_printf(res, "Generic error: unable to write %s", argc > 1 ? argv[1] : ""); return 1; }
+    FILE *f = *path ? host_fopen(path, "wb") : NULL;
+    if (!f) { str_printf(res, "Generic error: unable to write %s", path); return 1; }
     unsigned char head[80] = "binary STL";
     uint32_t n = M.nv / 3;
     fwrite(head, 1, 80, f);

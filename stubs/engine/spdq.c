@@ -126,8 +126,9 @@ static void xml_text(Str *b, const char *tag, const char *v)
     str_printf(b, "</%s>", tag);
 }
 
-/* the history lines: time, jobid, jobName, owner, status, buildTime (s), report name */
-static const char *hist_cols[] = {"endTime", "jobid", "jobName", "owner", "status", "buildTime", "ReportName"};
+/* the history lines: time, jobid, job name, owner, status, buildTime (s), report name; named as
+ * PrinterServices reads them (JobName, ReportName; its grid maps jobName, matched regardless of case) */
+static const char *hist_cols[] = {"endTime", "jobid", "JobName", "owner", "status", "buildTime", "ReportName"};
 
 /* raldeza_saveXmlJobLog {file}: the current printer's history as <Jobs><Job>...</Job></Jobs> */
 static int c_saveXmlJobLog(Interp *in, int argc, char **argv, Str *res)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using Telnedex;
 using Telnedex.Insight;
+using Telnedex.Insight.Interop;
 using Xunit;
 
 namespace Tests.TelnedexInsightInterop
@@ -31,6 +32,31 @@ namespace Tests.TelnedexInsightInterop
             finally
             {
                 Environment.SetEnvironmentVariable("ENGINE_PRINTERS", old);
+            }
+        }
+
+        [Fact]
+        public void VarsDescribeTheLoadedModelBeforeAndAfterScaling()
+        {
+            string stl = Tests.openGLWindow.Form1Tests.StlBox(Path.Combine(Path.GetTempPath(), "vars-" + Guid.NewGuid().ToString("N") + ".stl"), 1.5, 1, 0.5);
+            var vars = InsightAPI.API.Vars;
+            float scale = vars.StlScale;
+            StlUnitStringTypes units = vars.StlUnits;
+            try
+            {
+                vars.StlUnits = StlUnitStringTypes.inches;
+                InsightAPI.API.Job.LoadJob(stl);
+                vars.StlScale = 2f;
+                Assert.Equal(ModelSizes.ok, vars.ModelSize);
+                Assert.Equal((1.5, 1.0, 0.5), (vars.OriginalStlSize.X, vars.OriginalStlSize.Y, vars.OriginalStlSize.Z));
+                Assert.Equal(12, vars.StlFacetCount);
+            }
+            finally
+            {
+                vars.StlScale = scale;
+                vars.StlUnits = units;
+                InsightAPI.API.Job.CloseJob();
+                File.Delete(stl);
             }
         }
 
