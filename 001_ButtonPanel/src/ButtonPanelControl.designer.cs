@@ -1004,8 +1004,13 @@ namespace ButtonPanel
                             // S1126 - We don't want to wipe an operator's work just because someone hit the print button
                             if (clearPackAfterSend == true && doingPack == false)
                             {
-                                // S1666_p3
+                                // S1666_p3 - clearing the pack clears the status bar: the send's
+                                // message is put back
+                                string sendText = "";
+                                StatusMsgType sendType = StatusMsgType.Normal;
+                                RaldezaStatusBar.GetStatusText(ref sendText, ref sendType);
                                 ClearPackedModels();
+                                RaldezaStatusBar.SetOnlyStatusText(sendText, sendType);
                             }
                             break;
 

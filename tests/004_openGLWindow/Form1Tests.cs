@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -273,6 +274,23 @@ namespace Tests.openGLWindow
         }
 
         [Fact]
+        public void CommandLineSendsAPackOfCmbsListedInAFile()
+        {
+            StringBuilder list = new StringBuilder();
+            foreach (string name in new[] { "gear", "bracket" })
+            {
+                string cmb = Path.Combine(_dir, name + ".cmb");
+                File.WriteAllText(cmb, "majorVersion 9\nminorVersion 2\nmachineType {hana}\npartMaterial {ABSplus}\nsupportMaterial {SR30}\n" +
+                    "sliceHeight 0.01\nnumLayers 100\nboundingBox {3 2 0 4 3 1}\ncontour {3 2 4 2 4 3 3 3}\n");
+                list.AppendLine(cmb);
+            }
+            File.WriteAllText(Path.Combine(_dir, "list.txt"), list.ToString());
+            // The list is given Windows-style, as the other paths of the command line.
+            Assert.True(RunProgram(string.Format("/cmblist \"{0}\" /modeler P2 /print download /exit", Path.Combine(_dir, "list.txt").Replace('/', '\\'))));
+            Assert.Contains("Pack_gear", File.ReadAllText(Path.Combine(_dir, "printers", "P2", "queue")));
+        }
+
+        [Fact]
         public void ScheduleTabLoadsTheSystemViewWhenStatusStartsAndItStaysBehindTheGanttLicence()
         {
             FieldInfo id = typeof(RaldezaUtil).GetField("_appId", BindingFlags.NonPublic | BindingFlags.Static);
@@ -312,6 +330,8 @@ namespace Tests.openGLWindow
             Assert.Equal("true", Insight("set stlIsOpen"));
             Assert.Equal("openGLWindow - bracket", form.Text);
             Assert.True(Get<MenuItem>(form, "menuClose").Enabled);
+            // Process saves it under its own name, beside it.
+            Assert.Equal("bracket.cmb.gz", Path.GetFileName(global::ButtonPanel.ButtonPanelControl._buttons.CmbPath.ToString().Replace('\\', '/')));
 
             Call(form, "menuClose_Click", null, EventArgs.Empty);
             Assert.Equal("false", Insight("set stlIsOpen"));
@@ -372,6 +392,53 @@ namespace Tests.openGLWindow
             Assert.False(left.IsOpen);
             Assert.True(Get<MenuItem>(form, "menuOpen").Enabled);
             Assert.True(Get<DocumentContainer>(form, "doc").Visible);
+        }
+
+        [Fact]
+        public void PrintSlicesThePartAgainAfterItIsTurnedOrScaled()
+        {
+            Form1 form = Start("/cmboverwrite", Stl("box.stl", 1, 2, 3));
+            global::ButtonPanel.ButtonPanelControl buttons = global::ButtonPanel.ButtonPanelControl._buttons;
+            // (the window's handler of a saved toolpath records the part with the entry assembly's
+            // version, which a test host hasn't)
+            buttons.STLProcessCompleteEvent = (s, e) => { };
+            string cmb = Path.Combine(_dir, "box.cmb.gz");
+            Func<string> print = () =>
+            {
+                Get<Button>(buttons, "bcPrint").PerformClick();
+                return System.Text.RegularExpressions.Regex.Match(File.ReadAllText(cmb), @"numLayers (\d+)").Groups[1].Value;
+            };
+            Assert.Equal("300", print());
+
+            Get<TabbedDocument>(form, "preferencesTab").Activate();
+            OrientPanel.OrientPanelControl orient = Get<OrientPanel.OrientPanelControl>(form, "orientPanelControl1");
+            Get<ComboBox>(orient, "cbAngle").Text = "90";
+            Get<Button>(orient, "bcRotateX").PerformClick();
+            Assert.Equal("200", print());
+
+            Get<TabbedDocument>(form, "generalTab").Activate();
+            PrinterOptions.PrinterOptionsControl options = Get<PrinterOptions.PrinterOptionsControl>(form, "printerOptionsControl1");
+            Get<TextBox>(options, "tbScale").Text = "2";
+            Get<Button>(options, "bcScale").PerformClick();
+            Assert.Equal("400", print());
+        }
+
+        [Fact]
+        public void PrintScreenCapturesTheWindowWithItsControls()
+        {
+            Form1 form = Start(Stl("cube.stl", 2, 2, 2));
+            using (Bitmap image = (Bitmap)Call(form, "CaptureScreen"))
+            {
+                System.Collections.Generic.HashSet<int> colours = new System.Collections.Generic.HashSet<int>();
+                for (int x = 0; x < image.Width; x += 4)
+                {
+                    for (int y = 0; y < image.Height; y += 4)
+                    {
+                        colours.Add(image.GetPixel(x, y).ToArgb());
+                    }
+                }
+                Assert.True(colours.Count > 3, colours.Count + " colours");
+            }
         }
 
         [Fact]

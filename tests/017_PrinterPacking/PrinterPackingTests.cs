@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using System.Text;
 using System.Windows.Forms;
 using ButtonPanel;
@@ -146,6 +147,28 @@ namespace Tests.PrinterPacking
         }
 
         [Fact]
+        public void PrintOfOneToolpathLeavesTheSendsMessageOnTheStatusBar()
+        {
+            ButtonPanelControl buttons = ButtonPanelControl._buttons;
+            buttons.CmbPath = new StringBuilder(Cmb("gear", 3, 2));
+            string text = "";
+            StatusMsgType type = StatusMsgType.Info;
+            ResourceManager app = RaldezaUtil.GetApplicationResources();
+
+            _modeler.SetModelerStatus(this, "Disconnected");
+            buttons.Print(PackOperation.SendPack);
+            RaldezaStatusBar.GetStatusText(ref text, ref type);
+            Assert.Equal(app.GetString("PrinterDisconnected"), text);
+
+            _modeler.SetModelerStatus(this, "Idle");
+            buttons.Print(PackOperation.SendPack);
+            RaldezaStatusBar.GetStatusText(ref text, ref type);
+            Assert.Equal(string.Format(app.GetString("PrinterPacking.DownloadCMBName"), "gear"), text);
+            Assert.Single(Queue());
+            Assert.Equal(0, _pack.getPackCount());
+        }
+
+        [Fact]
         public void DownloadLaterHandsTheMergedPackToTheSchedule()
         {
             string scheduled = null;
@@ -170,6 +193,7 @@ namespace Tests.PrinterPacking
 
             CmbInfo pack = new CmbInfo(saved, false, 0);
             Assert.Equal("prog!!!!!hello", pack.comment.ToString());
+            Assert.Equal(1.0, pack.boundingBox[1, 2], 3);   // the parts' top
             Assert.Equal(2, pack.contourList.Count);
             Assert.False(File.Exists(estimate));
         }

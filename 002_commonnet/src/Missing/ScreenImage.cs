@@ -24,27 +24,13 @@ namespace commonnet
             Control ctl = Control.FromHandle(hwnd);
             if (ctl != null)
             {
-                // Draw the control (and its children) into an image of its own size and cut the
-                // asked-for part out; this works without reading the screen.
-                Rectangle client = ctl.ClientRectangle;
-                int w = Math.Max(client.Width, pt.X + sz.Width);
-                int h = Math.Max(client.Height, pt.Y + sz.Height);
-                using (Bitmap whole = new Bitmap(Math.Max(w, 1), Math.Max(h, 1)))
-                {
-                    ctl.DrawToBitmap(whole, new Rectangle(0, 0, whole.Width, whole.Height));
-                    using (Graphics g = Graphics.FromImage(bmp))
-                    {
-                        g.DrawImage(whole, new Rectangle(0, 0, sz.Width, sz.Height),
-                            new Rectangle(pt.X, pt.Y, sz.Width, sz.Height), GraphicsUnit.Pixel);
-                    }
-                }
+                // What is on the screen at the window's client point (Mono's DrawToBitmap paints
+                // the control alone, not its children).
+                pt = ctl.PointToScreen(pt);
             }
-            else
+            using (Graphics g = Graphics.FromImage(bmp))
             {
-                using (Graphics g = Graphics.FromImage(bmp))
-                {
-                    g.CopyFromScreen(pt, Point.Empty, sz);
-                }
+                g.CopyFromScreen(pt, Point.Empty, sz);
             }
             return bmp;
         }

@@ -186,6 +186,7 @@ namespace OrientPanel
             ReadSize();
             if (ButtonPanelControl._buttons != null)
             {
+                ButtonPanelControl._buttons.Source = PrintSource.STL;
                 ButtonPanelControl._buttons.SlicesDeleted();
             }
         }
@@ -206,6 +207,7 @@ namespace OrientPanel
             ReadSize();
             if (ButtonPanelControl._buttons != null)
             {
+                ButtonPanelControl._buttons.Source = PrintSource.STL;
                 ButtonPanelControl._buttons.SlicesDeleted();
             }
         }

@@ -372,11 +372,16 @@ namespace PrinterOptions
             ModelChanged();
         }
 
-        // Processed slices no longer match the options.
+        // Processed slices no longer match the options: an open STL (its group is enabled then)
+        // is processed again; a pack alone keeps its source.
         private void ModelChanged()
         {
             if (ButtonPanelControl._buttons != null)
             {
+                if (this.gbStl.Enabled)
+                {
+                    ButtonPanelControl._buttons.Source = PrintSource.STL;
+                }
                 ButtonPanelControl._buttons.SlicesDeleted();
             }
         }

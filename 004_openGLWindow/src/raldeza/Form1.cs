@@ -2035,6 +2035,13 @@ namespace raldeza
                 if (opened3DModel || (loadedCMB && (string.Equals(_print, "download") ||
                                                     string.Equals(_print, "pack"))))
                 {
+                    // The printer's state comes with its first status reply, handled on this
+                    // thread: it is waited for, as the window has it before Print is pressed.
+                    for (int i = 0; i < 100 && _modelerInfo.ModelerStatus.Length == 0; i++)
+                    {
+                        this.update();
+                        Thread.Sleep(100);
+                    }
                     eResult = ProcessCommand(CommandOpcode.PRINT, _print);
                 }
             }
@@ -2775,7 +2782,9 @@ namespace raldeza
             // At least four characters are needed: the "&n " prefix plus one path character.
             if (fromText != "" && fromText.Length >= 4)
             {
-                fileName = fromText.Substring(3);
+                // The menu keeps Windows separators: the file is opened with the path in the form
+                // the open dialog gives.
+                fileName = fromText.Substring(3).Replace('\\', Path.DirectorySeparatorChar);
 
                 // A file that has vanished is removed: the item's text is cleared and
                 // Update_MRU("") compacts the list. Only .stl and .stl.gz names are opened.

@@ -1161,9 +1161,10 @@ namespace PrinterPacking
 			b.AppendFormat(CultureInfo.InvariantCulture, "timeEstimate {0:F1}\npartVolume {1:R}\nsupportVolume {2:R}\ntowerType 0\nnumLayers {3}\n",
 				parts.Sum(c => c.timeEstimate), parts.Sum(c => c.partVolume), parts.Sum(c => c.supportVolume),
 				parts.Max(c => c.numLayers));
-			b.AppendFormat(CultureInfo.InvariantCulture, "boundingBox {{{0:R} {1:R} {2:R} {3:R} {4:R} {5:R}}}\n",
+			// The closing brace is appended on its own: "}}" right after a format spec reads as part of it.
+			b.AppendFormat(CultureInfo.InvariantCulture, "boundingBox {{{0:R} {1:R} {2:R} {3:R} {4:R} {5:R}",
 				parts.Min(c => c.boundingBox[0, 0]), parts.Min(c => c.boundingBox[0, 1]), parts.Min(c => c.boundingBox[0, 2]),
-				parts.Max(c => c.boundingBox[1, 0]), parts.Max(c => c.boundingBox[1, 1]), parts.Max(c => c.boundingBox[1, 2]));
+				parts.Max(c => c.boundingBox[1, 0]), parts.Max(c => c.boundingBox[1, 1]), parts.Max(c => c.boundingBox[1, 2])).Append("}\n");
 			foreach (CmbInfo cmb in parts)
 			{
 				foreach (PointF[] contour in cmb.rotatedContourList)
