@@ -441,17 +441,68 @@ namespace Tests.openGLWindow
             }
         }
 
-        [Fact]
-        public void StlReportListsTheOpenPart()
+        /// <summary>Answers the next modal form the window opens (a file dialog too).</summary>
+        private static void Answer(Func<Form, bool> act)
         {
-            Start(Stl("cube.stl", 2, 1, 3));
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(x => x.Visible && x.Modal).ToArray())
+                {
+                    if (act(f))
+                    {
+                        Application.Idle -= idle;
+                        return;
+                    }
+                }
+            };
+            Application.Idle += idle;
+        }
+
+        [Fact]
+        public void StlReportListsTheOpenPartAndItsMesh()
+        {
+            string stl = Stl("cube.stl", 2, 1, 3);
+            Start(stl);
             Get<DisplayUnits>(_form, "_displayUnits").SetUnits(this, "inches");
-            StlReportForm report = new StlReportForm();
-            report.DisplayUnits = Get<DisplayUnits>(_form, "_displayUnits");
-            report.StlSize = Get<StlSize>(_form, "_stlSize");
-            report.populateStlReport();
-            ListViewItem size = report.Items.Cast<ListViewItem>().First(i => i.Text.StartsWith("Size"));
-            Assert.StartsWith(string.Format("{0:F3} x {1:F3} x {2:F3}", 2.0, 1.0, 3.0), size.SubItems[1].Text);
+            ListView.ListViewItemCollection rows = null;
+            Answer(f =>
+            {
+                StlReportForm report = f as StlReportForm;
+                if (report == null) return false;
+                rows = report.Items;
+                report.Close();
+                return true;
+            });
+
+            Call(_form, "menuStlReport_Click", null, EventArgs.Empty);
+
+            Func<string, string> value = item => rows.Cast<ListViewItem>().First(i => i.Text.StartsWith(item)).SubItems[1].Text;
+            Assert.StartsWith(string.Format("{0:F3} x {1:F3} x {2:F3}", 2.0, 1.0, 3.0), value("Size"));
+            Assert.Equal(stl, value("File"));
+            Assert.Equal(new[] { "12", "8", "18", "0", "0" },
+                new[] { "Facets", "Unique vertices", "Unique edges", "Free edges", "Bad facets" }.Select(value));
+        }
+
+        [Fact]
+        public void SaveStlAsWritesThePartToTheChosenFile()
+        {
+            Start(Stl("part.stl", 1, 1, 1));
+            string saved = Path.Combine(_dir, "saved.stl");
+            Answer(f =>
+            {
+                // the file dialog's name box (its type list is a drop-down list)
+                ComboBox name = f.Controls.OfType<ComboBox>().FirstOrDefault(x => x.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null || f.AcceptButton == null) return false;
+                name.Text = saved;
+                ((Button)f.AcceptButton).PerformClick();
+                return true;
+            });
+
+            Call(_form, "menuSaveAs_Click", null, EventArgs.Empty);
+
+            // a binary STL of the box's twelve facets
+            Assert.Equal(84 + 50 * 12, new FileInfo(saved).Length);
         }
 
         [Fact]
