@@ -710,7 +710,7 @@ namespace Telnedex.Jobs {
             operationProgress.Operation = operation;
             operationProgress.OperationLabel = operationInfoList[operation].OperationLabel;
             operationProgress.OperationPctCompl = 0.0;
-            operationProgress.Message = string.Format("{0}: {1}", GlobalResources.Resources.JobProc_StartingOperation, operationProgress.OperationLabel);
+            operationProgress.Message = string.Format(GlobalResources.Resources.JobProc_StartingOperation, operationProgress.OperationLabel);
             operationProgress.JobPctCompl = operationInfoList[operation].OperationPctRunningTotalStart;
             SetOperationProgressTotalPct();
         }

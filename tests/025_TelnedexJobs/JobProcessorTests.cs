@@ -74,7 +74,7 @@ namespace Tests.TelnedexJobs
             var lastHere = new ThreadLocal<OperationProgressInfo>();
             OperationProgressEventHandler onProgress = (s, e) =>
             {
-                lastHere.Value = new OperationProgressInfo { Operation = e.OperationProgress.Operation, TotalPctCompl = e.OperationProgress.TotalPctCompl };
+                lastHere.Value = new OperationProgressInfo { Operation = e.OperationProgress.Operation, TotalPctCompl = e.OperationProgress.TotalPctCompl, Message = e.OperationProgress.Message };
                 lock (progress) progress.Add(lastHere.Value);
             };
             ProcessingCompletedEventHandler onDone = (s, e) => { end = "completed"; last = lastHere.Value; done.Set(); };
@@ -111,6 +111,7 @@ namespace Tests.TelnedexJobs
             string queue = File.ReadAllText(Path.Combine(Root, "printers", "Lab", "queue"));
             Assert.Contains("part1", queue);
             Assert.Contains(progress, p => p.Operation == JobOperations.WriteCMB);
+            Assert.Contains(progress, p => p.Message.StartsWith("Starting Slicing job"));
             Assert.Equal(100.0, ending.TotalPctCompl, 6);
         }
 
