@@ -353,7 +353,6 @@ namespace PrinterSelect
         private void lvNetworkPrinters_DoubleClick(object sender, System.EventArgs e)
         {
             if ( this.m_mButton == MouseButtons.Left ) {
-                this.DialogResult = DialogResult.OK;
                 btnAdd_Click(this, new System.EventArgs());
             }
         }
@@ -372,9 +371,8 @@ namespace PrinterSelect
 				        this._rmStr.GetString("ErrorText"),
 				        System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error,
 				        System.Windows.Forms.MessageBoxDefaultButton.Button1);
-                     // btnAdd carries DialogResult.OK and is the AcceptButton, so the form would
-                     // close on click. Resetting the result to None keeps the dialog open after a
-                     // validation error.
+                     // The result stays None, so the dialog stays open after a validation error;
+                     // btnAdd carries no DialogResult, and only a valid entry sets OK below.
                      this.DialogResult = System.Windows.Forms.DialogResult.None;
 		        }
                 else if (commonnet.ValidateModelerText.Location(txtLocation.Text))
@@ -418,7 +416,12 @@ namespace PrinterSelect
                         }
                         m_SelectedModelers.Add(mod);
                     }
+                    this.DialogResult = DialogResult.OK;
                 }
+            }
+            else
+            {
+                this.DialogResult = DialogResult.OK;
             }
         }
 
@@ -997,7 +1000,6 @@ namespace PrinterSelect
 			// btnAdd
 			// 
 			resources.ApplyResources(this.btnAdd, "btnAdd");
-			this.btnAdd.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnAdd.Name = "btnAdd";
 			this.btnAdd.Click += new System.EventHandler(this.btnAdd_Click);
 			// 

@@ -45,6 +45,10 @@ namespace StatusNotifyGUI
 				this.DialogResult = DialogResult.None;
 				this.txtEMail.Focus();
 			}
+			else
+			{
+				this.DialogResult = DialogResult.OK;
+			}
 		}
 
 		private void txtEMail_TextChanged(object sender, System.EventArgs e)
@@ -79,7 +83,6 @@ namespace StatusNotifyGUI
 			//
 			// btnOK
 			//
-			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOK.Enabled = false;
 			this.btnOK.Location = new System.Drawing.Point(194, 78);
 			this.btnOK.Name = "btnOK";

@@ -311,7 +311,6 @@ namespace StatusNotifyGUI
 			// 
 			// btnOK
 			// 
-			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			resources.ApplyResources(this.btnOK, "btnOK");
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
@@ -1157,11 +1156,11 @@ namespace StatusNotifyGUI
 
 				if (result == DialogResult.No)
 				{
-					// Clearing DialogResult cancels the close that btnOK's own DialogResult.OK
-					// would otherwise cause, so the form stays open.
-					this.DialogResult = DialogResult.None;
+					// The form stays open.
+					return;
 				}
 			}
+			this.DialogResult = DialogResult.OK;
 		}
 
 		private void btnTestMessage_Click(object sender, System.EventArgs e)

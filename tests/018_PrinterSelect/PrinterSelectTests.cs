@@ -8,6 +8,7 @@ using commonnet;
 using ModelServerTypes;
 using PrinterSelect;
 using SaveListView;
+using Tests.commonnet;
 using Xunit;
 
 namespace Tests.PrinterSelect
@@ -192,6 +193,60 @@ namespace Tests.PrinterSelect
                 Assert.Equal(1, saved.Count);
                 Assert.Equal("Room 2", saved["Lab uPrint"].Location);
                 Assert.Equal("Lab uPrint", List(ctl).Items[0].Text);
+            }
+        }
+
+        [Fact]
+        public void AddDialogsStayOpenWithWhatWasTypedWhenTheirCheckRefusesIt()
+        {
+            Printers("P1 hana");
+            using (Form form = new Form())
+            using (PrinterSelectControl ctl = new PrinterSelectControl())
+            {
+                form.Controls.Add(ctl);
+                form.Show();
+                Control buttons = List(ctl).Parent;
+                string[] kept = new string[2];
+
+                // by address: no name is refused ("Enter modeler name")
+                int taken = Dialogs.Answer(() => ((Button)buttons.Controls["btnAddManual"]).PerformClick(),
+                    Dialogs.On<AddPrinterManualDialog>(d =>
+                    {
+                        Dialogs.Field(d, "txtIPAddress").Text = "127.0.0.1";
+                        Dialogs.Field(d, "txtLocation").Text = "Room 2";
+                        Dialogs.Click(d, "btnOK");
+                    }),
+                    Dialogs.Press("OK"),
+                    Dialogs.On<AddPrinterManualDialog>(d =>
+                    {
+                        kept[0] = Dialogs.Field(d, "txtLocation").Text;
+                        Dialogs.Field(d, "txtName").Text = "Lab";
+                        Dialogs.Click(d, "btnOK");
+                    }),
+                    Dialogs.Press("OK"));   // the printer at that address tells its own type
+                Assert.Equal(4, taken);
+                Assert.Equal("Room 2", new ModelerSetupCollection(ctl.ModelerSetupPath).ModelerList["Lab"].Location);
+
+                // from the network: a name with a slash is refused
+                taken = Dialogs.Answer(() => ((Button)buttons.Controls["btnAddAuto"]).PerformClick(),
+                    Dialogs.On<AddPrinterAutoDialog>(d =>
+                    {
+                        Dialogs.Field(d, "txtName").Text = "Found/1";
+                        Dialogs.Field(d, "txtLocation").Text = "Room 3";
+                        Dialogs.Click(d, "btnAdd");
+                    }),
+                    Dialogs.Press("OK"),
+                    Dialogs.On<AddPrinterAutoDialog>(d =>
+                    {
+                        kept[1] = Dialogs.Field(d, "txtLocation").Text;
+                        Dialogs.Field(d, "txtName").Text = "Found";
+                        Dialogs.Click(d, "btnAdd");
+                    }));
+                Assert.Equal(3, taken);
+                ctl.StopStatus();
+
+                Assert.Equal(new[] { "Room 2", "Room 3" }, kept);
+                Assert.Equal("Room 3", new ModelerSetupCollection(ctl.ModelerSetupPath).ModelerList["Found"].Location);
             }
         }
 

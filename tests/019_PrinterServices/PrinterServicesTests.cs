@@ -2,11 +2,13 @@ using System;
 using System.Collections;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ButtonPanel;
 using commonnet;
 using PrinterServices;
+using Tests.commonnet;
 using Xunit;
 
 namespace Tests.PrinterServices
@@ -106,6 +108,48 @@ namespace Tests.PrinterServices
 
             Module1.doAdminCmd("setVar currentModeler {nobody}", null, 0);
             Assert.False(new ValidatePassword("nobody").ValidatePasswordNeeds());
+        }
+
+        [Fact]
+        public void PasswordAndSetupCodeDialogsStayOpenWithWhatWasTypedWhenTheirCheckRefusesIt()
+        {
+            File.WriteAllText(Path.Combine(_printer, "printer"), "type fox\nip 127.0.0.1\nmodelerStatus Upgrade\nserialNumber 1234\n");
+            _info.SetModelerType(this, "fox");
+            string[] kept = new string[2];
+            Func<Form, TextBox> box = d => d.Controls.OfType<TextBox>().First();   // the dialog's one text box
+
+            int taken = Dialogs.Answer(() => Click("bc3DPrinterPassword_Click"),
+                Dialogs.On<PasswordChange>(d =>
+                {
+                    Dialogs.Field(d, "txtNewPassword1").Text = "abc";
+                    Dialogs.Field(d, "txtNewPassword2").Text = "abd";   // refused: the confirmation differs
+                    Dialogs.Click(d, "bcOK");
+                }),
+                Dialogs.On<PasswordChange>(d =>
+                {
+                    kept[0] = Dialogs.Field(d, "txtNewPassword1").Text;
+                    Dialogs.Field(d, "txtNewPassword2").Text = "abc";
+                    Dialogs.Click(d, "bcOK");
+                }));
+            Assert.Equal(2, taken);
+            System.Text.StringBuilder password = new System.Text.StringBuilder(256);
+            Module1.doAdminCmd("getAdminPassword", password, password.Capacity);
+            Assert.Equal("abc", password.ToString());
+
+            taken = Dialogs.Answer(() => Click("bcSetup_Click"),
+                // the printer now has a password of its own: its OK (no refusal) still closes
+                Dialogs.On<ValidatePassword>(d => { box(d).Text = "abc"; Dialogs.Click(d, "bcOK"); }),
+                Dialogs.On<SetupCode>(d => { box(d).Text = "AB12--CD34"; Dialogs.Click(d, "bcOK"); }),
+                Dialogs.Press("OK"),
+                Dialogs.On<SetupCode>(d =>
+                {
+                    kept[1] = box(d).Text;
+                    box(d).Text = "AB12-CD34";
+                    Dialogs.Click(d, "bcOK");
+                }));
+            Assert.Equal(4, taken);
+            Assert.Equal(new[] { "abc", "AB12--CD34" }, kept);
+            Assert.Contains("software", File.ReadAllText(Path.Combine(_printer, "printer")));   // the code was sent
         }
 
         [Fact]

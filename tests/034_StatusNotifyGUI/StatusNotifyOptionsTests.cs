@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using commonnet;
 using ModelServerTypes;
 using StatusNotifyGUI;
+using Tests.commonnet;
 using Xunit;
 
 namespace Tests.StatusNotifyGUI
@@ -47,6 +48,56 @@ namespace Tests.StatusNotifyGUI
                 Assert.Equal("false", saved.EMailRecipients["boss@example.com"]);
                 // only checked printers are saved
                 Assert.Equal(new[] { "Alpha" }, ToArray(saved.Modelers));
+            }
+            File.Delete(setup);
+        }
+
+        [Fact]
+        public void OptionsAndAddressDialogsStayOpenWithWhatWasTypedWhenTheirCheckRefusesIt()
+        {
+            string setup = SetupFile("Alpha\tmaxum\t127.0.0.1\tLab\t");
+            using (StatusNotifyOptions dlg = new StatusNotifyOptions(Settings(), setup))
+            {
+                string[] kept = new string[2];
+                DialogResult result = DialogResult.None;
+                int taken = Dialogs.Answer(() => result = dlg.ShowDialog(),
+                    Dialogs.On<StatusNotifyOptions>(d =>
+                    {
+                        Dialogs.Field(d, "txtFromEmail").Text = "desk@example.com";
+                        Dialogs.Field(d, "txtSMTPServer").Text = "";
+                        Dialogs.Click(d, "btnOK");
+                    }),
+                    Dialogs.Press("No"),   // "SMTP not configured": send anyway?
+                    Dialogs.On<StatusNotifyOptions>(d =>
+                    {
+                        kept[0] = Dialogs.Field(d, "txtFromEmail").Text;
+                        Dialogs.Click(d, "btnPeopleAdd");
+                    }),
+                    Dialogs.On<EMailAddressDialog>(d => { d.EMailAddress = "desk at example"; Dialogs.Click(d, "btnOK"); }),
+                    Dialogs.Press("OK"),
+                    Dialogs.On<EMailAddressDialog>(d =>
+                    {
+                        kept[1] = d.EMailAddress;
+                        d.EMailAddress = "desk@example.com";
+                        Dialogs.Click(d, "btnOK");
+                    }),
+                    Dialogs.On<StatusNotifyOptions>(d =>
+                    {
+                        Dialogs.Field(d, "txtSMTPServer").Text = "127.0.0.1";
+                        Dialogs.Click(d, "btnOK");
+                    }));
+
+                Assert.Equal(7, taken);
+                Assert.Equal(DialogResult.OK, result);
+                Assert.Equal(new[] { "desk@example.com", "desk at example" }, kept);
+                StatusNotifySettings saved = new StatusNotifySettings();
+                dlg.SaveSettings(saved);
+                Assert.Equal("desk@example.com", saved.FromEmail);
+                Assert.Equal("127.0.0.1", saved.SMTPServer);
+                Assert.Equal("true", saved.EMailRecipients["desk@example.com"]);
+                // the Printers tab reads the dialog's own texts
+                Assert.Equal(new[] { "Printers", "Report status changes of:" },
+                    new[] { Dialogs.Field(dlg, "tabPrinters").Text, Dialogs.Field(dlg, "label2").Text });
             }
             File.Delete(setup);
         }

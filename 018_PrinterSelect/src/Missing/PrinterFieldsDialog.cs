@@ -124,9 +124,11 @@ namespace PrinterSelect
 			{
 				MessageBox.Show(this, message, _rmStr.GetString("ErrorText"),
 					MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
-				// btnOK carries DialogResult.OK; None keeps the dialog open.
-				this.DialogResult = DialogResult.None;
 				focus.Focus();
+			}
+			else
+			{
+				this.DialogResult = DialogResult.OK;
 			}
 		}
 
@@ -248,7 +250,6 @@ namespace PrinterSelect
 			//
 			// btnOK
 			//
-			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOK.Location = new System.Drawing.Point(188, 166);
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Size = new System.Drawing.Size(75, 24);

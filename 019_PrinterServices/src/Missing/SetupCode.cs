@@ -62,6 +62,10 @@ namespace PrinterServices
 				this.DialogResult = DialogResult.None;
 				this.txtCode.Focus();
 			}
+			else
+			{
+				this.DialogResult = DialogResult.OK;
+			}
 		}
 
 		private Label AddRow(string caption, int y)
@@ -100,6 +104,7 @@ namespace PrinterServices
 			this.ClientSize = new Size(360, 156);
 			this.bcCancel.Location = new Point(273, 122);
 			this.bcOK.Location = new Point(192, 122);
+			this.bcOK.DialogResult = DialogResult.None;
 			this.bcOK.Click += new EventHandler(this.bcOK_Click);
 			this.Name = "SetupCode";
 			this.ShowIcon = false;

@@ -205,6 +205,7 @@ namespace PrinterServices
             // bcOK
             // 
             resources.ApplyResources(this.bcOK, "bcOK");
+            this.bcOK.DialogResult = DialogResult.None;
             this.bcOK.Click += new EventHandler(this.bcOK_Click);
             // 
             // groupBox1
