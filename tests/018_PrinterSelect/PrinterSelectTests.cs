@@ -227,11 +227,11 @@ namespace Tests.PrinterSelect
                 Assert.Equal(4, taken);
                 Assert.Equal("Room 2", new ModelerSetupCollection(ctl.ModelerSetupPath).ModelerList["Lab"].Location);
 
-                // from the network: a name with a slash is refused
+                // from the network: no name is refused too
                 taken = Dialogs.Answer(() => ((Button)buttons.Controls["btnAddAuto"]).PerformClick(),
                     Dialogs.On<AddPrinterAutoDialog>(d =>
                     {
-                        Dialogs.Field(d, "txtName").Text = "Found/1";
+                        Dialogs.Field(d, "txtName").Text = "";
                         Dialogs.Field(d, "txtLocation").Text = "Room 3";
                         Dialogs.Click(d, "btnAdd");
                     }),
