@@ -427,6 +427,9 @@ namespace Tests.openGLWindow
         public void PrintScreenCapturesTheWindowWithItsControls()
         {
             Form1 form = Start(Stl("cube.stl", 2, 2, 2));
+            // on the screen whole: each window a run makes opens lower right of the one before
+            form.Location = Point.Empty;
+            Pump();
             using (Bitmap image = (Bitmap)Call(form, "CaptureScreen"))
             {
                 System.Collections.Generic.HashSet<int> colours = new System.Collections.Generic.HashSet<int>();
