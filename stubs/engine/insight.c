@@ -233,9 +233,10 @@ static int getvar(Interp *in, const char *name, Str *out)
         else str_puts(out, "ok");
         return 1;
     }
-    if (!strcmp(name, "originalStlSize")) {     /* inches, before stlScale */
+    if (!strcmp(name, "originalStlSize") || !strcmp(name, "stlSize")) {     /* inches, before / after stlScale */
         double d[3];
-        size_in_f(d, units_factor());
+        if (name[0] == 'o') size_in_f(d, units_factor());
+        else size_in(d);
         str_printf(out, "%g %g %g", d[0], d[1], d[2]);
         return 1;
     }

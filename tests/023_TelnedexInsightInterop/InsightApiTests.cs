@@ -74,6 +74,7 @@ namespace Tests.TelnedexInsightInterop
                 vars.StlScale = 2f;
                 Assert.Equal(ModelSizes.ok, vars.ModelSize);
                 Assert.Equal((1.5, 1.0, 0.5), (vars.OriginalStlSize.X, vars.OriginalStlSize.Y, vars.OriginalStlSize.Z));
+                Assert.Equal((3.0, 2.0, 1.0), (vars.StlSize.X, vars.StlSize.Y, vars.StlSize.Z));
                 Assert.Equal(12, vars.StlFacetCount);
             }
             finally
