@@ -51,6 +51,25 @@ namespace Tests.commonnet
             return f => (f.GetType().DeclaringType == typeof(MessageBox)) ? () => Click(f, button) : (Action)null;
         }
 
+        /// <summary>A step that answers a file dialog with the name answer gives for the one it
+        /// suggests (null: cancels).</summary>
+        public static Func<Form, Action> File(Func<string, string> answer)
+        {
+            return f =>
+            {
+                // the name box (its type list is a drop-down list)
+                ComboBox name = f.Controls.OfType<ComboBox>().FirstOrDefault(x => x.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null || f.AcceptButton == null) return null;
+                return () =>
+                {
+                    string to = answer(name.Text);
+                    if (to == null) { f.Close(); return; }
+                    name.Text = to;
+                    ((Button)f.AcceptButton).PerformClick();
+                };
+            };
+        }
+
         /// <summary>Clicks the form's button of that name (or text).</summary>
         public static void Click(Form f, string button)
         {

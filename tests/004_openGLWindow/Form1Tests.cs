@@ -444,24 +444,6 @@ namespace Tests.openGLWindow
             }
         }
 
-        /// <summary>Answers the next modal form the window opens (a file dialog too).</summary>
-        private static void Answer(Func<Form, bool> act)
-        {
-            EventHandler idle = null;
-            idle = (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(x => x.Visible && x.Modal).ToArray())
-                {
-                    if (act(f))
-                    {
-                        Application.Idle -= idle;
-                        return;
-                    }
-                }
-            };
-            Application.Idle += idle;
-        }
-
         [Fact]
         public void StlReportListsTheOpenPartAndItsMesh()
         {
@@ -469,16 +451,12 @@ namespace Tests.openGLWindow
             Start(stl);
             Get<DisplayUnits>(_form, "_displayUnits").SetUnits(this, "inches");
             ListView.ListViewItemCollection rows = null;
-            Answer(f =>
-            {
-                StlReportForm report = f as StlReportForm;
-                if (report == null) return false;
-                rows = report.Items;
-                report.Close();
-                return true;
-            });
-
-            Call(_form, "menuStlReport_Click", null, EventArgs.Empty);
+            Tests.commonnet.Dialogs.Answer(() => Call(_form, "menuStlReport_Click", null, EventArgs.Empty),
+                Tests.commonnet.Dialogs.On<StlReportForm>(report =>
+                {
+                    rows = report.Items;
+                    report.Close();
+                }));
 
             Func<string, string> value = item => rows.Cast<ListViewItem>().First(i => i.Text.StartsWith(item)).SubItems[1].Text;
             Assert.StartsWith(string.Format("{0:F3} x {1:F3} x {2:F3}", 2.0, 1.0, 3.0), value("Size"));
@@ -492,17 +470,8 @@ namespace Tests.openGLWindow
         {
             Start(Stl("part.stl", 1, 1, 1));
             string saved = Path.Combine(_dir, "saved.stl");
-            Answer(f =>
-            {
-                // the file dialog's name box (its type list is a drop-down list)
-                ComboBox name = f.Controls.OfType<ComboBox>().FirstOrDefault(x => x.DropDownStyle == ComboBoxStyle.DropDown);
-                if (name == null || f.AcceptButton == null) return false;
-                name.Text = saved;
-                ((Button)f.AcceptButton).PerformClick();
-                return true;
-            });
-
-            Call(_form, "menuSaveAs_Click", null, EventArgs.Empty);
+            Tests.commonnet.Dialogs.Answer(() => Call(_form, "menuSaveAs_Click", null, EventArgs.Empty),
+                Tests.commonnet.Dialogs.File(name => saved));
 
             // a binary STL of the box's twelve facets
             Assert.Equal(84 + 50 * 12, new FileInfo(saved).Length);

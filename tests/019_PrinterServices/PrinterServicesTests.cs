@@ -104,34 +104,10 @@ namespace Tests.PrinterServices
             Assert.NotEqual(IntPtr.Zero, grid.Handle);   // (a row is selected on a grid that has its window)
             ((ConfigDataGrid)grid).Select(0);
             string suggested = null, export = Path.Combine(Path.GetDirectoryName(_printer), "history.txt");
-            AnswerFileDialog(name => { suggested = name; return null; });
-            Click("bcDetailedJobReport_Click");
+            Dialogs.Answer(() => Click("bcDetailedJobReport_Click"), Dialogs.File(name => { suggested = name; return null; }));
             Assert.Equal("JobReport_bracket", suggested);
-            AnswerFileDialog(name => export);
-            Click("bcExportHistory_Click");
+            Dialogs.Answer(() => Click("bcExportHistory_Click"), Dialogs.File(name => export));
             Assert.Equal("Finished\tJob ID\tJob\tOwner\tStatus\tBuild duration\tReport name\t", File.ReadLines(export).First());
-        }
-
-        /// <summary>Answers the next file dialog with the name answer gives it (null: cancels).</summary>
-        private static void AnswerFileDialog(Func<string, string> answer)
-        {
-            EventHandler idle = null;
-            idle = (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms)
-                {
-                    // the name box (its type list is a drop-down list)
-                    ComboBox name = f.Controls.OfType<ComboBox>().FirstOrDefault(x => x.DropDownStyle == ComboBoxStyle.DropDown);
-                    if (!f.Visible || name == null || f.AcceptButton == null) continue;
-                    Application.Idle -= idle;
-                    string to = answer(name.Text);
-                    if (to == null) { f.Close(); return; }
-                    name.Text = to;
-                    ((Button)f.AcceptButton).PerformClick();
-                    return;
-                }
-            };
-            Application.Idle += idle;
         }
 
         [Fact]
