@@ -149,9 +149,6 @@ namespace commonnet
           colStyles[counter] = cols[counter];
         } // for
 
-        // Clear the original list
-        cols.Clear();
-
         // Parse the settings
         foundItemCount = 0;
         for (i=0; i<am.Count; i++)
@@ -162,11 +159,12 @@ namespace commonnet
           for (counter=0; counter<colStyles.Length; counter++)
           {
             colItem = StripHeaderText(colStyles[counter].HeaderText);
-            if (String.Equals(settingsItem, colItem))
+            if (String.Equals(settingsItem, colItem) &&
+                Array.IndexOf(colStylesFound, colStyles[counter]) < 0)
             {
               colStylesFound[foundItemCount] = colStyles[counter];
               // Widths are parsed from text, so either boxed ints or strings are accepted; a value
-              // that does not parse throws here, after the collection has already been cleared.
+              // that does not parse throws here, before the collection is cleared.
               colStylesFound[foundItemCount].Width = Int32.Parse(aw[i].ToString());
               foundItemCount++;
 
@@ -175,6 +173,9 @@ namespace commonnet
             } // if
           } // for counter
         } // for i
+
+        // Clear the original list
+        cols.Clear();
 
         // If all columns were found, then apply the new settings
         if (foundItemCount == colStyles.Length)
