@@ -67,27 +67,27 @@ namespace commonnet
 			bool raiseMaterialChangeChangeEvent = false;
 			bool raiseCtrlrSWVersionChangeEvent = false;
 
-			if (!_modelerType.Equals(source._modelerType))
+			if (!string.Equals(_modelerType, source._modelerType))
 			{
 				_modelerType = source._modelerType;
 				raiseModelerTypeChangeEvent = true;
 			}
-			if (!_modelerName.Equals(source._modelerName))
+			if (!string.Equals(_modelerName, source._modelerName))
 			{
 				_modelerName = source._modelerName;
 				raiseModelerNameChangeEvent = true;
 			}
-			if (!_modelerIP.Equals(source._modelerIP))
+			if (!string.Equals(_modelerIP, source._modelerIP))
 			{
 				_modelerIP = source._modelerIP;
 				raiseModelerIPChangeEvent = true;
 			}
-			if (!_serialNum.Equals(source._serialNum))
+			if (!string.Equals(_serialNum, source._serialNum))
 			{
 				_serialNum = source._serialNum;
 				raiseModelerSerialNumberChangeEvent = true;
 			}
-			if (!_materials.Equals(source._materials))
+			if (!string.Equals(_materials, source._materials))
 			{
 				_materials = source._materials;
 				raiseModelerMaterialsChangeEvent = true;
@@ -95,8 +95,8 @@ namespace commonnet
 			// Status string, localized text and state are copied as one group and share a single
 			// event, so a change in any one of them refreshes all three.
 			if (
-					!(_modelerStatus.Equals(source._modelerStatus)) ||
-					!(_modelerStatusLocalized.Equals(source._modelerStatusLocalized)) ||
+					!(string.Equals(_modelerStatus, source._modelerStatus)) ||
+					!(string.Equals(_modelerStatusLocalized, source._modelerStatusLocalized)) ||
 					!(_modelerState == source._modelerState)
 				)
 			{
@@ -108,8 +108,8 @@ namespace commonnet
             // The four material fields also move together; one MaterialChangeChangeEvent covers a
             // change to any of them.
             if (
-                    !(_modelMaterialName.Equals(source._modelMaterialName)) ||
-                    !(_supportMaterialName.Equals(source._supportMaterialName)) ||
+                    !(string.Equals(_modelMaterialName, source._modelMaterialName)) ||
+                    !(string.Equals(_supportMaterialName, source._supportMaterialName)) ||
                     !(_modelMaterialVolume == source._modelMaterialVolume) ||
                     !(_supportMaterialVolume == source._supportMaterialVolume)
                 )
@@ -120,7 +120,7 @@ namespace commonnet
                 _supportMaterialVolume = source._supportMaterialVolume;
                 raiseMaterialChangeChangeEvent = true;
             }
-			if (!_ctrlrSWVersion.Equals(source._ctrlrSWVersion))
+			if (!string.Equals(_ctrlrSWVersion, source._ctrlrSWVersion))
 			{
 				_ctrlrSWVersion = source._ctrlrSWVersion;
 				raiseCtrlrSWVersionChangeEvent = true;
