@@ -75,9 +75,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp
 			// With no resolver, external DTDs and entities named in the file are not fetched.
 			_with1.XmlResolver = null;
 			_with1.Load(fileName);
-			// Every child node is cast to XmlElement, so a comment or text node directly under the
-			// root throws InvalidCastException here.
-			foreach ( XmlElement aEle in _with1.DocumentElement.ChildNodes)
+			// Only element children are visited, so comments and text nodes directly under the
+			// root are skipped.
+			foreach ( XmlElement aEle in _with1.DocumentElement.SelectNodes("*"))
 			{
 				// Element names are matched without regard to case; unknown elements are skipped.
 				switch (aEle.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture))
@@ -97,6 +97,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp
 				}
 			}
 			aDoc = null;
+			mFilename = fileName;
 			return true;
 		}
         
