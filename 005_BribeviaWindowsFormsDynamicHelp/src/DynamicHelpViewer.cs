@@ -162,10 +162,10 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		}
 
 		private void Browser_Navigating(object sender, WebBrowserNavigatingEventArgs e) {
-			// Setting DocumentText loads about:blank, so any URI containing "about" anywhere is
+			// Setting DocumentText loads about:blank, so any URI with the "about:" scheme is
 			// left to the browser. Every other navigation is cancelled and passed to ShowHelp
 			// instead.
-			bool flag = !e.Url.AbsoluteUri.Contains("about");
+			bool flag = !e.Url.AbsoluteUri.StartsWith("about:", StringComparison.OrdinalIgnoreCase);
 			if (flag) {
 				e.Cancel = true;
 				this.ShowHelp(e.Url.AbsoluteUri);
@@ -495,12 +495,17 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 				}
 				SortedList sortedList = new SortedList();
 				foreach (LinkGroup linkGroup in this.mHelp.LinkGroups) {
-					// Groups are rendered in ascending Priority. SortedList.Add throws
-					// ArgumentException if two groups share a priority.
-					sortedList.Add(linkGroup.Priority, linkGroup);
+					// Groups are rendered in ascending Priority. Groups that share a priority
+					// keep their order in LinkGroups.
+					ArrayList samePriority = (ArrayList)sortedList[linkGroup.Priority];
+					if (samePriority == null) {
+						samePriority = new ArrayList();
+						sortedList.Add(linkGroup.Priority, samePriority);
+					}
+					samePriority.Add(linkGroup);
 				}
 				foreach (DictionaryEntry dictionaryEntry in sortedList) {
-					LinkGroup linkGroup = (LinkGroup)dictionaryEntry.Value;
+					foreach (LinkGroup linkGroup in (ArrayList)dictionaryEntry.Value) {
 					// Groups with no matching links produce no output.
 					bool flag5 = hashtable.ContainsKey(linkGroup.Id);
 					if (flag5) {
@@ -526,6 +531,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 							stringBuilder.AppendLine("<br>");
 						}
 						stringBuilder.AppendLine("</div><p style=\"margin-top: -5px\">&nbsp;</p>");
+					}
 					}
 				}
 			}
