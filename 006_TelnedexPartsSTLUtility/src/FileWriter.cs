@@ -216,7 +216,15 @@ namespace Telnedex.Parts.STLUtility {
 
       // Copy to memory stream to facilitate parsing in case blind number parsing fails and we need to reset position to start and try a different parser.
       System.IO.Stream memStream = new System.IO.MemoryStream();
-      this.Filestream.CopyTo(memStream);
+      try {
+        this.Filestream.CopyTo(memStream);
+      } catch (Exception e) {
+        Trace.WriteLine("*** Exception while copying STL file into memory. " + e.ToString());
+        this.FileLoadException = e;
+        this.ValidSTLFile = false;
+        this.Filestream.Close();
+        return;
+      }
       // Rewind the source so the binary parser starts at byte zero. The memory copy is rewound
       // separately, so the ASCII fallback gets its own untouched start even after the binary
       // parser has consumed the source.
