@@ -930,12 +930,12 @@ namespace ILOG.Views.Windows.Forms.Printing {
 
     /// <include file='CodeDoc/DocPageSetupDialog.xml' path='doc/member[@name="M:ILOG.Views.Printing.DocumentPageSetupDialog.SetUpDocument"]/*' />
     protected virtual void SetUpDocument() {
-      // Header and footer are cloned so later edits in this dialog do not reach the document. The
-      // page settings object itself is handed over.
+      // Header, footer and page settings are cloned so later edits in this dialog do not reach the
+      // document.
       Document.Header = (_localHeader == null) ? null : (Header)_localHeader.Clone();
       Document.Footer = (_localFooter == null) ? null : (Footer)_localFooter.Clone();
       Document.IsOverThenDownOrder = _localIsOverThenDownOrder;
-      Document.DefaultPageSettings = _localPageSettings;
+      Document.DefaultPageSettings = (PageSettings)_localPageSettings.Clone();
     }
 
     // Update the panel GroupBox.
@@ -1100,7 +1100,7 @@ namespace ILOG.Views.Windows.Forms.Printing {
         if (Char.IsLetterOrDigit(charPress)) {
           // The trial text adds the key at the end, whatever the caret position.
           string toCompute = ((TextBox)sender).Text + charPress;
-          ComputeMargin(toCompute);
+          double.Parse(toCompute);
         }
       } catch (FormatException) {
         UnsafeNativeMethods.MessageBeep(1);
