@@ -294,9 +294,9 @@ namespace ILOG.Views.Windows.Forms
                     return -1;
                 // An index past the end of the list is clamped to the last image rather than
                 // failing; with 3 images, a stored 7 reads as 2, and with an empty list it reads
-                // as 0.
+                // as -1.
                 if (_collapsedImageIndex >= imageList.Images.Count)
-                    return Math.Max(0, imageList.Images.Count - 1);
+                    return imageList.Images.Count - 1;
                 return _collapsedImageIndex;
             }
             set
@@ -380,9 +380,9 @@ namespace ILOG.Views.Windows.Forms
                 if (imageList == null)
                     return -1;
                 // Same clamping as CollapsedImageIndex: a too large index maps to the last image,
-                // or 0 for an empty list.
+                // or -1 for an empty list.
                 if (_expandedImageIndex >= imageList.Images.Count)
-                    return Math.Max(0, imageList.Images.Count - 1);
+                    return imageList.Images.Count - 1;
                 return _expandedImageIndex;
             }
             set
@@ -459,7 +459,7 @@ namespace ILOG.Views.Windows.Forms
                     return -1;
                 // Same clamping as the other image indexes.
                 if (_leafImageIndex >= imageList.Images.Count)
-                    return Math.Max(0, imageList.Images.Count - 1);
+                    return imageList.Images.Count - 1;
                 return _leafImageIndex;
             }
             set
