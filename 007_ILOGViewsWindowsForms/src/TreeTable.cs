@@ -156,7 +156,8 @@ namespace ILOG.Views.Windows.Forms
         {
             ArrayList allNewRows = new ArrayList(2048);
             for (int i = 0; i < children.Length; i++) {
-                // When expanded parents are hidden, the child row itself is not inserted.
+                // When expanded parents are hidden, the child row is inserted after its descendants,
+                // and only when it is a leaf or collapsed.
                 if (!_hideExpandedParents) {
                     allNewRows.Add(children[i]);
                 }
@@ -164,6 +165,9 @@ namespace ILOG.Views.Windows.Forms
                 // expanded state is shown by AutoExpand alone.
                 if (AutoExpand) {
                     allNewRows.AddRange(GetVisibleRows(children[i]));
+                }
+                if (_hideExpandedParents && (_view.IsLeaf(children[i]) || !AutoExpand)) {
+                    allNewRows.Add(children[i]);
                 }
             }
             InsertRows(index, allNewRows, false);
