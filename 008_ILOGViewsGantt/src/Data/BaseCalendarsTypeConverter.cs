@@ -85,6 +85,8 @@ namespace ILOG.Views.Gantt.Data {
 		}
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, System.Type destinationType) {
 			if (destinationType == typeof(string)) {
+				if (value == null)
+					return string.Empty;
 				// The name is used as the display text. It is the same key that ConvertFrom looks
 				// up.
 				return ((WorkCalendar)value).CalendarName;
