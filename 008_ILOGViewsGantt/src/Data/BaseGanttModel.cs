@@ -725,9 +725,9 @@ namespace ILOG.Views.Gantt.Data
                             list.Remove(p);
                     }
                 }
-                // A new collection is built only when some properties were removed but not all.
-                // When every property was removed, the full collection is returned unchanged.
-                if (list.Count > 0 && list.Count != props.Count)
+                // A new collection is built only when some properties were removed.
+                // When every property was removed, an empty collection is returned.
+                if (list.Count != props.Count)
                     props = new PropertyDescriptorCollection((PropertyDescriptor[])list.ToArray(typeof(PropertyDescriptor)));
             }
             return props;
@@ -1090,7 +1090,7 @@ namespace ILOG.Views.Gantt.Data
                     throw new System.InvalidOperationException(message + "The resource for the reservation is not part of the model !");
                 foreach(IReservation res in activity.Reservations)
                 {
-                    if (res.Resource.ID == resource.ID)
+                    if (res.Resource != null && res.Resource.ID == resource.ID)
                         throw new System.InvalidOperationException(message + "The same reservation already exists in the model !");
                 }
             }
