@@ -254,6 +254,7 @@ namespace ILOG.Views.Gantt.Data {
 			// If this throws, nothing has been removed yet.
 			CheckRemove(cals);
 			InnerList.RemoveRange(index, count);
+			OnCollectionChanged(EventArgs.Empty);
 		}
 		/// <summary>
 		/// Inserts a set of calendars into the collection.
@@ -263,6 +264,7 @@ namespace ILOG.Views.Gantt.Data {
 		public void InsertRange(int index, WorkCalendar[] value) {
 			this.CheckBase(value);
 			InnerList.InsertRange(index, value);
+			OnCollectionChanged(EventArgs.Empty);
 		}
 	}
 }
