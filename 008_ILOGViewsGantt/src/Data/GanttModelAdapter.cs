@@ -180,6 +180,8 @@ namespace ILOG.Views.Gantt.Data
 			resourceRow.Name = resource.Name;
 			resourceRow.Info = resource.Info;
 			resourceRow.MaxUnits = Convert.ToSingle(resource.MaxUnits);
+			resourceRow.IndexInParent = index;
+			resourceRow.ParentID = (resource.Parent != null ? resource.Parent.ID : "");
 			GanttModelAdapterEventArgs args = new GanttModelAdapterEventArgs(row, resource);
 			OnRowFilled(args);
 		}
