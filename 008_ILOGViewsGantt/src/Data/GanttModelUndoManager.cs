@@ -215,7 +215,16 @@ namespace ILOG.Views.Gantt.Data {
         protected virtual void OnGanttModelChanged(object command) {
             // Synthetic events are dropped before the state check, so they are never recorded or
             // echoed into redo.
-            if (_stopRecording || MustIgnoreCommand(command))
+            if (_stopRecording) {
+                // An implicit macro must still be closed by its own stop event.
+                if (_state == UndoManagerState.Record && _macroCommand != null &&
+                    !MustIgnoreCommand(command) && ShouldStopMacro(command)) {
+                    EndMacro();
+                    _macroCommand = null;
+                }
+                return;
+            }
+            if (MustIgnoreCommand(command))
                 return;
             switch (_state) {
             case UndoManagerState.Undo:
@@ -240,10 +249,17 @@ namespace ILOG.Views.Gantt.Data {
                     if (!IsUndoable(command)) {
                         // A non-undoable change (a Reset action) leaves the old history unable to
                         // replay, so everything is cleared.
+                        int depth = _inMacro;
+                        object macroCommand = _macroCommand;
                         this.Reset();
-                        // Reset sets _inMacro back to 0, so this test is always false here.
-                        if (_inMacro != 0)
+                        // The open macro is kept with an empty body, so the matching EndMacro
+                        // closes it and drops it.
+                        if (depth != 0) {
+                            _inMacro = depth;
+                            _macroCommand = macroCommand;
+                            PushUndoCommand(_BeginMacro, false);
                             _stopRecording = true;
+                        }
                         return;
                     }
                     // Some commands start and end an implicit macro; discover when.
@@ -905,6 +921,7 @@ namespace ILOG.Views.Gantt.Data {
             // because the changes are only reverted.
             _inMacro = 0;
             _macroCommand = null;
+            _stopRecording = false;
             _state = save;
             OnUndoRedoChanged(EventArgs.Empty);
         }
