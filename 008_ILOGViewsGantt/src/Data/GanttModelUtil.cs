@@ -414,6 +414,10 @@ namespace ILOG.Views.Gantt.Data {
       public int Compare(object x, object y) {
         object val1 = pd.GetValue(x);
         object val2 = pd.GetValue(y);
+        if (val1 == null || val2 == null) {
+          int n = (val1 == null ? 0 : 1) - (val2 == null ? 0 : 1);
+          return ascending ? n : -n;
+        }
         if (val1 is IComparable && val2.GetType() == val1.GetType()) {
           int c = ((IComparable) val1).CompareTo(val2);
           return ascending ? c : -c;
