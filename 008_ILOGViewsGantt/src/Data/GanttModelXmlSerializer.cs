@@ -2148,13 +2148,13 @@ namespace ILOG.Views.Gantt.Data
                         {
                             throw new XmlException("Missing type attribute in a property description section.", null);
                         }
-                        Type type = ConvertFromXmlType(typeAttribute.InnerText);
+                        string propertyName = nameAttribute.InnerText;
+                        PropertyDescriptor pd = properties[propertyName] as PropertyDescriptor;
+                        Type type = ConvertFromXmlType(typeAttribute.InnerText, pd != null);
                         if (type == null)
                         {
                             throw new XmlException("Unknown type in a property description section : " + typeAttribute.InnerText, null);
                         }
-                        string propertyName = nameAttribute.InnerText;
-                        PropertyDescriptor pd = properties[propertyName] as PropertyDescriptor;
                         if (pd != null)
                         {
                             if (pd.PropertyType != type)
@@ -2225,7 +2225,7 @@ namespace ILOG.Views.Gantt.Data
                 }
             }
 
-            private Type ConvertFromXmlType(string type)
+            private Type ConvertFromXmlType(string type, bool knownProperty)
             {
                 switch (type)
                 {
@@ -2294,7 +2294,9 @@ namespace ILOG.Views.Gantt.Data
                     case "unsignedShort":
                         return typeof(ushort);
                     default:
-                        return Type.GetType(type, false);
+                        Type resolved = Type.GetType(type, false);
+                        // A known property's type is only compared, never constructed.
+                        return ((resolved != null) && (knownProperty || resolved.IsValueType)) ? resolved : null;
                 }
             }
 
