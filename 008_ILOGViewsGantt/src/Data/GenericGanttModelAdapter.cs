@@ -826,6 +826,8 @@ namespace ILOG.Views.Gantt.Data
             // duplicated.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IActivity activity = FindActivity(row);
                 if (activity != null)
                     htable[activity] = row;
@@ -874,6 +876,8 @@ namespace ILOG.Views.Gantt.Data
             ArrayList listToRemove = new ArrayList();
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IResource resource = FindResource(row);
                 if (resource != null)
                     htable[resource] = row;
@@ -918,6 +922,8 @@ namespace ILOG.Views.Gantt.Data
             // hashtable.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IConstraint constraint = FindConstraint(row);
                 if (constraint != null)
                     htable[constraint] = row;
@@ -958,6 +964,8 @@ namespace ILOG.Views.Gantt.Data
             // last-row-wins rule for duplicate pairs.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IReservation reservation = FindReservation (row);
                 if (reservation != null)
                     htable[reservation] = row;
@@ -1029,6 +1037,8 @@ namespace ILOG.Views.Gantt.Data
             // This lets a child row come before its parent row in the table.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IActivity activity = _model.NewActivity();
                 UpdateActivity(activity, row);
                 entries.Add(new DictionaryEntry(row, activity));
@@ -1072,6 +1082,8 @@ namespace ILOG.Views.Gantt.Data
             Hashtable ht = new Hashtable();
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IResource resource = _model.NewResource();
                 UpdateResource(resource, row);
                 entries.Add(new DictionaryEntry(row, resource));
@@ -1107,6 +1119,8 @@ namespace ILOG.Views.Gantt.Data
             List<IConstraint> list = new List<IConstraint>();
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IActivity from = FindFromActivity(row);
                 IActivity to = FindToActivity(row);
                 // Rows whose from or to activity ID is empty or not in the model are skipped
@@ -1132,6 +1146,8 @@ namespace ILOG.Views.Gantt.Data
             List<IReservation> list = new List<IReservation>();
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IActivity activity = FindReservationActivity(row);
                 IResource resource = FindReservationResource(row);
                 // A row naming an unknown or empty activity or resource ID creates no reservation.
