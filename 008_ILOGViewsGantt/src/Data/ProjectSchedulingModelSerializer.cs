@@ -928,6 +928,27 @@ namespace ILOG.Views.Gantt.Data
 			foreach (SchedulingResource resource in model.Resources) {
 				StoreCalendar(resource);
 			}
+
+			foreach (IActivity activity in model.Activities) {
+				StoreActivityCalendars(activity);
+			}
+
+			StoreCalendar(model.Calendar);
+		}
+
+		/// <summary>
+		/// Child activities are walked recursively, so calendars used at any depth of the activity
+		/// tree get an id.
+		/// </summary>
+		private void StoreActivityCalendars(IActivity activity)
+		{
+			SchedulingActivity schedulingActivity = activity as SchedulingActivity;
+			if (schedulingActivity != null) {
+				StoreCalendar(schedulingActivity.Calendar);
+			}
+			foreach (IActivity child in activity.ChildActivities) {
+				StoreActivityCalendars(child);
+			}
 		}
 
 		private void SerializeCalendars(XmlElement element, Context context)
