@@ -530,11 +530,12 @@ namespace ILOG.Views.Gantt.Data
 							// The first base calendar assignment creates a private calendar
 							// derived from it, named after the resource.
 							_calendar = new WorkCalendar(Name, value);
+							_calendar.Changed += new EventHandler(CalendarChanged);
 						}
 						else
 						{
-							// This calendar was created without a Changed handler, so later edits
-							// to it do not invalidate the schedule.
+							// This calendar keeps its Changed handler, so later edits to it
+							// invalidate the schedule.
 							_calendar.BaseCalendar = value;
 						}
 						OnResourceChanged(arg);
