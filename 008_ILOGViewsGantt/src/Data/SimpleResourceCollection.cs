@@ -50,7 +50,7 @@ namespace ILOG.Views.Gantt.Data {
             }
             // The activity's ID is its text form.
             if ((destType == typeof(string)))
-                return (value as SimpleActivity).ID;
+                return value == null ? String.Empty : (value as SimpleActivity).ID;
 
             return base.ConvertTo(context, culture, value, destType);
         }
@@ -103,7 +103,7 @@ namespace ILOG.Views.Gantt.Data {
             }
             // The resource's ID is its text form, the same value ConvertFrom looks up.
             if ((destType == typeof(string)))
-                return (value as SimpleResource).ID;
+                return value == null ? String.Empty : (value as SimpleResource).ID;
 
             return base.ConvertTo(context, culture, value, destType);
         }
