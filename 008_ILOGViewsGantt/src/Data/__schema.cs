@@ -773,13 +773,13 @@ namespace ILOG.Views.Gantt.Data
                 return;
             }
             // The flag is stored before notifying, and the change cannot be vetoed. The event's
-            // value and old value are passed in the opposite order to the other events here.
+            // value and old value are passed in the same order as the other events here.
             this.SetMilestone(current);
             ActivitiesChangeEventArgs change = new ActivitiesChangeEventArgs(
                 this,
                 "Milestone",
-                !current,
-                current);
+                current,
+                !current);
             change.Synthetic = true;
             this.OnActivityChanging(change);
             this.OnActivityChanged(change);
