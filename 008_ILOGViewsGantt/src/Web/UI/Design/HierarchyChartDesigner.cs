@@ -367,8 +367,10 @@ namespace ILOG.Views.Gantt.Web.UI.Design
             {
                 HierarchyChart hc = Component as HierarchyChart;
                 hc.TimeLineChanged -= new TimeLineChangeEventHandler(TimeLine_TimeLineChanged);
-                // The model handlers are removed unconditionally, so this assumes the chart still
-                // holds a model at dispose time.
+                // The model handlers are removed only when the chart still holds a model at
+                // dispose time.
+                if (hc.GanttModel != null)
+                {
                 hc.GanttModel.ActivitiesChanged
                     -= new ActivitiesChangeEventHandler(GanttModel_ActivitiesChanged);
                 hc.GanttModel.ReservationsChanged
@@ -377,6 +379,7 @@ namespace ILOG.Views.Gantt.Web.UI.Design
                     -= new ConstraintsChangeEventHandler(GanttModel_ConstraintsChanged);
                 hc.GanttModel.ResourcesChanged
                     -= new ResourcesChangeEventHandler(GanttModel_ResourcesChanged);
+                }
             }
             base.Dispose(disposing);
         }
@@ -598,7 +601,18 @@ namespace ILOG.Views.Gantt.Web.UI.Design
 
         public void ResetDefaultColumns()
         {
+            PropertyDescriptor prop = TypeDescriptor.GetProperties(chart)["TableColumns"];
+            IComponentChangeService componentChangeService = (IComponentChangeService)GetService(typeof(IComponentChangeService));
+            ILOG.Views.Windows.Forms.TableColumnCollection oldValue = chart.TableColumns;
+            if (componentChangeService != null)
+            {
+                componentChangeService.OnComponentChanging(chart, prop);
+            }
             chart.ResetTableColumns();
+            if (componentChangeService != null)
+            {
+                componentChangeService.OnComponentChanged(chart, prop, oldValue, oldValue);
+            }
             designer.UpdateDesignTimeHtml();
         }
 
