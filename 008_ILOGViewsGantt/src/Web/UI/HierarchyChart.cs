@@ -1623,27 +1623,27 @@ namespace ILOG.Views.Gantt.Web.UI
          * by simple delegation to internal chart.
          */
         double ITimeLine.GetUnits(DateTime reference, DateTime time)
-            { return TimeLine.GetUnits(reference, time); }
+            { return ((ITimeLine)InnerControl).GetUnits(reference, time); }
         /// <summary>
-        /// These ITimeLine members go through TimeLine, the external time controller, not through
-        /// the inner chart's own members.
+        /// These ITimeLine members go through the inner chart's own ITimeLine members, not
+        /// through TimeLine, the external time controller.
         /// </summary>
         DateTime ITimeLine.GetTime(DateTime reference, double units)
-            { return TimeLine.GetTime(reference, units); }
+            { return ((ITimeLine)InnerControl).GetTime(reference, units); }
         DateTime ITimeLine.GetNextTime(DateTime time)
-            { return TimeLine.GetNextTime(time); }
+            { return ((ITimeLine)InnerControl).GetNextTime(time); }
         DateTime ITimeLine.GetPreviousTime(DateTime time)
-            { return TimeLine.GetPreviousTime(time); }
+            { return ((ITimeLine)InnerControl).GetPreviousTime(time); }
         bool ITimeLine.IsLinear
-            { get { return TimeLine.IsLinear; } }
+            { get { return ((ITimeLine)InnerControl).IsLinear; } }
         double ITimeLine.GetSizeOf(TimeSpan duration)
-            { return TimeLine.GetSizeOf(duration); }
+            { return ((ITimeLine)InnerControl).GetSizeOf(duration); }
         void ITimeLine.SetTimeInterval(DateTime startTime, DateTime endTime, float width)
-            { TimeLine.SetTimeInterval (startTime, endTime, width); }
+            { ((ITimeLine)InnerControl).SetTimeInterval (startTime, endTime, width); }
         bool ITimeLine.Adjusting
         {
-            get { return TimeLine.Adjusting; }
-            set { TimeLine.Adjusting = value; }
+            get { return ((ITimeLine)InnerControl).Adjusting; }
+            set { ((ITimeLine)InnerControl).Adjusting = value; }
         }
 
         /********************************************
