@@ -457,7 +457,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
             {
                 style.Bar.Color
                     = (Color)patternForeground.Value;
-                style.Bar.SecondColor
+                style.Bar.HatchBackColor
                     = (Color)patternBackground.Value;
                 style.Bar.HatchStyle
                     = (HatchStyle)hatchEditor.Value;
