@@ -754,6 +754,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
                 ValidateConstraints();
             }
             catch (Exception) {
+                throw;
             }
             finally {
                 if (_activity.GanttModel is ProjectSchedulingModel) {
