@@ -450,11 +450,11 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 		/// <param name="sender">The source of the event</param>
 		/// <param name="e">Event arguments</param>
 		private void ActivitiesChanged(Object sender, ActivitiesChangeEventArgs e) {
-			// An interaction whose activity left the model is stopped and validated, which commits
-			// or creates against the state it had.
+			// An interaction whose activity left the model is stopped without validation, so
+			// nothing is committed or created for it.
 			_tooltipObject = null;
 			if (_interactionActivity != null && !_interactionActivity.IsInModel) {
-				StopInteraction();
+				StopInteraction(false);
 			}
 			switch (e.Action) {
 				case ActivitiesAction.Delete:
@@ -1177,6 +1177,8 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 					SetFlag(FlagInteractionStart, false);
 					TimeLine.Adjusting = _oldTimeLineAdjusting;
 					InvalidateActivityGhost();
+					_interactionActivity = null;
+					_interactionActivityBarStyleInfo.Reset();
 				} else if (GetFlag(FlagCreatingConstraint)) {
 					doneSomething = true;
 					SetFlag(FlagCreatingConstraint, false);
