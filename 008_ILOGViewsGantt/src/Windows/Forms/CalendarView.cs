@@ -116,6 +116,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
       private IResource _resource;
 
       Thread _layoutThread;
+      private int _layoutStamp;
       private Hashtable _tasksHash = new Hashtable();
       private String _activityTooltip;
       private Expression _activityTooltipExpression;
@@ -4551,6 +4552,16 @@ namespace ILOG.Views.Gantt.Windows.Forms
                Object sy = sortProp.GetValue(dy.activity);
                // Mixed or non-comparable values throw, so MergeSort in LayoutActivities fails when
                // SortBy names a property with inconsistent types.
+               // A null value sorts before any non-null value.
+               if (sx == null || sy == null)
+               {
+                  int nullCompared = (sx == null ? 0 : 1) - (sy == null ? 0 : 1);
+                  if (nullCompared != 0)
+                  {
+                     return ascending ? nullCompared : -nullCompared;
+                  }
+                  return dx.id.CompareTo(dy.id);
+               }
                if (sx is IComparable && sx.GetType() == sy.GetType())
                {
                   int compared = ((IComparable)sx).CompareTo(sy);
@@ -5144,6 +5155,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
 
     private void InvalidateLayout()
     {
+       Interlocked.Increment(ref _layoutStamp);
        SetFlag(FlagLayoutValid, false);
        InvalidateCellCache();
        if (_layoutThread != null)
@@ -5586,6 +5598,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
       /// </summary>
       private void LayoutActivities()
       {
+         int stamp = Thread.VolatileRead(ref _layoutStamp);
          SetFlag(FlagNonLayoutedRows, false);
          if (_displayedActivities != null && _displayedActivities.Length != 0)
          {
@@ -5679,6 +5692,11 @@ namespace ILOG.Views.Gantt.Windows.Forms
              }
          }
          SetFlag(FlagLayoutValid, true);
+         // A layout invalidated while it was running stays invalid so it is redone.
+         if (stamp != Thread.VolatileRead(ref _layoutStamp))
+         {
+            SetFlag(FlagLayoutValid, false);
+         }
       }
       #endregion
 
