@@ -226,7 +226,15 @@ namespace ILOG.Views.Gantt.Windows.Forms
 
 		void HandleVerticalScrollBarScroll(object sender, ScrollEventArgs e)
 		{
-			DoVerticalScroll(e.Type);
+			if (e.Type == ScrollEventType.ThumbTrack)
+			{
+				FirstVisibleDate = _minScrollValue.AddDays(e.NewValue);
+			}
+			else
+			{
+				DoVerticalScroll(e.Type);
+			}
+			e.NewValue = _vScrollBar.Value;
 		}
 
 		void DoVerticalScroll(ScrollEventType type)
@@ -532,7 +540,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
 			// Leaves room for the border, one pixel of inset and the scroll bar. The month title
 			// takes the top FontHeight.
 			r.Width -= 1/*border*/ + 1 + VScrollBarWidth;
-			r.X += 1;
+			r.X += 1 + (IsRightToLeft() ? VScrollBarWidth : 0);
 			r.Height -= 1/*border*/;
 			r.Height -= FontHeight;
 			r.Y += FontHeight;
