@@ -106,7 +106,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
                 DataGridTableStyle.DataGrid.Invalidate(combo.Bounds);
                 if (DataGridTableStyle.DataGrid.Focused) combo.Focus();
             }
-            if (ReadOnly) combo.Enabled = false;
+            combo.Enabled = !(ReadOnly || readOnly);
             // ColumnStartedEditing fires once per edit session; EndEdit resets the flag.
             if (!editing) {
                 editing = true;
