@@ -53,7 +53,7 @@ namespace ILOG.Views.Gantt.Windows.Forms.Design
       // Places the three predefined calendars ahead of the site components; an empty list is
       // handled below.
       StandardValuesCollection svc = base.GetStandardValues(context);
-      object[] arr = new object[svc.Count + 3];
+      object[] arr = new object[Math.Max(svc.Count, 1) + 3];
       svc.CopyTo(arr, 3);
       // The copy into arr[3] would be overwritten, so that first component is moved to slot 0
       // before slots 1 to 3 are filled. With no components, slot 0 stays null.
