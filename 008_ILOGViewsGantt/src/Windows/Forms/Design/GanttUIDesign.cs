@@ -210,6 +210,8 @@ namespace ILOG.Views.Gantt.Web.UI.Design
 
         private DesignerActionListCollection actionLists;
 
+        private bool restoringTimeLine;
+
         /// <summary>
         /// Gets or sets the data binding of the TimeLine
         /// property of the control that this designer is
@@ -260,7 +262,17 @@ namespace ILOG.Views.Gantt.Web.UI.Design
                     // Restores the previous expression by calling this setter again, then rethrows
                     // the original exception. If the notifications also fail on the old value,
                     // that second exception leaves the catch block instead.
-                    this.TimeLine = oldValue;
+                    if (restoringTimeLine)
+                        throw;
+                    restoringTimeLine = true;
+                    try
+                    {
+                        this.TimeLine = oldValue;
+                    }
+                    finally
+                    {
+                        restoringTimeLine = false;
+                    }
                     throw;
                 }
             }
