@@ -336,7 +336,16 @@ namespace ILOG.Views.Gantt.Windows.Forms.Design
     /// <doc preliminary="yes"/>
     public void ResetDefaultColumns()
     {
+      IComponentChangeService changeService =
+          (IComponentChangeService)GetService(typeof(IComponentChangeService));
+      PropertyDescriptor pd =
+        TypeDescriptor.GetProperties(chart)["TableColumns"];
+      object oldValue = pd != null ? pd.GetValue(chart) : null;
+      if (changeService != null)
+        changeService.OnComponentChanging(chart, pd);
       chart.GanttTable.ResetColumns();
+      if (changeService != null)
+        changeService.OnComponentChanged(chart, pd, oldValue, pd != null ? pd.GetValue(chart) : null);
     }
 
     private void EditColumns()
