@@ -151,13 +151,11 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // The raw field is used for the lookup, not the clamped InfoIconIndex; the clamped
-                // getter only serves as a guard. An index beyond the list length clamps to a
-                // non-negative value and passes the guard, so ImageList.Images is then indexed
-                // with the out-of-range raw value.
-                if (ImageList != null && _infoIconIndex != -1 && InfoIconIndex >= 0)
+                // The clamped InfoIconIndex is used for the lookup, so an index beyond the list
+                // length reads the last image, and an empty list falls back to the standalone icon.
+                if (ImageList != null && _infoIconIndex != -1 && ImageList.Images.Count > 0)
                 {
-                    return ImageList.Images[_infoIconIndex];
+                    return ImageList.Images[InfoIconIndex];
                 }
                 return _infoIcon;
             }
@@ -255,7 +253,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // Same lookup as InfoIcon: the raw _completedIconIndex indexes the list while the
+                // The raw _completedIconIndex indexes the list while the
                 // clamped property is only tested for being non-negative.
                 if (ImageList != null && _completedIconIndex != -1 && CompletedIconIndex >= 0)
                 {
@@ -356,7 +354,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // Same lookup as InfoIcon, using the raw _calendarIconIndex.
+                // The raw _calendarIconIndex indexes the list; the clamped property is only a guard.
                 if (ImageList != null && _calendarIconIndex != -1 && ActivityCalendarIconIndex >= 0)
                 {
                     return ImageList.Images[_calendarIconIndex];
@@ -456,7 +454,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // Same lookup as InfoIcon, using the raw _constraintIconIndex.
+                // The raw _constraintIconIndex indexes the list; the clamped property is only a guard.
                 if (ImageList != null && _constraintIconIndex != -1 && ActivityConstraintIconIndex >= 0)
                 {
                     return ImageList.Images[_constraintIconIndex];
@@ -557,7 +555,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // Same lookup as InfoIcon, using the raw _violatedConstraintIconIndex.
+                // The raw _violatedConstraintIconIndex indexes the list; the clamped property is only a guard.
                 if (ImageList != null && _violatedConstraintIconIndex != -1 && ViolatedConstraintIconIndex >= 0)
                 {
                     return ImageList.Images[_violatedConstraintIconIndex];
@@ -658,7 +656,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // Same lookup as InfoIcon, using the raw _notAffectedIconIndex.
+                // The raw _notAffectedIconIndex indexes the list; the clamped property is only a guard.
                 if (ImageList != null && _notAffectedIconIndex != -1 && NotAffectedIconIndex >= 0)
                 {
                     return ImageList.Images[_notAffectedIconIndex];
