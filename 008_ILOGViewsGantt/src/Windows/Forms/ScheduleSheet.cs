@@ -1045,7 +1045,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
             // A resource change can take the dragged reservation out of the model, so the
             // interaction is ended before the stale reservation is used.
             if (_movedReservation != null && !_movedReservation.IsInModel) {
-                StopInteraction();
+                StopInteraction(false);
             }
 			ResourcesAction action = e.Action;
 			switch (action) {
@@ -1972,6 +1972,8 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 					// keep the view from scrolling during the drag.
 					TimeLine.Adjusting = _oldTimeLineAdjusting;
 					InvalidateActivityGhost();
+					_movedReservation = null;
+					_movedReservationBarStyleInfo.Reset();
 				}
 				else if (GetFlag(FlagMovingReservation)) {
 					validated = true;
