@@ -393,6 +393,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
                     }
                     _timeLine.TimeLineChanging += new TimeLineChangeEventHandler(TimeLineIsChanging);
                     _timeLine.TimeLineChanged += new TimeLineChangeEventHandler(TimeLineHasChanged);
+                    _timeLocationCache.Clear();
                     InternalInvalidate();
                     OnTimeLineChanged();
                 }
