@@ -39,6 +39,10 @@ namespace ILOG.Views.Gantt.Windows.Forms
         public TimeRangeGrid(ITimeRange timeRange)
         {
             _timeRange = timeRange;
+            if (_timeRange != null)
+            {
+                _timeRange.TimeRangeChanged += new TimeRangeChangeEventHandler(TimeRangeChanged);
+            }
         }
 
         #region TimeRange
