@@ -94,9 +94,9 @@ namespace ILOG.Views.Gantt.Windows.Forms
 		/// </summary>
 		public void Set(TimeScaleRow[] collection)
 		{
-			// InnerList.Clear raises no OnClear or OnClearComplete, so the owner is told only
-			// through AddRange. If the new array is empty, it is not told at all.
-			InnerList.Clear();
+			// Clear detaches the current rows and tells the owner, so the owner is told even
+			// when the new array is empty.
+			Clear();
 			AddRange(collection);
 		}
 
@@ -122,11 +122,22 @@ namespace ILOG.Views.Gantt.Windows.Forms
 				// Each row is validated and attached before any is stored. Rows go straight into
 				// InnerList, which raises no per-row completion callbacks, so the owner hears of
 				// the change once for the whole range.
-				foreach (TimeScaleRow row in value)
+				try
 				{
-					OnValidate(row);
-					OnInsert(k, row);
-					k++;
+					foreach (TimeScaleRow row in value)
+					{
+						OnValidate(row);
+						OnInsert(k, row);
+						k++;
+					}
+				}
+				catch
+				{
+					for (int i = 0; i < k; i++)
+					{
+						value[i].SetTimeScale(null);
+					}
+					throw;
 				}
 				this.InnerList.AddRange(value);
 				OnCollectionChanged();
