@@ -213,8 +213,8 @@ namespace ILOG.Views.Gantt.Windows.Forms
             get { return _timeMargin; }
             set
             {
-                // This checks the current margin, not the incoming value.
-                if (_timeMargin < 0)
+                // This checks the incoming value.
+                if (value < 0)
                     throw new ArgumentOutOfRangeException(
                         "value",
                         "Cannot set a negative margin !");
@@ -239,8 +239,8 @@ namespace ILOG.Views.Gantt.Windows.Forms
             get { return _smallIncrement; }
             set
             {
-                // This checks the current increment, not the incoming value.
-                if (_smallIncrement < 0)
+                // This checks the incoming value.
+                if (value < 0)
                     throw new ArgumentOutOfRangeException(
                         "value",
                         "Cannot set a negative increment !");
