@@ -988,14 +988,14 @@ namespace ILOG.Views.Gantt {
                     Period p = (Period)_periods[i];
                     DateTime date = time.Date;
                     if (date < p.StartDate) {
-                        return false;
+                        continue;
                     }
                     if (p.IsWorking) {
                         if (date > p.StartDate) {
                             return true;
                         }
                         // On a period's first day, only an interval starting at or before time's
-                        // time of day counts.
+                        // time of day counts; otherwise earlier periods are scanned.
                         long ticks = (time - date).Ticks;
                         int n = p.WorkingTimes.Count;
                         for (int j = n - 1; j >= 0; j--) {
@@ -1004,7 +1004,6 @@ namespace ILOG.Views.Gantt {
                                 return true;
                             }
                         }
-                        return false;
                     }
                 }
                 return false;
