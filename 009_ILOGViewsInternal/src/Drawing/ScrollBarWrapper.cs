@@ -79,10 +79,11 @@ namespace ILOG.Views.Internal.Drawing
             Rectangle arrow1;
             Rectangle track, slider, arrow2;
             ComputeBBox(out arrow1, out track, out slider, out arrow2);
+            bool mirrored = _sb is HScrollBar && _sb.RightToLeft == RightToLeft.Yes;
             if (arrow1.Contains(pt))
-                return ScrollEventType.SmallDecrement;
+                return mirrored ? ScrollEventType.SmallIncrement : ScrollEventType.SmallDecrement;
             if (arrow2.Contains(pt))
-                return ScrollEventType.SmallIncrement;
+                return mirrored ? ScrollEventType.SmallDecrement : ScrollEventType.SmallIncrement;
             if (slider.Contains(pt))
             {
                 return ScrollEventType.ThumbTrack;
@@ -90,7 +91,7 @@ namespace ILOG.Views.Internal.Drawing
             if (track.Contains(pt))
             {
                 // The side of the thumb that was clicked picks the direction of a page step.
-                if (_sb is HScrollBar && pt.X < slider.X ||
+                if (_sb is HScrollBar && (pt.X < slider.X) != mirrored ||
                     _sb is VScrollBar && pt.Y < slider.Y)
                     return ScrollEventType.LargeDecrement;
                 else
