@@ -97,7 +97,7 @@ namespace ILOG.Views.Internal.Expressions
 		{
 			object self = Instance;
 			// "this" in any letter case yields the instance itself instead of a property.
-			if (property.ToUpper() == "THIS") {
+			if (property.ToUpperInvariant() == "THIS") {
 				value = self;
 				return true;
 			}
