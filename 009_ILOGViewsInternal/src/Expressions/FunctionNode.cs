@@ -51,7 +51,7 @@ namespace ILOG.Views.Internal.Expressions
 
     public Type NodeType
     {
-      get { return _function.GetNodeType(); }
+      get { return _function != null ? _function.GetNodeType() : typeof(object); }
     }
 
     public bool IsConstant
