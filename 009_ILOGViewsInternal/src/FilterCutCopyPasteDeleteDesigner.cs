@@ -46,6 +46,7 @@ namespace ILOG.Views.Internal
                 _selectionService = null;
                 _behaviorService = null;
             }
+            base.Dispose( disposing );
         }
 
         /// <summary>
