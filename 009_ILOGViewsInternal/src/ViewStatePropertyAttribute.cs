@@ -59,10 +59,10 @@ namespace ILOG.Views.Internal
     }
     public ViewStatePropertyAttribute(string converterTypeName, string typeName)
     {
-      // String names are upper-cased with the invariant culture, while Type overloads keep the
+      // String names are kept as given, just as Type overloads keep the
       // exact assembly-qualified name.
-      _converterTypeName = converterTypeName.ToUpper(CultureInfo.InvariantCulture);
-      _typeName = typeName.ToUpper(CultureInfo.InvariantCulture);
+      _converterTypeName = converterTypeName;
+      _typeName = typeName;
     }
     public ViewStatePropertyAttribute(Type converterType, Type type)
     {
@@ -71,7 +71,7 @@ namespace ILOG.Views.Internal
     }
     public ViewStatePropertyAttribute(string converterTypeName, Type type)
     {
-      _converterTypeName = converterTypeName.ToUpper(CultureInfo.InvariantCulture);
+      _converterTypeName = converterTypeName;
       _typeName = type.AssemblyQualifiedName;
     }
 
