@@ -258,6 +258,8 @@ namespace OBDAVIA.Controls
                     }
 
                     DragDropEffects dropEffect = DragDropEffects.None;
+                    ScheduleSheet sourceSheet = _source;
+                    IGanttModel sourceModel = reservation.GanttModel;
                     try
                     {
                         // Job refreshing stays paused for the whole modal DoDragDrop call. The
@@ -289,10 +291,10 @@ namespace OBDAVIA.Controls
                         // IsInModel check keeps it from being added twice if a drop handler
                         // already re-inserted it.
                         if ((dropEffect & DragDropEffects.Move) != DragDropEffects.Move &&
-                            !_sourceReservation.IsInModel)
-                            _sourceReservation.GanttModel.Reservations.Add(reservation);
+                            !reservation.IsInModel)
+                            sourceModel.Reservations.Add(reservation);
 
-                        _source.Cursor = Cursors.Default;
+                        sourceSheet.Cursor = Cursors.Default;
                         JobMgr.Instance.StartJobRefresh();
                     }
                 }
