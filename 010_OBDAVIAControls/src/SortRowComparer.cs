@@ -87,17 +87,17 @@ namespace OBDAVIA.Controls
                     }
 
                     // handle different types of strings
-                    if ((Properties.ScheduleSettings.Default.SortBy == "ModelMaterialTotalPart") ||
-                    (Properties.ScheduleSettings.Default.SortBy == "ModelMaterialRemainingPart") ||
-                    (Properties.ScheduleSettings.Default.SortBy == "ModelMaterialRemainingSpool") ||
-                    (Properties.ScheduleSettings.Default.SortBy == "SupportMaterialTotalPart") ||
-                    (Properties.ScheduleSettings.Default.SortBy == "SupportMaterialRemainingPart") ||
-                    (Properties.ScheduleSettings.Default.SortBy == "SupportMaterialRemainingSpool"))
+                    if ((this.sortBy == "ModelMaterialTotalPart") ||
+                    (this.sortBy == "ModelMaterialRemainingPart") ||
+                    (this.sortBy == "ModelMaterialRemainingSpool") ||
+                    (this.sortBy == "SupportMaterialTotalPart") ||
+                    (this.sortBy == "SupportMaterialRemainingPart") ||
+                    (this.sortBy == "SupportMaterialRemainingSpool"))
                 {
                     this.numSort = NumType.Volume;
                 }
-                else if ((Properties.ScheduleSettings.Default.SortBy == "TimeRemaining") ||
-                    (Properties.ScheduleSettings.Default.SortBy == "ElapsedTime"))
+                else if ((this.sortBy == "TimeRemaining") ||
+                    (this.sortBy == "ElapsedTime"))
                 {
                     this.numSort = NumType.Duration;
                 }
@@ -120,7 +120,7 @@ namespace OBDAVIA.Controls
                 }
                 else
                 {
-                    result = cmp1.CompareTo(cmp2);
+                    result = string.Compare(cmp1, cmp2);
                 }
                 }
             }
