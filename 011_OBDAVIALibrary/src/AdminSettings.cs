@@ -248,6 +248,7 @@ namespace OBDAVIA.Library
             set
             {
                 workCalendar = value;
+                workingHours = new WorkingHours(workCalendar);
                 workCalendar.Changed += new EventHandler(workCalendar_Changed);
                 PropertyHasChanged(WorkCalendarProperty);
             }
