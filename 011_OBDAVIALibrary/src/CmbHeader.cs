@@ -67,8 +67,8 @@ namespace OBDAVIA.Library
 		}
 
 		/// <summary>
-		/// Fills every field from one native call; on an exception the error is only logged, so
-		/// errCode may stay 0 and isOK report true with empty fields.
+		/// Fills every field from one native call; on an exception the error is logged and
+		/// errCode is left nonzero, so isOK reports false.
 		/// </summary>
 		public CmbHeader(string cmbFile)
 		{
@@ -91,6 +91,8 @@ namespace OBDAVIA.Library
 			catch(Exception e)
 			{
                 Log.Write(String.Format("Exception opening cmb file: [{0}] excption: {1}", fileName, e.Message));
+				if (errCode == 0)
+					errCode = -1;
 				
 			}
 		}
