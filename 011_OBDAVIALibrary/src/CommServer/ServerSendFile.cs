@@ -11,6 +11,8 @@ namespace OBDAVIA.Library.CommServer {
 
         public override bool ProcessFileRequest() {
             bool bResult = false;
+            string tmpFilename = "";
+            bool bFileReceived = false;
             try {
                 
                 string fileName = ReceiveString();
@@ -27,8 +29,6 @@ namespace OBDAVIA.Library.CommServer {
                 if (int.TryParse(fileSizeString, out iFileSize) == false) {
                     return false;
                 }
-
-                string tmpFilename = "";
 
                 DriveInfo di = new DriveInfo(Path.GetPathRoot(Path.GetTempPath()));
                 if (1 <= iFileSize && iFileSize <= di.AvailableFreeSpace) {
@@ -81,8 +81,10 @@ namespace OBDAVIA.Library.CommServer {
                     bResult = (1 <= iFileSize1 && iFileSize1 <= di.AvailableFreeSpace);
                     if (bResult)
                         bResult = SendString(SocketConstants.CmdOK);
-                    else
-                        bResult = SendString(SocketConstants.CmdError);
+                    else {
+                        SendString(SocketConstants.CmdError);
+                        return false;
+                    }
                     if (!(bResult))
                         return false;
 
@@ -91,6 +93,7 @@ namespace OBDAVIA.Library.CommServer {
                         _trace.TraceEvent(TraceEventType.Error, 1, "OBDAVIA: SocketFileServer 15: Failure to get entire file. Read: " + iBytesRead + " Expected: " + iFileSize1);
                         bResult = false;
                     }
+                    bFileReceived = true;
                 }
 
                 // Only send back our acknowledgement after the stream has been closed.
@@ -140,6 +143,11 @@ namespace OBDAVIA.Library.CommServer {
             catch (Exception ex) {
                 bResult = false;
                 _trace.TraceEvent(TraceEventType.Critical, 1, "OBDAVIA: Exception: " + ex.Message + ex.StackTrace);
+            }
+            finally {
+                if (!bFileReceived && !string.Equals(tmpFilename, "")) {
+                    File.Delete(tmpFilename);
+                }
             }
 
             return bResult;
