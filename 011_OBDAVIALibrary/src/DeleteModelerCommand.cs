@@ -53,9 +53,9 @@ namespace OBDAVIA.Library
       for (int i = 0; i < modelers.Count; ++i)
       {
         ModelServerTypes.Modeler thismodeler = modelers.GetByIndex(i);
-        // Matches on name or IP, so the first entry sharing either is removed, which may not be
-        // the one with this name; the membership below is still looked up by the given name.
-        if (thismodeler.Name == modeler.Name || thismodeler.IPAddress == modeler.IPAddress)
+        // Matches on name only, so the entry removed is the one whose membership is looked up
+        // below by the given name.
+        if (thismodeler.Name == modeler.Name)
         {
           // Removing inside the loop is allowed only because of the break below, which stops
           // iteration over the shifted indexes.
