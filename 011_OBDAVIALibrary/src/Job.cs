@@ -695,6 +695,7 @@ namespace OBDAVIA.Library
                 this.userID = from.UserID;
                 this.userName = from.userName;
                 this.jobFileID = from.JobFileID;
+                this.jobFile = from.JobFile;
                 this.queueID = from.QueueID;
                 this.jobOwner = from.OwnerName;
                 this.jobName = from.Name;
