@@ -333,16 +333,21 @@ namespace OBDAVIA.Library
         }
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The result must be an int. Zero means Downloaded, and any other value means
-            // FailedToDownload.
-            downloadState = (int)e.Result == 0 ? Job.DownloadStates.Downloaded : Job.DownloadStates.FailedToDownload;
-            JobDB.JobDownloaded(jobID, downloadState);
-            OBDAVIA.Utilities.Logging.Log.Write(OBDAVIA.Utilities.Logging.LogLevel.Trace, "JobDownloaded" + ((int)e.Result == 0 ? " success" : string.Format("fail:[{0}]", (int)e.Result)));
+            try
+            {
+                // The result must be an int. Zero means Downloaded, and any other value means
+                // FailedToDownload.
+                downloadState = (int)e.Result == 0 ? Job.DownloadStates.Downloaded : Job.DownloadStates.FailedToDownload;
+                JobDB.JobDownloaded(jobID, downloadState);
+                OBDAVIA.Utilities.Logging.Log.Write(OBDAVIA.Utilities.Logging.LogLevel.Trace, "JobDownloaded" + ((int)e.Result == 0 ? " success" : string.Format("fail:[{0}]", (int)e.Result)));
 
-            ModelerMgr.Instance.UpdateModelerNow(modeler.Name);
-
-            // Must be called on every path, or DataPortal_Execute waits forever.
-            doneEvent.Set();
+                ModelerMgr.Instance.UpdateModelerNow(modeler.Name);
+            }
+            finally
+            {
+                // Must be called on every path, or DataPortal_Execute waits forever.
+                doneEvent.Set();
+            }
         }
     }
 }
