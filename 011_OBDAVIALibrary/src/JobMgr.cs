@@ -27,6 +27,7 @@ namespace OBDAVIA.Library
 
         private System.Timers.Timer jobRefreshTimer = new System.Timers.Timer();
         private System.Timers.Timer jobMasterRefreshTimer = new System.Timers.Timer();
+        private bool jobRefreshStopped = false;
 
         public static readonly JobMgr Instance = new JobMgr();
 
@@ -198,13 +199,14 @@ namespace OBDAVIA.Library
             if (!jobRefreshTimer.Enabled)
             {
                 Interlocked.Exchange(ref syncPoint, 0);
+                jobRefreshStopped = false;
                 jobRefreshTimer.Enabled = true;
             }
         }
 
         public void StopJobRefresh()
         {
-            if (!jobRefreshTimer.Enabled)
+            if (jobRefreshStopped)
                 return;
 
             jobRefreshTimer.Enabled = false;
@@ -215,6 +217,9 @@ namespace OBDAVIA.Library
                 // Do synchronization yields until access is granted.
                 Thread.Sleep(0);
             }
+            // A tick that was running when the stop began rearms the timer as it ends.
+            jobRefreshTimer.Enabled = false;
+            jobRefreshStopped = true;
         }
 
         public void StartJobMasterRefresh()
