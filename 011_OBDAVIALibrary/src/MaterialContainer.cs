@@ -277,9 +277,9 @@ namespace OBDAVIA.Library {
         protected override void DataPortal_Create() {
             BusinessRules.CheckRules();
 
-            // After this a created container reads as old, so the list's update loop sends it to
-            // Update rather than Insert, and only once a property has changed.
-            MarkOld();
+            // After this a created container reads as new, so the list's update loop sends it to
+            // Insert rather than Update.
+            MarkNew();
         }
         
         //manages database operations.
