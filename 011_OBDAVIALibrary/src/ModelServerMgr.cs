@@ -113,19 +113,19 @@ namespace OBDAVIA.Library
 		}
 		
 		/// <summary>
-		/// With an existing status object only the event handler is attached; otherwise a new
-		/// connection is made. The cached-status request then runs in both cases.
+		/// With an existing status object from elsewhere only the event handler is attached; with no
+		/// status object a new connection is made. The cached-status request then runs in all cases.
 		/// </summary>
 		public void StartStatusCollection()
 		{
 			try 
 			{
                 ModelerDB.ClearModelerStatus();
-				if (modelStatus != null)
+				if (modelStatus != null && modelWinService == null)
 				{
 					AttachToModelServer();
 				}
-				else
+				else if (modelStatus == null)
 				{
 					InitModelServer();
 				}
@@ -264,14 +264,22 @@ namespace OBDAVIA.Library
 		public void StopStatusCollection()
 		{
 			modelerUpdateTimer.Stop();
-            if (modelStatus != null)
+			// modelWinService is set only by ConnectToModelServer, so it is null for a status
+			// object handed in through IStatus. Its owner stops and disposes that one; only this
+			// manager's handler comes off, and the next start attaches it again.
+			if (modelStatus != null && modelWinService == null)
+			{
+				modelStatus.ModelerStatusEvent -= new ModelerStatusHandler(OnModelerStatus);
+				existingStatus = false;
+			}
+            else if (modelStatus != null)
 			{
 				modelStatus.UnsubscribeSynch();
-				// modelWinService is set only by ConnectToModelServer, so after attaching to an
-				// existing status object it is null here.
 				modelWinService.StopStatusDLL();
 				
 				modelStatus.Dispose();
+				modelStatus = null;
+				modelWinService = null;
             }
 		}
 
