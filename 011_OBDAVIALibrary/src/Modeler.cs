@@ -169,8 +169,7 @@ namespace OBDAVIA.Library
 		}
 
 		/// <summary>
-		/// Unlike HasWarnings, this reads Queue[0] without checking the count, so it assumes the
-		/// queue holds at least one item whenever the explanation is not a WARNING.
+		/// Like HasWarnings, this reads Queue[0] only when the queue is not empty.
 		/// </summary>
 		public string Warnings
 		{
@@ -179,7 +178,7 @@ namespace OBDAVIA.Library
 				string sWarning = string.Empty;
 				if (modelerStatus.ExplanationType.StartsWith("WARNING"))
 					sWarning += modelerStatus.CurrentJob.jobName + " " + modelerStatus.Explanation;
-				else
+				else if (modelerStatus.Queue.Count > 0)
 				{
 					ModelerStatus.QueueItemRow partStatus = modelerStatus.Queue[0];
 					if (partStatus.warning.Length > 0)
@@ -190,7 +189,8 @@ namespace OBDAVIA.Library
 		}
 
 		/// <summary>
-		/// Same rule as Warnings but without the job name prefix. It also reads Queue[0] unguarded.
+		/// Same rule as Warnings but without the job name prefix. It also reads Queue[0] only when
+		/// the queue is not empty.
 		/// </summary>
 		public string WarningString
 		{
@@ -200,6 +200,8 @@ namespace OBDAVIA.Library
 					return modelerStatus.Explanation;
 				else
 				{
+					if (modelerStatus.Queue.Count == 0)
+						return string.Empty;
 					ModelerStatus.QueueItemRow partStatus = modelerStatus.Queue[0];
 					if (partStatus.warning.Length > 0)
 						return partStatus.warning;
