@@ -196,9 +196,10 @@ namespace OBDAVIA.Library
             // gets its database id.
             ModelerGroupMembership modelerGroupMembership = new ModelerGroupMembership(modelerName, modelerGroupID);
             GetModelerGroupMemberships(true).Add(modelerGroupMembership);
-            // The list's Save result is discarded, so the cached list keeps its pre-save objects.
-            ModelerGroupMemberships.Save();   // It's actually not enough to simply add the membership to the collection as the db can't lookup the ModelerGroupMembershipID fast enough.  But after a save the ModelerGroupMembershipID will come back.
-            return modelerGroupMembership;
+            int membershipIndex = ModelerGroupMemberships.IndexOf(modelerGroupMembership);
+            // Save returns a new list instance, so the cache is replaced with it.
+            modelerGroupMemberships = ModelerGroupMemberships.Save();   // It's actually not enough to simply add the membership to the collection as the db can't lookup the ModelerGroupMembershipID fast enough.  But after a save the ModelerGroupMembershipID will come back.
+            return modelerGroupMemberships[membershipIndex];
         }
 
         // ---------------------------------------------------------- //
@@ -217,7 +218,7 @@ namespace OBDAVIA.Library
         {
             try
             {
-                ModelerGroupMemberships.Save();
+                modelerGroupMemberships = ModelerGroupMemberships.Save();
                 RefreshModelerGroupMemberships();
             }
             catch (Exception exc)
