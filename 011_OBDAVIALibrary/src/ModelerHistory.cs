@@ -102,6 +102,8 @@ namespace OBDAVIA.Library
 			endTime = dr.GetDateTime("EndTime");
 			changed = dr.GetDateTime("Changed");
 			dr.GetBytes("ModelerHistoryLastModified", 0, timestamp, 0, 8);
+			MarkAsChild();
+			MarkOld();
 		}
 	}
 }
