@@ -112,7 +112,7 @@ namespace OBDAVIA.Library
             // The status command is given forward slashes, while the local read below uses the
             // original backslash path.
             string localFile = tmpFileName.Replace('\\', '/');
-            StreamReader config;
+            StreamReader config = null;
             StringBuilder sb = new StringBuilder();
             StringBuilder output = new StringBuilder(200);
             char[] sep = {' '};
@@ -150,6 +150,11 @@ namespace OBDAVIA.Library
                 // "tclass" unchanged.
                 if (modelerType.Equals("tclass")) modelerType = "titanti";
                 return modelerType;
+            }
+            finally
+            {
+                if (config != null) config.Close();
+                if (File.Exists(tmpFileName)) File.Delete(tmpFileName);
             }
             return modelerType;
         }
