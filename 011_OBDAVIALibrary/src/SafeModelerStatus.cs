@@ -65,12 +65,12 @@ namespace OBDAVIA.Library
         }
         
         /// <summary>
-        /// Unlike its neighbours this reads ExtractedStatus without a null check, so it throws when
-        /// the ExtractedStatus table is empty.
+        /// Like its neighbours this falls back to an empty string when the ExtractedStatus table is
+        /// empty.
         /// </summary>
         public string CurrentModelerName
         {
-            get { return ExtractedStatus.currentModeler; }
+            get { return ExtractedStatus != null ? ExtractedStatus.currentModeler : string.Empty; }
         }
 
         public string PartName
