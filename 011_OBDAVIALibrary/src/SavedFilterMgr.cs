@@ -90,9 +90,9 @@ namespace OBDAVIA.Library
             // throws.
             int ownerID = int.Parse(Csla.ApplicationContext.User.Identity.Name);
             SavedFilter savedFilter = new SavedFilter(filterName, filterString, ownerID);
-            // Uses the field directly, so SavedFilters must have been read first. The filter
+            // Goes through SavedFilters, so the list is loaded if needed. The filter
             // reaches the database only on SaveSavedFilters.
-            savedFilters.Add(savedFilter);
+            SavedFilters.Add(savedFilter);
             return savedFilter;
         }
 
