@@ -134,11 +134,11 @@ namespace OBDAVIA.Library
         public UserGroupMembership AddUserGroupMembership(int userID, int userGroupID)
         {
             UserGroupMembership userGroupMembership = new UserGroupMembership(userID, userGroupID);
-            // The list is reloaded first, and then saved at once so the new membership gets its
-            // id.
-            GetUserGroupMemberships(true).Add(userGroupMembership);
-            UserGroupMemberships.Save();   // It's actually not enough to simply add the membership to the collection as the db can't lookup the UserGroupMembershipID fast enough.  But after a save the UserGroupMembershipID will come back.
-            return userGroupMembership;
+            // The membership is added to the cached list, which is then saved at once so the new
+            // membership gets its id.
+            UserGroupMemberships.Add(userGroupMembership);
+            userGroupMemberships = UserGroupMemberships.Save();   // It's actually not enough to simply add the membership to the collection as the db can't lookup the UserGroupMembershipID fast enough.  But after a save the UserGroupMembershipID will come back.
+            return userGroupMemberships[userGroupMemberships.Count - 1];
         }
         public void DeleteUserGroupMembership(UserGroupMembership userGroupMembershipToDelete)
         {
@@ -150,9 +150,8 @@ namespace OBDAVIA.Library
         {
             try
             {
-                // The Save result is not kept, so the cache keeps the instance it had before
-                // saving.
-                UserGroupMemberships.Save();
+                // Save returns a new list instance, which replaces the cached one.
+                userGroupMemberships = UserGroupMemberships.Save();
                 RefreshUserGroupMemberships();
             }
             catch (Exception exc)
