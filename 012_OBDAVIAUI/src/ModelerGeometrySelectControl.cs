@@ -42,7 +42,7 @@ namespace OBDAVIA.UI
                 // Load the displayed modeler
                 if (currentModelerName.Length > 0)
                 {
-                    int idx = cbModelers.FindString(currentModelerName);
+                    int idx = cbModelers.FindStringExact(currentModelerName);
                     if (idx >= 0 && cbModelers.SelectedIndex != idx)
                     {
                         cbModelers.SelectedIndex = idx;

@@ -13,6 +13,12 @@ namespace OBDAVIA.UI
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                // Release the list and unit subscriptions made at load.
+                OBDAVIA.Library.ModelerMgr.Instance.ModelerListUpdatedEvent -= new System.EventHandler(Instance_ModelerListUpdatedEvent);
+                OBDAVIA.UI.Properties.UserOptions.Default.DisplayUnits.UnitChangeEvent -= new commonnet.DisplayUnits.DisplayUnitEventHandler(DisplayUnits_UnitChangeEvent);
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
