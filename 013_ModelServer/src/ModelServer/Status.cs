@@ -701,7 +701,6 @@ namespace ModelServer
             {
                 ModelServerTypes.MSTrace.WriteLine(_trace, TraceEventType.Information, string.Format("MS: [{0}] Status::Dispose releasing status mutex", Convert.ToString(thisThreadId)));
                 StatusWorker.mutStatus.ReleaseMutex();
-                StatusWorker.mutStatus.Close();
                 _timerMutex.Close();
             }
         }   // DoDispose
