@@ -119,7 +119,7 @@ public class StatusWorker : IDisposable
         pvtDoStatus(FileName, ModelerName, ModelerIP, ref CmdResult, ref CmdResultLength);
 
         // Make a copy of the temp file
-        sCopyOfTempFile = CopyOfTempFile(FileName, "GetStatusSynch", "ms6");
+        sCopyOfTempFile = (_statusNotify != null) ? CopyOfTempFile(FileName, "GetStatusSynch", "ms6") : null;
 
         // The listener gets the ms6 copy rather than FileName, so it does not depend on the
         // caller's file.
@@ -154,7 +154,7 @@ public class StatusWorker : IDisposable
                 pvtDoStatus(TempFile, m_ModelerName, m_ModelerIP, ref CmdResult, ref CmdResultLength);
 
                 // Make a copy of the temp file
-                sCopyOfTempFile = CopyOfTempFile(TempFile, "GetStatusAsynch", "ms8");
+                sCopyOfTempFile = ((object)_statusNotify != null) ? CopyOfTempFile(TempFile, "GetStatusAsynch", "ms8") : null;
 
                 // Event handlers get the ms7 file itself, while the remote listener gets the ms8
                 // copy.
