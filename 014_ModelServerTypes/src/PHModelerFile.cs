@@ -255,6 +255,7 @@ namespace ModelServerTypes
           newModelerHwm.JobLogHWM     = oldModelerHwm.JobLogHWM;
           newModelerHwm.LastGotJobLog = oldModelerHwm.LastGotJobLog;
           newModelerHwm.LastGotStatus = oldModelerHwm.LastGotStatus;
+          newModelerHwm.JobLogPending = oldModelerHwm.JobLogPending;
           _phoneHomeJobLogModelers.Remove(oldModelerName.ToUpper());
           _phoneHomeJobLogModelers.Add(newModelerName.ToUpper(), newModelerHwm);
           WritePhoneHomeModelerList(folder);
