@@ -322,18 +322,21 @@ namespace PackingGrid
         public void clearTouchPoints()
         {   
             GoGroup singleGroup;
+            ArrayList groups = new ArrayList();
             GoLayerCollectionObjectEnumerator enumerator = goView1.Document.GetEnumerator();
             if (enumerator.MoveNext())
             {
                 do
                 {
                     singleGroup = enumerator.Current as GoGroup;
-                    if (singleGroup != null)
+                    if (singleGroup != null && !(singleGroup is GoIconicNode))
                     {
-                        goView1.Document.Remove(singleGroup);
+                        groups.Add(singleGroup);
                     }
                 } while (enumerator.MoveNext());
             }
+            foreach (GoGroup g in groups)
+                goView1.Document.Remove(g);
         }
 
         //------------------------------------------------------------------------------
@@ -344,7 +347,7 @@ namespace PackingGrid
             GoGroup group = new GoGroup();
             GoEllipse gellipse;
             int loop;
-            // Every GoGroup is removed first, so any earlier touch points, sheet outline or tab
+            // Every GoGroup other than a part is removed first, so any earlier touch points, sheet outline or tab
             // mask are erased too.
             clearTouchPoints();
             float tempSizingFactor = SizingFactor;
@@ -534,7 +537,7 @@ namespace PackingGrid
             // The label text is the model number, and every lookup by part ID matches on it.
             modelNode.Initialize(null, null, modelNumber.ToString());
             modelNode.Location = loc;
-            modelNode.Editable = true;
+            modelNode.Editable = false;
 
             GoGroup iconicGroup = new GoGroup();
             Brush brush;
@@ -661,6 +664,7 @@ namespace PackingGrid
                     }
                 } while (central_enumerator.MoveNext());
             }
+            _selectionSource = 0;
         }
 
         //------------------------------------------------------------------------------
@@ -696,6 +700,8 @@ namespace PackingGrid
         //------------------------------------------------------------------------------
         public void selectGridNode(string partIDString, bool select)
         {
+            // Selection pushed in from outside is not reported back as a grid selection change.
+            _selectionSource = _SELECT_FROM_STATS;
             GoIconicNode node;
             GoSelection sel = goView1.Selection;
             GoDocument doc = new GoDocument();
@@ -808,7 +814,8 @@ namespace PackingGrid
         {
             // With no source set, the selection change is taken to come from the user in the grid.
             // Only grid-started changes are reported back, so changes made through
-            // removeSelectedModels or removeModelFromGrid do not echo out as selection events.
+            // removeSelectedModels, removeModelFromGrid or selectGridNode do not echo out as
+            // selection events.
             if (_selectionSource == 0)
                 _selectionSource = _SELECT_FROM_GRID;
 

@@ -1331,7 +1331,7 @@ namespace PrinterPacking
 					
 					// Parts are redrawn only after the new scale is in place; otherwise they would
 					// be positioned with the old sizing factor.
-					if (getPackCount() > 0) redrawPack();
+					if (getPackCount() > 0) { redrawPack(); selectGridNode(); }
 				}
 			}
 		}
