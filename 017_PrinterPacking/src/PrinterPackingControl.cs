@@ -1379,7 +1379,7 @@ namespace PrinterPacking
             Module1.doInsightCmd("setGlobal modelerType " + cmbModelerType, sbResults,    sbResults.Capacity);
             Module1.doInsightCmd("setGlobal modelMaterial " + cmbModelMatl, sbResults,    sbResults.Capacity);
             Module1.doInsightCmd("setGlobal supportMaterial " + cmbSupportMatl, sbResults,        sbResults.Capacity);
-            sbCmd.AppendFormat("setGlobal sliceHeight " + String.Format("{0:0.0000#}", cmbSliceHt), new object[0]); 
+            sbCmd.AppendFormat("setGlobal sliceHeight " + String.Format(CultureInfo.InvariantCulture, "{0:0.0000#}", cmbSliceHt), new object[0]); 
             Module1.doInsightCmd(sbCmd.ToString(), sbResults, sbResults.Capacity);
             Module1.doInsightCmd("confirmModelerSetup dontCheck", sbResults, sbResults.Capacity);
 			
