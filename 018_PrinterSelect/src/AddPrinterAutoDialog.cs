@@ -452,10 +452,13 @@ namespace PrinterSelect
 
                 try {
                     m_ModelerList.GetDeviceInfo(sDevice, ref sIPAddress, ref sModel, ref sSerialNumber);                    
-                    // Unlike pvtDoGetModelers, this path adds the device without checking
-                    // pvtValidModelerType, so any UDN is listed.
+                    // As in pvtDoGetModelers, a device whose type pvtValidModelerType rejects is
+                    // not listed.
                     ListViewItem lvi = new ListViewItem(sDevice);
                     string sInternalType = pvtTypeFromUDN(sDevice);
+                    if (!pvtValidModelerType(sInternalType)) {
+                        return;
+                    }
                     string sFriendlyType = pvtFriendlyTypeFromUDN(sDevice);
 					lvi.SubItems.Add(sFriendlyType);
    
