@@ -1131,11 +1131,11 @@ namespace PrinterSelect
                         else
                         {
                             // If _sCurrentModelerName names no row, lviCurrent is null here and
-                            // the next line throws.
+                            // the current address, type and UDN are taken as empty.
                             ListViewItem lviCurrent = pvtListViewGetByName(_sCurrentModelerName);
-                            string sCurrentIPAddress = lviCurrent.SubItems[10].Text;
-                            string sCurrentType = lviCurrent.SubItems[1].Text;
-                            string sCurrentUDN = lviCurrent.SubItems[11].Text;
+                            string sCurrentIPAddress = (lviCurrent != null) ? lviCurrent.SubItems[10].Text : "";
+                            string sCurrentType = (lviCurrent != null) ? lviCurrent.SubItems[1].Text : "";
+                            string sCurrentUDN = (lviCurrent != null) ? lviCurrent.SubItems[11].Text : "";
                             if (_sCurrentModelerName.Equals(edMod.Name) || sCurrentIPAddress.Equals(edMod.IPAddress))
                             {
                                 // When the edit takes over the current printer's name or address,
