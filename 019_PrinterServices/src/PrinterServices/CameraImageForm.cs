@@ -56,6 +56,7 @@ namespace PrinterServices
             Bitmap image = (Bitmap) this.picBoxImage.Image;
             if (image != null)
             {
+                this.picBoxImage.Image = null;
                 image.Dispose();
             }
             e.Cancel = true;
@@ -151,6 +152,7 @@ namespace PrinterServices
                 Bitmap image = (Bitmap) this.picBoxImage.Image;
                 if (image != null)
                 {
+                    this.picBoxImage.Image = null;
                     image.Dispose();
                 }
                 // The snapshot is copied to tmpZoom.jpg in the same folder and loaded from the
