@@ -120,8 +120,8 @@ namespace PrinterServices
 
         /// <summary>
         /// Returns "Etc/GMT" when zones were never loaded or the map is empty. A zone not in the
-        /// map falls back to the whole hours of its base offset: +5:30 gives "Etc/GMT+5", -3:00
-        /// gives "Etc/GMT-3" (the number carries its own sign), and 0 gives "Etc/GMT0".
+        /// map falls back to the whole hours of its base offset: +5:30 gives "Etc/GMT-5", -3:00
+        /// gives "Etc/GMT+3" (Olson Etc names invert the sign), and 0 gives "Etc/GMT0".
         /// </summary>
         public string NewOlsonTimeZone
         {
@@ -134,24 +134,24 @@ namespace PrinterServices
                     Dictionary<string, string> map = _tzMap;
                     if (map != null && map.Count > 0)
                     {
-                        var tz = _tzCollection[cbTimeZones.SelectedIndex];
+                        var tz = cbTimeZones.SelectedIndex >= 0 ? _tzCollection[cbTimeZones.SelectedIndex] : TimeZoneInfo.Local;
 
                         {
-                            // Lookup is by StandardName, not by Id or DisplayName.
-                            if (_tzMap.ContainsKey(tz.StandardName))
+                            // Lookup is by Id, not by StandardName or DisplayName.
+                            if (_tzMap.ContainsKey(tz.Id))
                             {
-                                return _tzMap[tz.StandardName];
+                                return _tzMap[tz.Id];
                             }
                             else
                             {
                                 var diff = tz.BaseUtcOffset;
                                 if (diff.Hours > 0)
                                 {
-                                    return String.Format("Etc/GMT+{0}",diff.Hours);
+                                    return String.Format("Etc/GMT-{0}",diff.Hours);
                                 }
                                 else
                                 {
-                                    return String.Format("Etc/GMT{0}",diff.Hours);
+                                    return String.Format("Etc/GMT{0}{1}", diff.Hours < 0 ? "+" : "", -diff.Hours);
                                 }
                             }
                         }
