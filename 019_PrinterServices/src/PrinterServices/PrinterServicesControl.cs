@@ -766,7 +766,7 @@ namespace PrinterServices
                                }
                                if (cassetteRow.Table.Columns.Contains("remainingMatl"))
                                {
-                                   volRemaining[index] = double.Parse(cassetteRow["remainingMatl"].ToString());
+                                   volRemaining[index] = double.Parse(cassetteRow["remainingMatl"].ToString(), CultureInfo.InvariantCulture);
                                }
 
                                // note the readyness matters. if not loaded neither the material type or the remaining
@@ -1113,9 +1113,9 @@ namespace PrinterServices
                    return strArchivedFileValue;
                }
 
-               // The row is taken by index from the underlying table, not from the view, so this
-               // relies on the view keeping the table's row order.
-               System.Data.DataRow rowAtPoint = datatable.Rows[this.dgJobLog.SelectedRowIndex];
+               // The row is taken by index from the view, so it follows the order shown in the
+               // grid, including any sorting.
+               System.Data.DataRow rowAtPoint = dvHistData[this.dgJobLog.SelectedRowIndex].Row;
                if (null == rowAtPoint)
                {
                    strArchivedFileValue = strClosedPathName;
@@ -2390,15 +2390,14 @@ namespace PrinterServices
         /// </summary>
        private void bcDetailedJobReport_Click(object sender, System.EventArgs e)
        {
+           if (!ButtonPanelControl._buttons.BlockGui(true))
+           {
+               // BlockGui(true) returns false when another operation already holds the panel.
+               // In that case the panel is left to that operation.
+               return;
+           }
            try
            {
-               if (!ButtonPanelControl._buttons.BlockGui(true))
-               {
-                   // BlockGui(true) returns false when another operation already holds the panel.
-                   // In that case the finally block below still releases the panel.
-                   return; // finally block below will restore button panel
-               }
-
                if (TestInvalidModelerState(_modelerInfo.ModelerState) == true)
                {
                    ButtonPanelControl._buttons.BlockGui(false);
