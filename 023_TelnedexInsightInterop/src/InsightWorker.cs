@@ -249,7 +249,7 @@ namespace Telnedex.Insight.Interop
 
             // On error the result stays empty, and the exception travels in the completed args.
             string result = "";
-            if (e.Error == null)
+            if (e.Error == null && e.Result != null)
             {
                 InsightWork workItem = (InsightWork)e.Result;
                 Trace.WriteLine(string.Format("- In InsightWorker.bgInsightCommandWorker_RunWorkerCompleted, cmd=[{0}], result=[{1}]", workItem.Command, workItem.CmdResult));
@@ -274,7 +274,7 @@ namespace Telnedex.Insight.Interop
             this.asyncOp.PostOperationCompleted(this.doInsightCommandCompletedDelegate,
                                             new DoInsightCommandCompletedEventArgs(result, e.Error, this.operState.InCanceledState, this.asyncOp.UserSuppliedState));
 
-            Trace.WriteLine(string.Format("<= InsightWorker.bgInsightCommandWorker_RunWorkerCompleted for {0}", this.asyncOp.UserSuppliedState.ToString()));
+            Trace.WriteLine(string.Format("<= InsightWorker.bgInsightCommandWorker_RunWorkerCompleted for {0}", this.asyncOp.UserSuppliedState));
         }
 
         /// <summary>
