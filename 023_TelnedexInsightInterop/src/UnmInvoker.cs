@@ -111,13 +111,13 @@ namespace Telnedex.Insight.Interop
                     lastErrorMsg = this.GetString("lastErrorMsg").Trim();
                     if (lastErrorMsg != "")
                     {
-                        throw UnmException.Parse(lastErrorMsg, this.SourceDLL);
+                        throw (Exception)UnmException.Parse(lastErrorMsg, this.SourceDLL) ?? new ApplicationException(lastErrorMsg);
                     }
 
                     unmHiddenCmdErrMsg = this.GetString("unmHiddenCmdErrMsg").Trim();
                     if (unmHiddenCmdErrMsg != "")
                     {
-                        throw UnmException.Parse(unmHiddenCmdErrMsg, this.SourceDLL);
+                        throw (Exception)UnmException.Parse(unmHiddenCmdErrMsg, this.SourceDLL) ?? new ApplicationException(unmHiddenCmdErrMsg);
                     }
                 }
             }
@@ -128,7 +128,7 @@ namespace Telnedex.Insight.Interop
                 if (tex.InnerException.GetType() == typeof(System.Runtime.InteropServices.SEHException))
                 {
                     String unmResultMsg = this.GetString("unmExceptionMsg");
-                    throw UnmException.Parse(unmResultMsg, this.SourceDLL);
+                    throw (Exception)UnmException.Parse(unmResultMsg, this.SourceDLL) ?? new ApplicationException(unmResultMsg, tex.InnerException);
                 }
                 this.FatalError = true;
                 throw;
