@@ -140,6 +140,7 @@ namespace Telnedex.Jobs {
             // The job list must hold at least one job, because jobList[0] is started at the end of
             // this method.
             processingInProgress = true;
+            filesCleanedUp = false;
 
             // Initialize ProcHist and write the first tables
             JobProcHistory.StartProcHist(printOptions, printer, phParts, phPacks, doDebug);
@@ -451,8 +452,8 @@ namespace Telnedex.Jobs {
 
         #region File cleanup
         private static void FileCleanupAllTempFiles() {
-            // filesCleanedUp is cleared only in InitializeFileCleanupFlags, which only the static
-            // constructor calls. After one full cleanup, later calls skip the work.
+            // filesCleanedUp is cleared in InitializeFileCleanupFlags and at the start of each
+            // ProcessJobs run. After one full cleanup, later calls in the same run skip the work.
             if (!filesCleanedUp) {
                 // An exception in any step skips the rest and leaves filesCleanedUp false, so a
                 // later call tries again.
