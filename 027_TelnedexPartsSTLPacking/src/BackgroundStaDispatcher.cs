@@ -24,6 +24,7 @@ namespace Telnedex.Parts.STLPacking
                 _dispatcher.UnhandledException += delegate (object sender, DispatcherUnhandledExceptionEventArgs e)
                 {
                     Trace.WriteLine($"*** Exception in BackgroundStaDispatcher. {e}");
+                    e.Handled = true;
                 };
                 dispatcherReadyEvent.Set();
 
