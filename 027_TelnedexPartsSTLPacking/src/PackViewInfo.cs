@@ -115,6 +115,7 @@ namespace Telnedex.Parts.STLPacking
         public PackViewInfo(BuildEnvelope benv)
         {
             InitializeTransforms();
+            buildEnvelope = benv;
             // benv must be non-null because its dimensions are read directly.
             InitializeLighting(benv);
         }
