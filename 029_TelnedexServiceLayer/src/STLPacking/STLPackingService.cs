@@ -53,9 +53,8 @@ namespace Telnedex.ServiceLayer.STLPacking
             pack = packedParts.PackList[0];
             viewpoint = Viewpoint.GetViewpointRelativeToBoundingBox(benv.Width, benv.Depth, benv.Height);
 
-            // Runs on every new session, so each call adds another set of relay handlers to
-            // JobProcessor; after two sessions each JobProcessor event reaches subscribers of this
-            // service twice.
+            // Runs on every new session, but the relay handlers are attached to JobProcessor only
+            // once per service instance.
             AttachProcessJobHandlers();
 
             return packedParts;
@@ -123,6 +122,8 @@ namespace Telnedex.ServiceLayer.STLPacking
         public event ProcessingStartedEventHandler ProcessingStarted;
 
         #region private
+        private bool processJobHandlersAttached;
+
         /// <summary>
         /// Each lambda re-raises the JobProcessor event with this service as sender, so handlers
         /// see the service instead of JobProcessor. The null check skips forwarding when nobody has
@@ -130,6 +131,12 @@ namespace Telnedex.ServiceLayer.STLPacking
         /// </summary>
         private void AttachProcessJobHandlers()
         {
+            if (processJobHandlersAttached)
+            {
+                return;
+            }
+            processJobHandlersAttached = true;
+
             JobProcessor.JobProcessingCompleted += new JobProcessingEventHandler((sender, e) =>
             {
                 if (JobProcessingCompleted != null)
