@@ -489,6 +489,9 @@ namespace Telnedex.ServiceTypes.PrinterStatus
                     // EstCompletionDateTime to null, so both are announced with it.
                     OnPropertyChanged(EstCompletionDateTimePropertyName);
                     OnPropertyChanged(TimeRemainingMinsPropertyName);
+                    OnPropertyChanged(ModelMaterialRemainingPropertyName);
+                    OnPropertyChanged(SupportMaterialRemainingPropertyName);
+                    OnPropertyChanged(PctCompleteTimePropertyName);
                 }
             }
         }
@@ -665,10 +668,10 @@ namespace Telnedex.ServiceTypes.PrinterStatus
                 // With a zero estimate, any non-negative elapsed time returns here, so the
                 // division below does not get a zero divisor.
                 if (elapsedBuildTimeMins.Value >= estBuildTimeMins)
-                    return 100;
+                    return 1;
 
                 if (TimeRemainingMins == 0)
-                    return 100;
+                    return 1;
 
                 // Integer fields are cast before dividing so the result keeps its fraction. An
                 // elapsed 30 of an estimate 120 gives 0.25, not 0.
@@ -686,7 +689,7 @@ namespace Telnedex.ServiceTypes.PrinterStatus
                     return 0;
 
                 if (currentLayer.Value >= totalLayers)
-                    return 100;
+                    return 1;
 
                 // Layer 150 of 600 gives 0.25.
                 return ((double)currentLayer.Value / (double)totalLayers.Value);
@@ -703,7 +706,7 @@ namespace Telnedex.ServiceTypes.PrinterStatus
                     return 0;
 
                 if (modelMaterialConsumed.Value >= estModelMaterialVol)
-                    return 100;
+                    return 1;
 
                 return (modelMaterialConsumed.Value / estModelMaterialVol);
             }
@@ -719,7 +722,7 @@ namespace Telnedex.ServiceTypes.PrinterStatus
                     return 0;
 
                 if (supportMaterialConsumed.Value >= estSupportMaterialVol)
-                    return 100;
+                    return 1;
 
                 return (supportMaterialConsumed.Value / estSupportMaterialVol);
             }
