@@ -885,6 +885,7 @@ namespace Telnedex.ServiceTypes.PrinterStatus
         /// <summary>
         /// Support material capacity, stored in internal units (cubic inches).
         /// </summary>
+        [DataMember]
         public double SupportMaterialCapacity
         {
             get
@@ -908,6 +909,7 @@ namespace Telnedex.ServiceTypes.PrinterStatus
         /// <summary>
         /// Support material remaining, stored in internal units (cubic inches).
         /// </summary>
+        [DataMember]
         public double SupportMaterialRemaining
         {
             get
@@ -2054,13 +2056,15 @@ namespace Telnedex.ServiceTypes.PrinterStatus
                 // A null Printer stays null in the copy.
                 psiCopy.Printer = Printer.DeepCopyWithoutGender();
             }
-            for (int i = 0; i < psiCopy.Cassettes.Count; i++)
+            psiCopy.cassettes = new ObservableCollection<CassetteItem>();
+            for (int i = 0; i < Cassettes.Count; i++)
             {
-                psiCopy.Cassettes[i] = Cassettes[i].DeepCopy();
+                psiCopy.cassettes.Add(Cassettes[i].DeepCopy());
             }
-            for (int i = 0; i < psiCopy.Queue.Count; i++)
+            psiCopy.queue = new ObservableCollection<JobItem>();
+            for (int i = 0; i < Queue.Count; i++)
             {
-                psiCopy.Queue[i] = Queue[i].DeepCopy();
+                psiCopy.queue.Add(Queue[i].DeepCopy());
             }
             if (CurrentJob != null)
             {
