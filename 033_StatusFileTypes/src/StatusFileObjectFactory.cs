@@ -38,7 +38,7 @@ namespace StatusFileTypes
                 //  Each "set machineStatus(name) { body };" section
                 //  becomes one match object.
                 //
-                Regex _regex = new Regex(@"[\s]*set[\s]+machineStatus\((?<ArrayName>(\w)+)\)[\s]+[\{](?<ArrayBody>([\s\w\S\p{P}\p{M}]*?))[\}\s*][;]",
+                Regex _regex = new Regex(@"[\s]*set[\s]+machineStatus\((?<ArrayName>(\w)+)\)[\s]+[\{](?<ArrayBody>([\s\w\S\p{P}\p{M}]*?))[\}][\s]*[;]",
                     RegexOptions.Multiline | RegexOptions.CultureInvariant);
 
                 _matches = _regex.Matches(_sStatusFull);
