@@ -456,7 +456,7 @@ namespace ILOG.Views.Internal.Expressions
 
     protected virtual IEvaluationNode ResolveNode(string str)
     {
-      if (str.ToLower().Equals("pi"))
+      if (str.ToLowerInvariant().Equals("pi"))
         return new ConstantNode(Math.PI);
       if (str.ToLower().Equals("true"))
         return new ConstantNode(true);
