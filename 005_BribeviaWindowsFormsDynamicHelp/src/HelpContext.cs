@@ -171,8 +171,8 @@ namespace Bribevia.Windows.Forms.DynamicHelp
 
         /// <summary>
         /// Replaces all keywords, attributes and links, so collections taken before the call no
-        /// longer belong to this context. Any child node that is not an element, such as a comment
-        /// or text, throws InvalidCastException in the foreach.
+        /// longer belong to this context. Child nodes that are not elements, such as comments or
+        /// text, are skipped.
         /// </summary>
         protected internal virtual bool Load(XmlElement element)
         {
@@ -182,12 +182,12 @@ namespace Bribevia.Windows.Forms.DynamicHelp
             // GetAttribute returns an empty string for an absent attribute, so a missing Name
             // becomes "".
             mName = element.GetAttribute("Name");
-            foreach (XmlElement childElement in element.ChildNodes)
+            foreach (XmlElement childElement in element.SelectNodes("*"))
             {
                 string elementName = childElement.Name.ToLower(CultureInfo.InvariantCulture);
                 if (elementName == "keywords")
                 {
-                    foreach (XmlElement keywordElement in childElement.ChildNodes)
+                    foreach (XmlElement keywordElement in childElement.SelectNodes("*"))
                     {
                         // A repeated keyword name throws from Add, unless that collection accepts
                         // duplicates.
@@ -196,7 +196,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp
                 }
                 else if (elementName == "attributes")
                 {
-                    foreach (XmlElement attributeElement in childElement.ChildNodes)
+                    foreach (XmlElement attributeElement in childElement.SelectNodes("*"))
                     {
                         // A repeated attribute name throws ArgumentException, which ends the load
                         // partway through.
@@ -205,7 +205,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp
                 }
                 else if (elementName == "links")
                 {
-                    foreach (XmlElement linkElement in childElement.ChildNodes)
+                    foreach (XmlElement linkElement in childElement.SelectNodes("*"))
                     {
                         Link link = new Link();
                         // ID, LinkType and TopicID are read only when present, so the defaults of
