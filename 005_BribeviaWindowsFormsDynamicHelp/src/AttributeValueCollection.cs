@@ -114,14 +114,15 @@ namespace Bribevia.Windows.Forms.DynamicHelp
             }
         }
 
-        /// <summary>
-        /// The key is not checked here, so Insert can bring in a duplicate name.
-        /// </summary>
         public void Insert(int index, AttributeValue item)
         {
             if (item == null)
             {
                 throw new ArgumentNullException("item");
+            }
+            if (this.IndexOfKey(item.Name) != -1)
+            {
+                throw new ArgumentException(My.Resources.Resources.errorKeyIsNotUnique, "item");
             }
             try
             {
