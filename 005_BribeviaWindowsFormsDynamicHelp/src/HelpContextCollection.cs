@@ -98,6 +98,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp
 		{
 			if ( item == null)
 				throw new System.ArgumentNullException("item");
+			// check for unique key
+			if (IndexOfKey(item.Name) != -1)
+				throw new System.ArgumentException(My.Resources.Resources.errorKeyIsNotUnique, "item");
 			try
 			{
                 InnerList.Insert(index, item);
