@@ -76,11 +76,11 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			}
 		}
 		
-		/// <summary>
-		/// Unlike Add, this does no name check, so it can bring in a duplicate name.
-		/// </summary>
 		public void Insert(int index, LinkGroup item) {
 			if (item == null) throw new ArgumentNullException("item");
+			if (IndexOfKey(item.Name) != -1) {
+				throw new ArgumentException(My.Resources.Resources.errorKeyIsNotUnique, "item");
+			}
 			try {
 				InnerList.Insert(index, item);
 				item.SetParent(this);
