@@ -65,5 +65,23 @@ namespace Tests.commonnet
             Assert.Contains(";Owner=", Order(grid));
             Assert.EndsWith(";EstTime=50;", Order(grid));
         }
+
+        // Stored settings that repeat a column or hold a width that is not a number must not
+        // take the columns away from the grid.
+        [Fact]
+        public void BadStoredSettingsKeepEveryColumn()
+        {
+            ConfigDataGrid grid = MakeGrid();
+            ConfigDataGridSettings settings = new ConfigDataGridSettings();
+            settings.ColumnNameList = new ArrayList { "Owner", "Owner", "Job name" };
+            settings.ColumnWidthList = new ArrayList { 10, 20, 30 };
+            grid.ApplySettings(settings);
+            Assert.Equal(3, grid.TableStyles[0].GridColumnStyles.Count);
+
+            settings.ColumnNameList = new ArrayList { "Owner", "Job name", "Time " };
+            settings.ColumnWidthList = new ArrayList { 10, "wide", 30 };
+            Record.Exception(() => grid.ApplySettings(settings));
+            Assert.Equal(3, grid.TableStyles[0].GridColumnStyles.Count);
+        }
     }
 }
