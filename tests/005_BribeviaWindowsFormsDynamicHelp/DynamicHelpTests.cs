@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Bribevia.Windows.Forms.DynamicHelp;
 using Xunit;
 
@@ -76,6 +77,51 @@ namespace Tests.BribeviaWindowsFormsDynamicHelp
                 provider.Host.HelpRequest("http://helplink/pack.htm");
                 Assert.Equal("http://helplink/pack.htm", shown);
             }
+        }
+
+        // Two link groups of the same priority are both shown, in file order.
+        [Fact]
+        public void GroupsOfTheSamePriorityAreBothShown()
+        {
+            File.WriteAllText(file, @"<DynamicHelp>
+  <LinkGroup ID='howto' Title='How to' Priority='1'/>
+  <LinkGroup ID='ref' Title='Reference' Priority='1'/>
+  <Context Name='pack'>
+    <Keywords><Keyword Name='Pack'/></Keywords>
+    <Links>
+      <Link LinkGroup='ref' URL='ref.htm'>Packing reference</Link>
+      <Link LinkGroup='howto' URL='pack.htm'>Packing parts</Link>
+    </Links>
+  </Context>
+</DynamicHelp>");
+            using (var viewer = new Viewer())
+            {
+                viewer.Initialize(new Provider(), file, "app.chm", "C:\\res");
+                string html = viewer.Html(Keys("Pack"), new AttributeValueCollection());
+                int howtoAt = html.IndexOf(">Packing parts</a>");
+                int refAt = html.IndexOf(">Packing reference</a>");
+                Assert.True(howtoAt > 0 && refAt > howtoAt, html);
+            }
+        }
+
+        // Comments in the help file, under the root or inside a context, are skipped.
+        [Fact]
+        public void RuntimeLoadsAFileWithComments()
+        {
+            File.WriteAllText(file, @"<DynamicHelp>
+  <!-- groups -->
+  <LinkGroup ID='ref' Title='Reference' Priority='1'/>
+  <Context Name='print'>
+    <!-- printing -->
+    <Keywords><!-- one keyword --><Keyword Name='Print'/></Keywords>
+    <Links><Link LinkGroup='ref' URL='print.htm'>Printer reference</Link></Links>
+  </Context>
+</DynamicHelp>");
+            var help = new DynamicHelpRuntime();
+            Assert.True(help.Load(file));
+            Assert.Equal(file, help.FileName);
+            var links = help.GetContextLinks(Keys("Print"), new AttributeValueCollection());
+            Assert.Equal("Printer reference", Assert.Single(links.Cast<Link>()).Caption);
         }
 
         [Fact]
