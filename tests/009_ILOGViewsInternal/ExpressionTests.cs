@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using ILOG.Views.Internal.Expressions;
 using Xunit;
 
@@ -31,6 +33,25 @@ namespace Tests.ILOGViewsInternal
             Assert.Equal("PACK: 2024-05-01 6", e.EvalString(ctx));
             Assert.Equal(Expression.ParseState.Variable, e.State);
             Assert.True(new Expression("2 * pi > 6").IsConstant);
+        }
+
+        // Keywords are found whatever the user's culture: in Turkish, "i" and "I" are not a case pair.
+        [Fact]
+        public void KeywordsAreFoundInTurkishCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+            try
+            {
+                var job = new Job { Name = "pack" };
+                IEvaluationNode node;
+                Assert.Same(job, new Expression("this").Eval(new ObjectEvaluationContext(job), out node));
+                Assert.Equal(true, Eval("PI > 3"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Theory]
