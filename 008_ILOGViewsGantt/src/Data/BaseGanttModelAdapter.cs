@@ -644,6 +644,8 @@ namespace ILOG.Views.Gantt.Data
             // removes it from the Rows collection while it is being enumerated.
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IActivity activity = FindActivity(row);
                 if (activity != null)
                     htable[activity] = row;
@@ -685,6 +687,8 @@ namespace ILOG.Views.Gantt.Data
             ArrayList deleted = new ArrayList();
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IResource resource = FindResource(row);
                 if (resource != null)
                     htable[resource] = row;
@@ -718,6 +722,8 @@ namespace ILOG.Views.Gantt.Data
             ArrayList deleted = new ArrayList();
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IConstraint constraint = FindConstraint(row);
                 if (constraint != null)
                     htable[constraint] = row;
@@ -752,6 +758,8 @@ namespace ILOG.Views.Gantt.Data
             ArrayList deleted = new ArrayList();
             foreach (DataRow row in table.Rows)
             {
+                if (row.RowState == DataRowState.Deleted)
+                    continue;
                 IReservation reservation = FindReservation(row);
                 if (reservation != null)
                     htable[reservation] = row;
