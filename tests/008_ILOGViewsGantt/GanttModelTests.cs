@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using ILOG.Views.Gantt;
 using ILOG.Views.Gantt.Data;
 using Xunit;
@@ -71,6 +72,37 @@ namespace Tests.ILOGViewsGantt
         }
 
         [Fact]
+        public void ResetInsideAMacroLeavesTheMacroToItsEndMacro()
+        {
+            var model = new SimpleGanttModel();
+            var undo = new GanttModelUndoManager(model);
+            IActivity a = model.NewActivity();
+            model.Activities.Add(a);
+            undo.BeginMacro();
+            a.Name = "x";
+            model.BeginUpdate();
+            model.Activities.Add(model.NewActivity());
+            model.EndUpdate();
+            a.Name = "y";
+            undo.EndMacro();
+            Assert.False(undo.IsInMacro);
+            Assert.False(undo.CanUndo);
+        }
+
+        [Fact]
+        public void SortingPutsNullValuesFirst()
+        {
+            var model = new SimpleGanttModel();
+            IActivity a = model.NewActivity(), b = model.NewActivity();
+            a.Info = "x";
+            b.Info = null;
+            model.Activities.Add(a);
+            model.Activities.Add(b);
+            GanttModelUtil.SortActivities(model.Activities, "Info", true, 0);
+            Assert.Same(b, model.Activities[0]);
+        }
+
+        [Fact]
         public void ChangingHandlerCancelsTheChange()
         {
             var model = new SimpleGanttModel();
@@ -97,6 +129,32 @@ namespace Tests.ILOGViewsGantt
             dup.ID = a.ID;
             Assert.Throws<InvalidOperationException>(() => model.Activities.Add(dup));
             Assert.Equal(2, model.Activities.Count);
+        }
+
+        [Fact]
+        public void AdapterKeepsTheResourceTreeAndRefillsAfterDeletes()
+        {
+            var model = new SimpleGanttModel();
+            IResource team = model.NewResource(), printer = model.NewResource();
+            model.Resources.Add(team);
+            team.ChildResources.Add(printer);
+            IActivity a = model.NewActivity(), b = model.NewActivity();
+            model.Activities.Add(a);
+            model.Activities.Add(b);
+            var data = new GanttDataSet();
+            new GanttModelAdapter { GanttModel = model }.Fill(data);
+
+            var copy = new SimpleGanttModel();
+            new GanttModelAdapter { GanttModel = copy }.Update(data);
+            Assert.Same(copy.FindResource(team.ID), copy.FindResource(printer.ID).Parent);
+
+            // A row deleted by one Fill and not yet accepted does not stop the next Fill.
+            data.AcceptChanges();
+            model.Activities.Remove(b);
+            var adapter = new GanttModelAdapter { GanttModel = model };
+            adapter.Fill(data);
+            adapter.Fill(data);
+            Assert.Single(data.Activities.Select(null, null, DataViewRowState.CurrentRows));
         }
 
         [Fact]
