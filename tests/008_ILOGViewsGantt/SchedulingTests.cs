@@ -95,6 +95,22 @@ namespace Tests.ILOGViewsGantt
         }
 
         [Fact]
+        public void EditingAResourceCalendarReschedulesItsWork()
+        {
+            var model = new ProjectSchedulingModel();
+            model.StartDate = Mon(0, 8);
+            var shop = new WorkCalendar("Shop", null);
+            model.BaseCalendars.Add(shop);
+            var a = Add(model, "a", 8);
+            var r = (SchedulingResource)model.NewResource();
+            model.Resources.Add(r);
+            model.Reservations.Add(model.NewReservation(a, r));
+            r.BaseCalendar = shop;
+            r.Calendar.SetNonWorking(Mon(0, 0), Mon(0, 0));
+            Assert.Equal(new DateTimeInterval(Mon(1, 8), Mon(1, 17)), a.TimeInterval);
+        }
+
+        [Fact]
         public void WorkDurationsAreReadInWorkingDays()
         {
             var model = new ProjectSchedulingModel { MinutesPerDay = 420 };
