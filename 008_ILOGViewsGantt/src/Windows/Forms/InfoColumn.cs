@@ -253,11 +253,10 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // The raw _completedIconIndex indexes the list while the
-                // clamped property is only tested for being non-negative.
-                if (ImageList != null && _completedIconIndex != -1 && CompletedIconIndex >= 0)
+                // Same lookup as InfoIcon, using the clamped CompletedIconIndex.
+                if (ImageList != null && _completedIconIndex != -1 && ImageList.Images.Count > 0)
                 {
-                    return ImageList.Images[_completedIconIndex];
+                    return ImageList.Images[CompletedIconIndex];
                 }
                 return _completedIcon;
             }
@@ -354,10 +353,10 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // The raw _calendarIconIndex indexes the list; the clamped property is only a guard.
-                if (ImageList != null && _calendarIconIndex != -1 && ActivityCalendarIconIndex >= 0)
+                // Same lookup as InfoIcon, using the clamped ActivityCalendarIconIndex.
+                if (ImageList != null && _calendarIconIndex != -1 && ImageList.Images.Count > 0)
                 {
-                    return ImageList.Images[_calendarIconIndex];
+                    return ImageList.Images[ActivityCalendarIconIndex];
                 }
                 return _calendarIcon;
             }
@@ -454,10 +453,10 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // The raw _constraintIconIndex indexes the list; the clamped property is only a guard.
-                if (ImageList != null && _constraintIconIndex != -1 && ActivityConstraintIconIndex >= 0)
+                // Same lookup as InfoIcon, using the clamped ActivityConstraintIconIndex.
+                if (ImageList != null && _constraintIconIndex != -1 && ImageList.Images.Count > 0)
                 {
-                    return ImageList.Images[_constraintIconIndex];
+                    return ImageList.Images[ActivityConstraintIconIndex];
                 }
                 return _constraintIcon;
             }
@@ -555,10 +554,10 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // The raw _violatedConstraintIconIndex indexes the list; the clamped property is only a guard.
-                if (ImageList != null && _violatedConstraintIconIndex != -1 && ViolatedConstraintIconIndex >= 0)
+                // Same lookup as InfoIcon, using the clamped ViolatedConstraintIconIndex.
+                if (ImageList != null && _violatedConstraintIconIndex != -1 && ImageList.Images.Count > 0)
                 {
-                    return ImageList.Images[_violatedConstraintIconIndex];
+                    return ImageList.Images[ViolatedConstraintIconIndex];
                 }
                 return _violatedConstraintIcon;
             }
@@ -656,10 +655,10 @@ namespace ILOG.Views.Gantt.Windows.Forms
         {
             get
             {
-                // The raw _notAffectedIconIndex indexes the list; the clamped property is only a guard.
-                if (ImageList != null && _notAffectedIconIndex != -1 && NotAffectedIconIndex >= 0)
+                // Same lookup as InfoIcon, using the clamped NotAffectedIconIndex.
+                if (ImageList != null && _notAffectedIconIndex != -1 && ImageList.Images.Count > 0)
                 {
-                    return ImageList.Images[_notAffectedIconIndex];
+                    return ImageList.Images[NotAffectedIconIndex];
                 }
                 return _notAffectedIcon;
             }
