@@ -63,6 +63,22 @@ namespace Tests.ILOGViewsGantt
         }
 
         [Fact]
+        public void BackwardOverSeveralPeriodsOfACalendarWithNoWorkingWeekdays()
+        {
+            var cal = new WorkCalendar("Periods", null);
+            for (int d = 0; d < 7; d++)
+                cal.SetNonWorking((DayOfWeek)d);
+            // Monday-Tuesday 8-12, then the next Monday 8-12.
+            cal.SetWorkingTimes(Mon(0, 0), Mon(1, 0), new[] { WT(8, 12) });
+            cal.SetWorkingTimes(Mon(7, 0), Mon(7, 0), new[] { WT(8, 12) });
+
+            Assert.Equal(Mon(1, 12), cal.PreviousWorkingTime(Mon(3, 10)));
+            Assert.Equal(Mon(1, 8), cal.Remove(Mon(7, 10), TimeSpan.FromHours(6)));
+            // On the later period's first day, before its working time.
+            Assert.Equal(Mon(1, 12), cal.PreviousWorkingTime(Mon(7, 6)));
+        }
+
+        [Fact]
         public void BadWorkingTimesAndPredefinedCalendarsAreRefused()
         {
             var cal = new WorkCalendar("c", null);
