@@ -652,6 +652,8 @@ namespace ILOG.Views.Gantt.Windows.Forms
 					SetFlag(FlagInteractionStart, false);
 					TimeLine.Adjusting = _oldTimeLineAdjusting;
 					InvalidateActivityGhost();
+					this._movedReservation = null;
+					this._movedReservationBarStyleInfo.Reset();
 				}
 				else if (GetFlag(FlagMovingActivity))
 				{
