@@ -68,7 +68,7 @@ namespace OBDAVIA.Library
           ModelerGroupMgr.Instance.GetModelerGroupMemberships(true);
           ModelerGroupMembership ModelerGroupMembership = ModelerGroupMgr.Instance.GetModelerGroupMembershipForModeler(modeler.Name);
           ModelerGroupMgr.Instance.DeleteModelerGroupMembership(ModelerGroupMembership);
-          ModelerGroupMgr.Instance.ModelerGroupMemberships.Save();
+          ModelerGroupMgr.Instance.SaveModelerGroupMemberships();
           bFoundIt = true;
           break;
         }
