@@ -116,7 +116,7 @@ namespace OBDAVIA.Library
         // Passing true forces a fresh load of memberships.
         ModelerGroupMgr.Instance.GetModelerGroupMemberships(true);
         ModelerGroupMgr.Instance.GetModelerGroupMembershipForModeler(oldModeler.Name).ModelerName = newModeler.Name;
-        ModelerGroupMgr.Instance.ModelerGroupMemberships.Save();
+        ModelerGroupMgr.Instance.SaveModelerGroupMemberships();
         ModelServerMgr.Instance.ResetModelServer();
       }
     }
