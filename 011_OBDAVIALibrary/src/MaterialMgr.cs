@@ -95,10 +95,10 @@ namespace OBDAVIA.Library
             // list.
             materialType.MaterialTypeID = MaterialTypeDB.AddMaterialType(materialType);
 
-            // Adding and saving the list also refreshes the cached list, but the value returned by
-            // Save is discarded, so the cache keeps the object that existed before the save.
+            // Adding and saving the list also refreshes the cached list; Save returns a new list
+            // instance, which replaces the cached one.
             this.MaterialTypes.Add(materialType);
-            this.MaterialTypes.Save();
+            this.materialTypes = this.MaterialTypes.Save();
             return materialType;
         }
 
@@ -371,9 +371,8 @@ namespace OBDAVIA.Library
             jobMaterialUse.JobMaterialUseID = JobMaterialUseDB.CreateJobMaterialUse(jobMaterialUse.JobID, jobMaterialUse.MaterialContainerID);
 
             this.JobMaterialUses.Add(jobMaterialUse);
-            // The list is saved but the result is not kept, so the cached list still holds the
-            // instance from before the save.
-            this.JobMaterialUses.Save();
+            // Save returns a new list instance, which replaces the cached one.
+            this.jobMaterialUseList = this.JobMaterialUses.Save();
             return jobMaterialUse;
         }
 
@@ -385,8 +384,8 @@ namespace OBDAVIA.Library
             try
             {
                 // Unlike the other save methods, this reads through the property, so the list is
-                // loaded first when empty, and the returned copy is discarded.
-                this.JobMaterialUses.Save();
+                // loaded first when empty; the returned copy replaces the cached one.
+                this.jobMaterialUseList = this.JobMaterialUses.Save();
                 this.RefreshJobMaterialUses();
             }
             catch (Exception inner)
