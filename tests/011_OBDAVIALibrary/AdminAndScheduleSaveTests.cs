@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using ILOG.Views.Gantt;
+using OBDAVIA.Library;
+using Tests.OBDAVIAUI;
+using Xunit;
+
+namespace Tests.OBDAVIALibrary
+{
+    /// <summary>
+    /// What the scheduling screens save and read back through 011's managers: the admin
+    /// settings' calendar, a user's group, the printer list, a job fetched for the client. The
+    /// database with the administrator logged in.
+    /// </summary>
+    [Trait("Needs", "Database")]
+    public class AdminAndScheduleSaveTests : IDisposable
+    {
+        public AdminAndScheduleSaveTests() { Fixtures.LogIn(); }
+
+        public void Dispose() => Fixtures.LogOut();
+
+        static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        [Fact]
+        public void NewWorkCalendarGivenToTheSettingsIsSaved()
+        {
+            AdminSettings settings = AdminSettings.GetAdminSettings(false);
+            WorkCalendar was = settings.WorkCalendar;
+            var calendar = new WorkCalendar("WorkCalendar", null);
+            calendar.SetWorkingTimes(DayOfWeek.Monday, new[] { new WorkingTime(new TimeSpan(6, 30, 0), new TimeSpan(14, 45, 0)) });
+            settings.WorkCalendar = calendar;
+            settings.Save();
+
+            AdminSettings stored = AdminSettings.GetAdminSettings(false);
+            WorkingTime monday = stored.WorkCalendar.GetWorkingTimes(DayOfWeek.Monday).Single();
+            Assert.Equal((new TimeSpan(6, 30, 0), new TimeSpan(14, 45, 0)), (monday.StartTime, monday.EndTime));
+
+            // the settings are the database's, shared with the other tests: put back
+            stored.WorkCalendar = was;
+            stored.Save();
+        }
+
+        [Fact]
+        public void UserTakenOutOfTheDefaultGroupAndAddedToAnotherIsOnlyInTheOther()
+        {
+            string tag = Tag();
+            UserList users = UserList.GetUsers();
+            UserInfo user = users.AddUser();
+            user.Username = "bob" + tag; user.FullName = "Bob"; user.Email = ""; user.Password = "pw";
+            user.Role = Roles.GetRoles().Cast<Role>().Single(r => r.Name == "User");
+            int userID = users.Save().Cast<UserInfo>().Single(u => u.Username == "bob" + tag).UserID;
+            UserGroupMgr groups = UserGroupMgr.Instance;
+            groups.GetUserGroups(true).AddUserGroup().UserGroupName = "Day " + tag;
+            groups.SaveUserGroups();
+            int groupID = groups.GetUserGroups(true).Cast<UserGroup>().Single(g => g.UserGroupName == "Day " + tag).UserGroupID;
+
+            groups.DeleteUserGroupMembership(groups.GetUserGroupMembershipForUser(userID));
+            groups.AddUserGroupMembership(userID, groupID);
+
+            Assert.DoesNotContain(UserList.GetUsersInGroup(1).Cast<UserInfo>(), u => u.UserID == userID);
+            Assert.Contains(UserList.GetUsersInGroup(groupID).Cast<UserInfo>(), u => u.UserID == userID);
+        }
+
+        [Fact]
+        public void DeletedPrinterIsTheOneNamedThoughOthersShareItsAddress()
+        {
+            string first = "E1" + Tag(), second = "E2" + Tag();
+            Fixtures.Printers(first + " hana", second + " hana");   // both at 127.0.0.1
+            ModelerGroupMgr.Instance.AddModelerGroupMembership(second, 1);
+
+            ModelerMgr.Instance.DeleteModeler(new Modeler(second, "hana", "127.0.0.1", "", ""));
+
+            string setup = File.ReadAllText(Path.Combine(ModelServerMgr.Instance.StrataDataDir.Replace('\\', '/'), "modelers", "modeler.setup"));
+            Assert.Contains(first, setup);
+            Assert.DoesNotContain(second, setup);
+        }
+
+        [Fact]
+        public void JobFetchedForTheClientKeepsItsFileAndParts()
+        {
+            string cmb = Fixtures.Cmb("hana", TimeSpan.FromHours(1));
+            Assert.NotNull(JobMgr.Instance.Jobs);
+            Job job = JobMgr.Instance.AddJob();
+            job.Name = "Hinge " + Tag();
+            job.ModelerName = "P1";
+            job.Type = "Build";
+            job.JobFile = CmbUtils.GetCmbJobFile(cmb, out int err);
+            job.StartTime = DateTime.Today.AddDays(1).AddHours(9);
+            job.EndTime = job.StartTime.AddHours(1);
+            JobMgr.Instance.SaveJobs();
+
+            // ScheduleSheetDragDropManager compares it with the job on the chart before a move
+            Job fetched = Job.GetJobFromIDForClient(job.JobID);
+            Assert.Equal(job.JobFileID, fetched.JobFile.JobFileID);
+            Assert.Equal("bracket 1", fetched.PartList);
+            Assert.Equal(Job.GetJobFromID(job.JobID).PartList, fetched.PartList);
+        }
+    }
+}
