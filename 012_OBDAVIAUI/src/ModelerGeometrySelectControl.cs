@@ -299,9 +299,9 @@ namespace OBDAVIA.UI
                 if (selectionArgs.Cancel)
                 {
                     // Setting the index back raises SelectedIndexChanged again, so the changing
-                    // event fires once more for the restored printer. FindString gives -1 when the
+                    // event fires once more for the restored printer. FindStringExact gives -1 when the
                     // current name is not listed, which clears the selection.
-                    cbModelers.SelectedIndex = cbModelers.FindString(currentModelerName);
+                    cbModelers.SelectedIndex = cbModelers.FindStringExact(currentModelerName);
                     return;
                 }
             }
