@@ -128,4 +128,34 @@ namespace Tests.OBDAVIAUI
             }
         }
     }
+
+    /// <summary>
+    /// The printer selector when a name it is given is the beginning of a listed printer's name.
+    /// WinForms: run under xvfb-run.
+    /// </summary>
+    public class PrinterSelectControlTests : IDisposable
+    {
+        public PrinterSelectControlTests()
+        {
+            Fixtures.Printers("Q10 hana", "Q2 hana");
+        }
+
+        public void Dispose() => Fixtures.LogOut();
+
+        [Fact]
+        public void NamingAnUnlistedPrinterDoesNotSelectAListedOneStartingLikeIt()
+        {
+            using (Form form = new Form())
+            {
+                PrinterSelectControl select = new PrinterSelectControl();
+                form.Controls.Add(select);
+                form.Show();
+                select.CurrentModelerName = "Q2";
+
+                select.CurrentModelerName = "Q1";
+                Assert.NotEqual("Q10", Fixtures.Find<ComboBox>(select, "cbModelers").SelectedValue);
+                Assert.Equal("Q1", select.CurrentModelerName);
+            }
+        }
+    }
 }
