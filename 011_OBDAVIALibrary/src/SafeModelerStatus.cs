@@ -146,14 +146,13 @@ namespace OBDAVIA.Library
         }
 
         /// <summary>
-        /// Reads GeneralStatus without a null check, so it throws when the General table is empty;
-        /// UsePreviousJob calls it only after its first two conditions hold.
+        /// Like its neighbours this falls back to an empty string when the General table is empty.
         /// </summary>
         public string CurrentModelerType
         {
             get
             {
-                return GeneralStatus.modelerType;
+                return GeneralStatus != null ? GeneralStatus.modelerType : string.Empty;
             }
         }
 
