@@ -116,6 +116,21 @@ namespace Tests.TelnedexJobs
         }
 
         [Fact]
+        public void EveryRunRemovesItsTemporaryFiles()
+        {
+            foreach (string name in new[] { "part4", "part5" })
+            {
+                JobInfo job = NewJob(name);
+                ProcessingErrorEventArgs error;
+                string end = Run(job, IPAddress.Loopback, new List<OperationProgressInfo>(), out error, out _);
+
+                Assert.True(end == "completed", error == null ? end : error.Operation + ": " + error.Error);
+                Assert.False(File.Exists(job.STLTempFilename), name + ": the temporary STL was left");
+                Assert.False(File.Exists(job.CMBTempFilenameActual), name + ": the temporary CMB was left");
+            }
+        }
+
+        [Fact]
         public void UnreachablePrinterRaisesRecoverableSendError()
         {
             ProcessingErrorEventArgs error;
