@@ -69,6 +69,22 @@ namespace Tests.StatusFileTypes
         }
 
         [Fact]
+        public void SpaceBeforeSectionSemicolonKeepsEverySection()
+        {
+            string xml = Path.GetTempFileName();
+            using (var reader = new StatusFileReader(Write(Raw.Replace("};", "} ;"))))
+            {
+                Assert.Equal(StsFileStatus.OK, reader.Parse());
+                Assert.Equal(StsFileStatus.OK, reader.SaveXML(xml, "P1", "127.0.0.1", "inches"));
+            }
+            var ds = new DataSet("Status");
+            ds.ReadXml(xml, XmlReadMode.Auto);
+            Assert.Equal("Building", ds.Tables["ExtractedStatus"].Rows[0]["modelerState"]);
+            Assert.Equal(2, ds.Tables["Cassette"].Rows.Count);
+            Assert.Equal(3, ds.Tables["QueueItem"].Rows.Count);
+        }
+
+        [Fact]
         public void ParseReportsUnknownTypeAndBadFiles()
         {
             using (var r = new StatusFileReader(Write(Raw)) { ModelerRestrictList = "solo, lanai" })
