@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Net;
 using Telnedex;
 using Telnedex.ServiceTypes.PrinterStatus;
@@ -34,6 +36,34 @@ namespace Tests.TelnedexServiceTypesPrinterStatu
             c.ValidateStatus();
             Assert.Equal((CassetteStatus.isNotPresent, MaterialTypes.Ribbon), (c.Status, c.MaterialType));
             Assert.Equal("Status - isNotPresent/Loaded, ", CassetteItem.ReportDiffs(c, new CassetteItem(3, CassetteStatus.Loaded, 4)));
+        }
+
+        [Fact]
+        public void FinishedJobSharesAreWholeOnTheFractionScale()
+        {
+            var job = new JobItem("A", DateTime.Now, 120, 10, 5, "T16", "T12", "ABS", "SR30")
+                { ElapsedBuildTimeMins = 30, TotalLayers = 600, CurrentLayer = 150, ModelMaterialConsumed = 2.5 };
+            Assert.Equal((0.25, 0.25, 0.25), (job.PctCompleteTime, job.PctCompleteLayer, job.PctCompleteModelMaterial));
+
+            job.ElapsedBuildTimeMins = 120;
+            job.CurrentLayer = 600;
+            job.ModelMaterialConsumed = 10;
+            job.SupportMaterialConsumed = 5;
+            Assert.Equal((1.0, 1.0, 1.0, 1.0), (job.PctCompleteTime, job.PctCompleteLayer, job.PctCompleteModelMaterial, job.PctCompleteSupportMaterial));
+        }
+
+        [Fact]
+        public void CompletingAJobAnnouncesTheMaterialLeft()
+        {
+            var job = new JobItem("A", DateTime.Now, 120, 10, 5, "T16", "T12", "ABS", "SR30")
+                { ElapsedBuildTimeMins = 30, ModelMaterialConsumed = 2.5, SupportMaterialConsumed = 1 };
+            var changed = new List<string>();
+            job.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            job.CompletionDateTime = DateTime.Now;
+            Assert.Equal((0.0, 0.0), (job.ModelMaterialRemaining, job.SupportMaterialRemaining));
+            Assert.Contains("ModelMaterialRemaining", changed);
+            Assert.Contains("SupportMaterialRemaining", changed);
         }
     }
 }
