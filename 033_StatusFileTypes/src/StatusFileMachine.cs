@@ -86,7 +86,7 @@ namespace StatusFileTypes
             { 
                 // The comparison ignores case for this name only, so any casing of it gives
                 // "Mariner". Every other name is returned unchanged.
-                if( _name.ToLower().Equals("mariner"))
+                if( _name.ToLowerInvariant().Equals("mariner"))
 		            return "Mariner";
                 return _name; 
             }
