@@ -906,7 +906,7 @@ namespace Telnedex.Parts.STLPacking
                     {
                         // Only "millimeters", in any letter case, selects metric; any other
                         // setting falls back to inches.
-                        if (ssDefaultSTLUnits.ToLower() == "millimeters")
+                        if (ssDefaultSTLUnits.ToLowerInvariant() == "millimeters")
                         {
                             targetSTLUnits = "millimeters";
                         }
