@@ -208,7 +208,7 @@ namespace OBDAVIA.Library
                     {
                         try
                         {
-                            if (cassette.status.ToLower().Equals("active") || trackCassetteContainers || trackCartridgeContainers)
+                            if (cassette.status.ToLowerInvariant().Equals("active") || trackCassetteContainers || trackCartridgeContainers)
                             {
                                 // For cartridge types, a use row is added only when the stored
                                 // remaining amount is higher than the reported amount by more than
