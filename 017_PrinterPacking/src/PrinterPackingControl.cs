@@ -1417,9 +1417,9 @@ namespace PrinterPacking
             double sliceHt;
             const bool compat = true;
 
-            // The layer resolution string is parsed with the current culture. In mm it is
+            // The layer resolution string is the engine's text, parsed with the invariant culture. In mm it is
             // converted to inches before comparing with a tolerance of 0.0001.
-            sliceHt = double.Parse(_layerResolution.layerResolution);
+            sliceHt = double.Parse(_layerResolution.layerResolution, CultureInfo.InvariantCulture);
             if (_displayUnits.Units.Equals("mm")) 
             {
             	sliceHt /= 25.4;
