@@ -21,8 +21,7 @@ namespace Tests.ModelServer
 
         public void Dispose() => Environment.SetEnvironmentVariable("ENGINE_PRINTERS", _oldPrinters);
 
-        // The program stops status only at exit, where Status closes StatusWorker's shared mutex;
-        // earlier tests in this process may have done so.
+        // Each test starts with a fresh StatusWorker mutex of its own.
         public StatusTests() => StatusWorker.mutStatus = new Mutex();
 
         static string Here([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
@@ -110,6 +109,21 @@ namespace Tests.ModelServer
 
             status.UnsubscribeSynch();
             Assert.False(status.GetCachedXmlStatusSynch(file, "P1", ref result, ref length));
+        }
+
+        [Fact]
+        public void StatusRequestsStillWorkAfterAStatusServerIsStopped()
+        {
+            Status stopped = Start();
+            stopped.Dispose();   // e.g. the Schedule tab stops its status collection
+
+            Status status = Start();
+            string file = Path.GetTempFileName(), result = null;
+            int length = 0;
+            status.GetXmlStatusSynch(file, "P1", "127.0.0.1", ref result, ref length);
+            Assert.Equal("", result);
+            Assert.Equal("Idle", Read(file).ExtractedStatus[0].modelerState);
+            status.Dispose();
         }
     }
 }

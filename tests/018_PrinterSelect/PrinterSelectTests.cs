@@ -20,8 +20,7 @@ namespace Tests.PrinterSelect
     /// </summary>
     public class PrinterSelectTests : IDisposable
     {
-        // The program stops status only at exit, where Status closes StatusWorker's shared mutex;
-        // the tests go on in the same process, so each gets a fresh one.
+        // Each test leaves a fresh StatusWorker mutex for the next.
         public void Dispose() => StatusWorker.mutStatus = new Mutex();
 
         private static string NewDir()
