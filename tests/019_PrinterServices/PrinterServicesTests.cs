@@ -111,6 +111,43 @@ namespace Tests.PrinterServices
         }
 
         [Fact]
+        public void JobReportOfASortedHistoryIsTheSelectedRowsJob()
+        {
+            File.WriteAllText(Path.Combine(_printer, "history"),
+                "2024-01-02 10:00:00\t7\tbracket\tann\tCompleted\t3600\tJobReport_7.sjr\n" +
+                "2024-01-03 10:00:00\t8\tgear\tann\tCompleted\t1800\tJobReport_8.sjr\n");
+            Click("bc3DPrinterLog_Click");
+            ConfigDataGrid grid = _services.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<ConfigDataGrid>().First();
+            ((DataView)grid.DataSource).Sort = "jobName DESC";   // as a click on the Job header does
+            Assert.NotEqual(IntPtr.Zero, grid.Handle);
+            grid.Select(0);   // the first row shown: gear
+
+            string suggested = null;
+            Dialogs.Answer(() => Click("bcDetailedJobReport_Click"), Dialogs.File(name => { suggested = name; return null; }));
+            Assert.Equal("JobReport_gear", suggested);
+        }
+
+        [Fact]
+        public void TimeZoneOutsideTheMapGoesToThePrinterWithOlsonsSign()
+        {
+            using (ModelerTime dlg = new ModelerTime(true))
+            {
+                // a map that holds none of the system's zones
+                typeof(ModelerTime).GetField("_tzMap", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(dlg, new System.Collections.Generic.Dictionary<string, string> { { "Nowhere Standard Time", "Etc/Nowhere" } });
+                ComboBox zones = (ComboBox)Dialogs.Field(dlg, "cbTimeZones");
+                var all = TimeZoneInfo.GetSystemTimeZones();
+
+                zones.SelectedIndex = all.IndexOf(all.First(z => z.BaseUtcOffset == new TimeSpan(5, 30, 0)));
+                Assert.Equal("Etc/GMT-5", dlg.NewOlsonTimeZone);   // UTC+5
+                zones.SelectedIndex = all.IndexOf(all.First(z => z.BaseUtcOffset == new TimeSpan(-3, 0, 0)));
+                Assert.Equal("Etc/GMT+3", dlg.NewOlsonTimeZone);   // UTC-3
+                zones.SelectedIndex = -1;   // no zone chosen
+                Assert.StartsWith("Etc/GMT", dlg.NewOlsonTimeZone);
+            }
+        }
+
+        [Fact]
         public void PasswordCheckPassesAPrinterWithItsDefaultPassword()
         {
             Assert.True(new ValidatePassword("P1").ValidatePasswordNeeds());
