@@ -305,6 +305,28 @@ namespace Tests.PrinterPacking
         }
 
         [Fact]
+        public void SliceHeightKeepsItsDecimalPointInACommaCulture()
+        {
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                _pack.AddToPack(Cmb("gear", 3, 2), 1, 0);   // 0.01 slices, as the layer resolution "0.01"
+                Assert.True((bool)Call(typeof(PrinterPackingControl), _pack, "isPackCompatible"));
+
+                Call(typeof(PrinterPackingControl), _pack, "confirmMaterialConfig", "kona", "ABSplus", "SR30", 0.013);
+                StringBuilder slice = new StringBuilder(32);
+                Module1.doInsightCmd("set sliceHeight", slice, slice.Capacity);
+                Assert.Equal("0.0130", slice.ToString());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                Module1.doInsightCmd("setGlobal sliceHeight 0.0100", null, 0);
+            }
+        }
+
+        [Fact]
         public void PrinterTypeChangeClearsThePackAndTakesTheEngineTray()
         {
             _pack.AddToPack(Cmb("gear", 3, 2), 1, 0);
