@@ -96,5 +96,22 @@ namespace Tests.PackingGrid
             Assert.Equal(0f, _grid.findWidth("2"));
             Assert.Equal(1, _view.Selection.Count);
         }
+
+        [Fact]
+        public void TouchPointsDrawnOverPartsKeepThemAndAClickAfterARemovalIsReported()
+        {
+            _grid.printerDimensions(10, 10, 0, 0, 0);
+            Part(1, 30, 30, 2);
+            Part(2, 70, 70, 2);
+
+            _grid.drawSensorLocation(new[] { new PointF(1, 1), new PointF(9, 9) });
+            Assert.Equal(new PointF(30, 30), _grid.findCurrentLocation(1));
+            Assert.Equal(new PointF(70, 70), _grid.findCurrentLocation(2));
+
+            _grid.removeModelFromGrid(2);
+            Mouse("OnMouseDown", 30, 30);
+            Mouse("OnMouseUp", 30, 30);
+            Assert.Equal(new object[] { "1" }, _selected.ToArray());
+        }
     }
 }
