@@ -249,6 +249,22 @@ namespace Tests.PrinterPacking
         }
 
         [Fact]
+        public void SelectedPartsStaySelectedWhenTheTrayIsRedrawn()
+        {
+            _pack.AddToPack(Cmb("gear", 2, 2), 3, 0);
+            ListView list = Get<ListView>(_pack, "lvPackList");
+            list.SelectedItems.Clear();
+            list.Items[0].Selected = true;
+            list.Items[2].Selected = true;
+            Northwoods.Go.GoView tray = Get<Northwoods.Go.GoView>(Get<PackingGridControl>(_pack, "packingGridControl1"), "goView1");
+
+            Click("bcCenterPack");
+            Assert.Equal(new[] { 2, 2 }, new[] { list.SelectedItems.Count, tray.Selection.Count });
+            _pack.rescalePackWindow(false);   // as a resize of the window does
+            Assert.Equal(new[] { 2, 2 }, new[] { list.SelectedItems.Count, tray.Selection.Count });
+        }
+
+        [Fact]
         public void DraggedPartsMoveOnTheTrayAndCenterBringsThemBack()
         {
             _pack.AddToPack(Cmb("gear", 2, 2), 1, 0);
