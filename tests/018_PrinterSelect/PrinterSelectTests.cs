@@ -250,6 +250,34 @@ namespace Tests.PrinterSelect
         }
 
         [Fact]
+        public void EditWorksWhileTheCurrentPrinterIsNoLongerListed()
+        {
+            Printers("P1 hana", "P2 hana");
+            using (Form form = new Form())
+            using (PrinterSelectControl ctl = new PrinterSelectControl())
+            {
+                form.Controls.Add(ctl);
+                form.Show();
+                PrinterList printers = (PrinterList)typeof(PrinterSelectControl)
+                    .GetField("printerList1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ctl);
+                printers.SetCurrentModeler("Gone");   // removed from modeler.setup meanwhile
+                ListView lv = List(ctl);
+                lv.SelectedItems.Clear();
+                lv.Items[1].Selected = true;
+
+                Dialogs.Answer(() => ((Button)lv.Parent.Controls["btnEdit"]).PerformClick(),
+                    Dialogs.On<EditPrinterDialog>(d =>
+                    {
+                        Dialogs.Field(d, "txtLocation").Text = "Room 5";
+                        Dialogs.Click(d, "btnOK");
+                    }));
+                ctl.StopStatus();
+
+                Assert.Equal("Room 5", new ModelerSetupCollection(ctl.ModelerSetupPath).ModelerList["P2"].Location);
+            }
+        }
+
+        [Fact]
         public void FirstRunAddsThePrinterFoundOnTheNetwork()
         {
             Printers();
