@@ -1058,10 +1058,10 @@ namespace ButtonPanel
 
         public static ButtonPanelControl _buttons = null;
         //the print and pack buttons
-        public void hidePrint([MarshalAs(UnmanagedType.I1)] bool A_0)
+        public void hidePrint([MarshalAs(UnmanagedType.I1)] bool hide)
         {
             bool flag1 = true;
-            if (A_0 == flag1)   // hiding the button
+            if (hide == flag1)   // hiding the button
             {
                 this.bcPrint.Visible = false;
                 this.bcSchedule.Visible = false;
@@ -1089,10 +1089,10 @@ namespace ButtonPanel
             }
         }
 
-        public void hideProcess([MarshalAs(UnmanagedType.I1)] bool A_0)
+        public void hideProcess([MarshalAs(UnmanagedType.I1)] bool hide)
         {
             bool flag1 = true;
-            if (A_0 == flag1)   // hiding the button
+            if (hide == flag1)   // hiding the button
             {
                 this.bcProcess.Visible = false;
             }
@@ -1116,16 +1116,16 @@ namespace ButtonPanel
             // S1573
             return ButtonPanelControl._buttons.bcPack.Enabled;
         }
-        public void PrintEnable([MarshalAs(UnmanagedType.I1)] bool A_0)
+        public void PrintEnable([MarshalAs(UnmanagedType.I1)] bool enable)
         {
             bool flag1 = true;
             if (_suppressPrintPackEnable == true)
             {
-                _lastPrintEnable = A_0;
+                _lastPrintEnable = enable;
             }
             else
             {
-                if (A_0 == flag1)
+                if (enable == flag1)
                 {
                     this.bcPrint.Enabled = true;
                     this.bcSchedule.Enabled = true;
@@ -1138,16 +1138,16 @@ namespace ButtonPanel
             }
         }
 
-        public void PackEnable([MarshalAs(UnmanagedType.I1)] bool A_0)
+        public void PackEnable([MarshalAs(UnmanagedType.I1)] bool enable)
         {
             bool flag1 = true;
             if (_suppressPrintPackEnable == true)
             {
-                _lastPackEnable = A_0;
+                _lastPackEnable = enable;
             }
             else
             {
-                if (A_0 == flag1)
+                if (enable == flag1)
                 {
                     this.bcPack.Enabled = true;
                     this.bcProcess.Enabled = true;
@@ -1160,10 +1160,10 @@ namespace ButtonPanel
             }
         }
 
-        public void cancel_Enable([MarshalAs(UnmanagedType.I1)] bool A_0)
+        public void cancel_Enable([MarshalAs(UnmanagedType.I1)] bool enable)
         {
             bool flag1 = true;
-            if (A_0 == flag1)
+            if (enable == flag1)
             {
                 // this is to protect clients that rapid-fire these calls...
                 if (this.bcCancel.Enabled != true)
