@@ -1060,8 +1060,7 @@ namespace ButtonPanel
         //the print and pack buttons
         public void hidePrint([MarshalAs(UnmanagedType.I1)] bool hide)
         {
-            bool flag1 = true;
-            if (hide == flag1)   // hiding the button
+            if (hide)   // hiding the button
             {
                 this.bcPrint.Visible = false;
                 this.bcSchedule.Visible = false;
@@ -1091,8 +1090,7 @@ namespace ButtonPanel
 
         public void hideProcess([MarshalAs(UnmanagedType.I1)] bool hide)
         {
-            bool flag1 = true;
-            if (hide == flag1)   // hiding the button
+            if (hide)   // hiding the button
             {
                 this.bcProcess.Visible = false;
             }
@@ -1118,14 +1116,13 @@ namespace ButtonPanel
         }
         public void PrintEnable([MarshalAs(UnmanagedType.I1)] bool enable)
         {
-            bool flag1 = true;
             if (_suppressPrintPackEnable == true)
             {
                 _lastPrintEnable = enable;
             }
             else
             {
-                if (enable == flag1)
+                if (enable)
                 {
                     this.bcPrint.Enabled = true;
                     this.bcSchedule.Enabled = true;
@@ -1140,14 +1137,13 @@ namespace ButtonPanel
 
         public void PackEnable([MarshalAs(UnmanagedType.I1)] bool enable)
         {
-            bool flag1 = true;
             if (_suppressPrintPackEnable == true)
             {
                 _lastPackEnable = enable;
             }
             else
             {
-                if (enable == flag1)
+                if (enable)
                 {
                     this.bcPack.Enabled = true;
                     this.bcProcess.Enabled = true;
@@ -1162,8 +1158,7 @@ namespace ButtonPanel
 
         public void cancel_Enable([MarshalAs(UnmanagedType.I1)] bool enable)
         {
-            bool flag1 = true;
-            if (enable == flag1)
+            if (enable)
             {
                 // this is to protect clients that rapid-fire these calls...
                 if (this.bcCancel.Enabled != true)
@@ -1280,11 +1275,9 @@ namespace ButtonPanel
         [return: MarshalAs(UnmanagedType.I1)]
         public bool BlockGui([MarshalAs(UnmanagedType.I1)] bool val)
         {
-            bool flag1 = true;
-
-            if (_guiBlocked == flag1)
+            if (_guiBlocked)
             {
-                if (val == flag1)
+                if (val)
                 {
                     MessageBox.Show(this,
                             this._rmStr.GetString("ButtonPanel.BusyProcessingText"),
@@ -1299,7 +1292,7 @@ namespace ButtonPanel
             }
             else
             {
-                if (val == flag1)
+                if (val)
                 {
                     raise_ChangeCursorEvent(this, Cursors.AppStarting, true);
                 }
