@@ -147,7 +147,7 @@ namespace ButtonPanel
 
         public static event SaveAndUpdatePackEventHandler SaveAndUpdatePackEvent;
 
-        public delegate int SaveAndUpdatePackEventHandler(string A_0, string A_1, [MarshalAs(UnmanagedType.I1)] bool A_2, [MarshalAs(UnmanagedType.I1)] bool A_3, string A_4);
+        public delegate int SaveAndUpdatePackEventHandler(string packFile, string cmbComment, [MarshalAs(UnmanagedType.I1)] bool estimateOnly, [MarshalAs(UnmanagedType.I1)] bool excludeSacTower, string upperCmbVersion);
 
         protected static int raise_SaveAndUpdatePackEvent(string value0, string value1, [MarshalAs(UnmanagedType.I1)] bool value2, [MarshalAs(UnmanagedType.I1)] bool value3, string value4)
         {
@@ -166,7 +166,7 @@ namespace ButtonPanel
         public static event PrinterPackingEventHandler PrinterPackingEvent;
 
         [return: MarshalAs(UnmanagedType.I1)]
-        public delegate bool PrinterPackingEventHandler(PackOperation A_0);
+        public delegate bool PrinterPackingEventHandler(PackOperation operation);
 
         [return: MarshalAs(UnmanagedType.I1)]
         protected static bool raise_PrinterPackingEvent(PackOperation value0)
@@ -185,7 +185,7 @@ namespace ButtonPanel
 
         public static event AddToPackEventHandler AddToPackEvent;
 
-        public delegate bool AddToPackEventHandler(string A_0, int A_1, int A_2);
+        public delegate bool AddToPackEventHandler(string cmbPath, int copies, int partID);
 
         protected static bool raise_AddToPackEvent(string value0, int value1, int value2)
         {
@@ -240,7 +240,7 @@ namespace ButtonPanel
 
         public static event CmbInPackEventHandler CmbInPackEvent;
 
-        public delegate bool CmbInPackEventHandler(string A_0);
+        public delegate bool CmbInPackEventHandler(string cmbPath);
 
         protected static bool raise_CmbInPackEvent(string value0)
         {
