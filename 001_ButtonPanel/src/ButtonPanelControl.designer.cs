@@ -107,13 +107,13 @@ namespace ButtonPanel
 
         public delegate void ChangeCursorEventHandler(object sender, Cursor curs, [MarshalAs(UnmanagedType.I1)] bool busy);
 
-        protected void raise_ChangeCursorEvent(object value0, Cursor value1, [MarshalAs(UnmanagedType.I1)] bool value2)
+        protected void raise_ChangeCursorEvent(object sender, Cursor curs, [MarshalAs(UnmanagedType.I1)] bool busy)
         {
             // if any listeners have registered, notify them
             ChangeCursorEventHandler handler1 = this.ChangeCursorEvent;
             if (handler1 != null)
             {
-                handler1(value0, value1, value2);
+                handler1(sender, curs, busy);
             }
         }
 
@@ -121,13 +121,13 @@ namespace ButtonPanel
 
         public delegate void ActivatePackTabEventHandler(object sender, System.EventArgs e);
 
-        protected void raise_ActivatePackTabEvent(object value0, System.EventArgs value1)
+        protected void raise_ActivatePackTabEvent(object sender, System.EventArgs e)
         {
             // if any listeners have registered, notify them
             ActivatePackTabEventHandler handler1 = this.ActivatePackTabEvent;
             if (handler1 != null)
             {
-                handler1(value0, value1);
+                handler1(sender, e);
             }
         }
 
@@ -135,13 +135,13 @@ namespace ButtonPanel
 
         public delegate void SlicesExistEventHandler(object sender, [MarshalAs(UnmanagedType.I1)] bool slicesExist);
 
-        protected void raise_SlicesExistEvent(object value0, [MarshalAs(UnmanagedType.I1)] bool value1)
+        protected void raise_SlicesExistEvent(object sender, [MarshalAs(UnmanagedType.I1)] bool slicesExist)
         {
             // if any listeners have registered, notify them
             SlicesExistEventHandler handler1 = this.SlicesExistEvent;
             if (handler1 != null)
             {
-                handler1(value0, value1);
+                handler1(sender, slicesExist);
             }
         }
 
@@ -149,13 +149,13 @@ namespace ButtonPanel
 
         public delegate int SaveAndUpdatePackEventHandler(string packFile, string cmbComment, [MarshalAs(UnmanagedType.I1)] bool estimateOnly, [MarshalAs(UnmanagedType.I1)] bool excludeSacTower, string upperCmbVersion);
 
-        protected static int raise_SaveAndUpdatePackEvent(string value0, string value1, [MarshalAs(UnmanagedType.I1)] bool value2, [MarshalAs(UnmanagedType.I1)] bool value3, string value4)
+        protected static int raise_SaveAndUpdatePackEvent(string packFile, string cmbComment, [MarshalAs(UnmanagedType.I1)] bool estimateOnly, [MarshalAs(UnmanagedType.I1)] bool excludeSacTower, string upperCmbVersion)
         {
             // if any listeners have registered, notify them; return last listener's return value
             SaveAndUpdatePackEventHandler handler1 = ButtonPanelControl.SaveAndUpdatePackEvent;
             if (handler1 != null)
             {
-                return handler1(value0, value1, value2, value3, value4);
+                return handler1(packFile, cmbComment, estimateOnly, excludeSacTower, upperCmbVersion);
             }
             else
             {
@@ -169,13 +169,13 @@ namespace ButtonPanel
         public delegate bool PrinterPackingEventHandler(PackOperation operation);
 
         [return: MarshalAs(UnmanagedType.I1)]
-        protected static bool raise_PrinterPackingEvent(PackOperation value0)
+        protected static bool raise_PrinterPackingEvent(PackOperation operation)
         {
             // if any listeners have registered, notify them; return last listener's return value
             PrinterPackingEventHandler handler1 = ButtonPanelControl.PrinterPackingEvent;
             if (handler1 != null)
             {
-                return handler1(value0);
+                return handler1(operation);
             }
             else
             {
@@ -187,13 +187,13 @@ namespace ButtonPanel
 
         public delegate bool AddToPackEventHandler(string cmbPath, int copies, int partID);
 
-        protected static bool raise_AddToPackEvent(string value0, int value1, int value2)
+        protected static bool raise_AddToPackEvent(string cmbPath, int copies, int partID)
         {
             // if any listeners have registered, notify them; return last listener's return value
             AddToPackEventHandler handler1 = ButtonPanelControl.AddToPackEvent;
             if (handler1 != null)
             {
-                return handler1(value0, value1, value2);
+                return handler1(cmbPath, copies, partID);
             }
             else
             {
@@ -242,13 +242,13 @@ namespace ButtonPanel
 
         public delegate bool CmbInPackEventHandler(string cmbPath);
 
-        protected static bool raise_CmbInPackEvent(string value0)
+        protected static bool raise_CmbInPackEvent(string cmbPath)
         {
             // if any listeners have registered, notify them; return last listener's return value
             CmbInPackEventHandler handler1 = ButtonPanelControl.CmbInPackEvent;
             if (handler1 != null)
             {
-                return handler1(value0);
+                return handler1(cmbPath);
             }
             else
             {
@@ -272,13 +272,13 @@ namespace ButtonPanel
 
         public event EventHandler AddToScheduleClickEvent;
 
-        protected void raise_AddToScheduleClickEvent(object value0, EventArgs value1)
+        protected void raise_AddToScheduleClickEvent(object sender, EventArgs e)
         {
             // if any listeners have registered, notify them
             EventHandler handler1 = this.AddToScheduleClickEvent;
             if (handler1 != null)
             {
-                handler1(value0, value1);
+                handler1(sender, e);
             }
         }
 
@@ -441,13 +441,13 @@ namespace ButtonPanel
 
         public delegate void STLProcessStartedEventHandler(PrintSource source, PrintDestination dest);
 
-        protected void raise_STLProcessStartedEvent(PrintSource value0, PrintDestination value1)
+        protected void raise_STLProcessStartedEvent(PrintSource source, PrintDestination dest)
         {
             // if any listeners have registered, notify them
             STLProcessStartedEventHandler handler1 = this.STLProcessStartedEvent;
             if (handler1 != null)
             {
-                handler1(value0, value1);
+                handler1(source, dest);
             }
         }
 
