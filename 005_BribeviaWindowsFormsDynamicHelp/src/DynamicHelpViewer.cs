@@ -154,8 +154,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			// The page has to be one this control produced. mBody is empty until then, so the
 			// initial blank load does not raise ContextChanged. Restarting the timer debounces the
 			// event in the same way as tmrUpdate.
-			bool flag = this.mBody != null && this.mBody.Length > 0;
-			if (flag) {
+			if (this.mBody != null && this.mBody.Length > 0) {
 				this.tmrEvents.Enabled = false;
 				this.tmrEvents.Enabled = true;
 			}
@@ -361,24 +360,19 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		public void Initialize(IDynamicHelpContext provider, string contextFile, string helpFile, string resourcePath) {
 			string str = null;
 			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\HTML Help", false);
-			bool flag = provider == null;
-			if (flag) {
+			if (provider == null) {
 				throw new ArgumentNullException("provider");
 			}
-			bool flag2 = contextFile == null;
-			if (flag2) {
+			if (contextFile == null) {
 				throw new ArgumentNullException("contextFile");
 			}
-			bool flag3 = helpFile == null;
-			if (flag3) {
+			if (helpFile == null) {
 				throw new ArgumentNullException("helpFile");
 			}
-			bool flag4 = resourcePath == null;
-			if (flag4) {
+			if (resourcePath == null) {
 				throw new ArgumentNullException("resourcePath");
 			}
-			bool flag5 = !File.Exists(contextFile);
-			if (flag5) {
+			if (!File.Exists(contextFile)) {
 				string message = string.Format(CultureInfo.CurrentCulture, "File '{0}' does not exist.", new object[]
                 {
                     contextFile
@@ -398,14 +392,11 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			// under the HTML Help registry key, which holds a folder. For example, "app.chm" with
 			// a value of "C:\Help" gives "C:\Help\app.chm". Otherwise helpFile is used exactly as
 			// given.
-			bool flag6 = !helpFile.Contains("\\") && registryKey != null;
-			if (flag6) {
+			if (!helpFile.Contains("\\") && registryKey != null) {
 				str = Conversions.ToString(registryKey.GetValue(helpFile));
 			}
-			bool flag7 = str != null && str.Length > 0;
-			if (flag7) {
-				bool flag8 = !str.EndsWith("\\");
-				if (flag8) {
+			if (str != null && str.Length > 0) {
+				if (!str.EndsWith("\\")) {
 					str += "\\";
 				}
 				this.mHelpFilename = str + helpFile;
@@ -458,15 +449,12 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			stringBuilder.Append("<style type=\"text/css\">body {border:\"none\"; ");
 			stringBuilder.AppendLine("}</style>");
 			stringBuilder.AppendLine("<body>");
-			bool flag = this.mHelp != null;
-			if (flag) {
+			if (this.mHelp != null) {
 				LinkCollection contextLinks = this.mHelp.GetContextLinks(keywords, attributes);
-				bool flag2 = contextLinks.Count != 0;
-				if (flag2) {
+				if (contextLinks.Count != 0) {
 					foreach (Link link in contextLinks) {
-						bool flag3 = !link.Href.Contains(":");
 						string prefix;
-						if (flag3) {
+						if (!link.Href.Contains(":")) {
 							prefix = "http://helplink/";
 						}
 						else {
@@ -481,9 +469,8 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 						// Links are bucketed by group id, keeping the order GetContextLinks
 						// returned them in. A link whose LinkGroup matches no group in LinkGroups
 						// is never rendered.
-						bool flag4 = !hashtable.ContainsKey(link.LinkGroup);
 						ArrayList arrayList;
-						if (flag4) {
+						if (!hashtable.ContainsKey(link.LinkGroup)) {
 							arrayList = new ArrayList();
 							hashtable.Add(link.LinkGroup, arrayList);
 						}
@@ -507,8 +494,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 				foreach (DictionaryEntry dictionaryEntry in sortedList) {
 					foreach (LinkGroup linkGroup in (ArrayList)dictionaryEntry.Value) {
 					// Groups with no matching links produce no output.
-					bool flag5 = hashtable.ContainsKey(linkGroup.Id);
-					if (flag5) {
+					if (hashtable.ContainsKey(linkGroup.Id)) {
 						stringBuilder.AppendLine(string.Format(currentCulture, "<div class=\"section\" id=\"{0}_s\">", new object[]
                         {
                             linkGroup.Id
@@ -536,8 +522,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 				}
 			}
 			// Debug output goes after the link sections, inside the same body.
-			bool flag6 = this.mDebugMode;
-			if (flag6) {
+			if (this.mDebugMode) {
 				stringBuilder.AppendLine(this.GenerateDebugHtml(keywords, attributes));
 			}
 			stringBuilder.AppendLine("</body>");
@@ -549,12 +534,10 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			// While hidden, tmrUpdate stays enabled, so the rebuild is retried every second until
 			// the control becomes visible. Without a provider the timer stops until the next
 			// Refresh.
-			bool flag = !this.Visible;
-			if (flag) {
+			if (!this.Visible) {
 			}
 			else {
-				bool flag2 = this.mProvider == null;
-				if (flag2) {
+				if (this.mProvider == null) {
 					this.tmrUpdate.Enabled = false;
 				}
 				else {
@@ -566,8 +549,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 					// The document is only replaced when the HTML actually differs. An unchanged
 					// context therefore causes no reload, no DocumentCompleted and no
 					// ContextChanged.
-					bool flag3 = this.mBody.CompareTo(text) != 0;
-					if (flag3) {
+					if (this.mBody.CompareTo(text) != 0) {
 						this.Browser.DocumentText = text;
 						this.mBody = text;
 					}
@@ -578,8 +560,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		protected internal virtual bool ShowHelp(string href) {
 			ShowingHelpEventArgs showingHelpEventArgs = new ShowingHelpEventArgs(href);
 			bool result = false;
-			bool flag = href != null;
-			if (flag) {
+			if (href != null) {
 				EventHandler<ShowingHelpEventArgs> showingHelpEvent = this.ShowingHelpEvent;
 				if (showingHelpEvent != null) {
 					showingHelpEvent(this, showingHelpEventArgs);
@@ -590,8 +571,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 					// taken from the original href, so the topic path keeps its case.
 					string lowerHref = href.ToLower(CultureInfo.InvariantCulture);
 					string value = "http://helplink/";
-					bool flag2 = lowerHref.StartsWith(value);
-					if (flag2) {
+					if (lowerHref.StartsWith(value)) {
 						href = href.Substring(value.Length);
 						// Spaces are escaped because a href passed in through HelpRequest has not
 						// been through Uri escaping.
@@ -603,8 +583,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 							Uri uri;
 							// Only absolute URIs that are neither file nor UNC paths are started.
 							// Launch failures are swallowed, yet the call still returns true.
-							bool flag3 = Uri.TryCreate(href, UriKind.Absolute, out uri) && !uri.IsFile && !uri.IsUnc;
-							if (flag3) {
+							if (Uri.TryCreate(href, UriKind.Absolute, out uri) && !uri.IsFile && !uri.IsUnc) {
 								Process.Start(href);
 							}
 						}
