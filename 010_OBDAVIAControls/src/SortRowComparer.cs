@@ -108,15 +108,15 @@ namespace OBDAVIA.Controls
                     // Only the text before the first space is parsed, with the current culture;
                     // e.g. "12.5 x" gives 12.5. Text that will not parse throws and the pair
                     // counts as equal.
-                    double num1 = double.Parse(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res1, null).ToString().Split(delim)[0]);
-                    double num2 = double.Parse(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res2, null).ToString().Split(delim)[0]);
-                    result = num1.CompareTo(num2);
+                    double volume1 = double.Parse(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res1, null).ToString().Split(delim)[0]);
+                    double volume2 = double.Parse(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res2, null).ToString().Split(delim)[0]);
+                    result = volume1.CompareTo(volume2);
                 }
                 else if (this.numSort == NumType.Duration)
                 {
-                    int num1 = durationToInt(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res1, null).ToString());
-                    int num2 = durationToInt(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res2, null).ToString());
-                    result = num1.CompareTo(num2);
+                    int duration1 = durationToInt(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res1, null).ToString());
+                    int duration2 = durationToInt(typeof(ModelerResource).GetProperty(this.sortBy).GetValue(res2, null).ToString());
+                    result = duration1.CompareTo(duration2);
                 }
                 else
                 {
