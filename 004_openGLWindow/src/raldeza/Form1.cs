@@ -422,12 +422,12 @@ namespace raldeza
             }
         }
         [SpecialName]
-        protected void raise_SettingsChangedEvent(Object value0)
+        protected void raise_SettingsChangedEvent(Object sender)
         {
             // Copied to a local so a concurrent remove between the null check and the call can't
             // leave a null delegate.
             SettingsChangedEventHandler temp = _settingsChangedHandler;
-            if (temp != null) temp(value0);
+            if (temp != null) temp(sender);
         }
 
         public void initializeDisplayValues()
