@@ -45,7 +45,7 @@ static public delDeviceAddRemove pdelOnDeviceRemoved = null;
 
 	public virtual event DeviceAddRemoveHandler DeviceAdded = null;
 	 [System.Runtime.CompilerServices.SpecialName]
-	 protected virtual void raise_DeviceAdded(string value0) 
+	 protected virtual void raise_DeviceAdded(string sDevice) 
 	 {
 		  // Copying the event to a local before the null test means a handler removed on another
 		  // thread between the test and the call cannot make the call hit null.
@@ -53,16 +53,16 @@ static public delDeviceAddRemove pdelOnDeviceRemoved = null;
 		  if ((temp0 != null)) {
 			  // A handler that throws stops the remaining handlers and passes the exception to the
 			  // OnDeviceAdded or OnDeviceRemoved caller.
-			  temp0(value0);
+			  temp0(sDevice);
 		  }
 	 }
 	public virtual event DeviceAddRemoveHandler DeviceRemoved = null;
 	 [System.Runtime.CompilerServices.SpecialName]
-	 protected virtual void raise_DeviceRemoved(string value0) 
+	 protected virtual void raise_DeviceRemoved(string sDevice) 
 	 {
 		  DeviceAddRemoveHandler temp0 = DeviceRemoved;
 		  if ((temp0 != null)) {
-			  temp0(value0);
+			  temp0(sDevice);
 		  }
 	 }
 	 #endregion

@@ -195,14 +195,14 @@ public class StatusWorker : IDisposable
     }
     // raise for ModelerStatus
     //
-    protected void raise_ModelerStatus(string value0, string value1, string value2, int value3, [MarshalAs(UnmanagedType.U1)] bool value4, string value5)
+    protected void raise_ModelerStatus(string modelerName, string fileName, string cmdResult, int cmdResultLength, [MarshalAs(UnmanagedType.U1)] bool dataCached, string source)
     {
         // Copied to a local so that a remove between the null check and the call cannot make the
         // invoke hit null.
         ModelerStatusHandler eH = this._modelerStatusHandlers;
         if (eH != null)
         {
-            eH(value0, value1, value2, value3, value4, value5);
+            eH(modelerName, fileName, cmdResult, cmdResultLength, dataCached, source);
         }
     }
 
