@@ -49,20 +49,20 @@ namespace PackingGrid
         /// control.
         /// </summary>
         public static event GridSelectionChangedEventHandler GridSelectionChangedEvent;
-        protected static void raise_GridSelectionChangedEvent(ArrayList value0)
+        protected static void raise_GridSelectionChangedEvent(ArrayList modelValues)
         {
             GridSelectionChangedEventHandler grid_selection_changed_event = GridSelectionChangedEvent;
             if (grid_selection_changed_event != null)
-                grid_selection_changed_event(value0);
+                grid_selection_changed_event(modelValues);
         }
 
         public delegate void SelectedPartsMovedEventHandler(PointF displaceVector);
         public static event SelectedPartsMovedEventHandler SelectedPartsMovedEvent;
-        protected static void raise_SelectedPartsMovedEvent(PointF value0)
+        protected static void raise_SelectedPartsMovedEvent(PointF displaceVector)
         {
             SelectedPartsMovedEventHandler selected_parts_moved_event = SelectedPartsMovedEvent;
             if (selected_parts_moved_event != null)
-                selected_parts_moved_event(value0);
+                selected_parts_moved_event(displaceVector);
         }
 
         /// <summary>
