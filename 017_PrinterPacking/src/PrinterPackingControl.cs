@@ -556,16 +556,16 @@ namespace PrinterPacking
 			if( tmp != null ) tmp();
 		}
 
-		protected void raise_AddToScheduleEvent(string value0)
+		protected void raise_AddToScheduleEvent(string cmbPath)
 		{
 			AddToScheduleHandler tmp = AddToScheduleEvent;
-			if( tmp != null ) tmp(value0);
+			if( tmp != null ) tmp(cmbPath);
 		}
 
-		protected void raise_FileInsertCMBEvent(bool value0)
+		protected void raise_FileInsertCMBEvent(bool enabled)
 		{
 			FileInsertCmbEnabledHandler tmp = FileInsertCMBEvent;
-			if( tmp != null ) tmp(value0);
+			if( tmp != null ) tmp(enabled);
 		}
 
 
