@@ -238,24 +238,24 @@ namespace PrinterServices
 
         // handlers
         public event SettingsChangedEventHandler SettingsChangedEvent;
-        protected void raise_SettingsChangedEvent(Object value0)
+        protected void raise_SettingsChangedEvent(Object sender)
         {
             // The handler is copied to a local first, so an unsubscribe between the check and the
             // call cannot cause a null call.
             SettingsChangedEventHandler eh = SettingsChangedEvent;
             if (eh != null)
             {
-                eh((Object)value0);
+                eh((Object)sender);
             }
         }
 
         public event ResizePrinterHistoryEventHandler ResizePrinterHistoryEvent;
-        protected void raise_ResizePrinterHistoryEvent(bool value0, string value1, Control value2)
+        protected void raise_ResizePrinterHistoryEvent(bool expand, string title, Control control)
         {
             ResizePrinterHistoryEventHandler eh = ResizePrinterHistoryEvent;
             if (eh != null)
             {
-                eh((bool)value0, (string)value1, (Control)value2);
+                eh((bool)expand, (string)title, (Control)control);
             }
         }
         public Control ExpandedHistoryControl {
