@@ -245,7 +245,7 @@ namespace PrinterServices
             SettingsChangedEventHandler eh = SettingsChangedEvent;
             if (eh != null)
             {
-                eh((Object)sender);
+                eh(sender);
             }
         }
 
@@ -255,7 +255,7 @@ namespace PrinterServices
             ResizePrinterHistoryEventHandler eh = ResizePrinterHistoryEvent;
             if (eh != null)
             {
-                eh((bool)expand, (string)title, (Control)control);
+                eh(expand, title, control);
             }
         }
         public Control ExpandedHistoryControl {
