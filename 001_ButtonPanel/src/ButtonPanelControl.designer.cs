@@ -531,7 +531,7 @@ namespace ButtonPanel
             string resultMessageBoxStr;
             PrintSource source;
             bool autoSectionEnabled;
-            bool result1 = true;
+            bool proceed = true;
             bool clearPackAfterSend = false;
             bool doingPack = false;
 
@@ -894,12 +894,12 @@ namespace ButtonPanel
                                     }
                                     else
                                     {
-                                        result1 = false;
+                                        proceed = false;
                                     }
                                 }
                             }
 
-                            if (result1 == true && _printdest == PrintDestination.Pack)
+                            if (proceed == true && _printdest == PrintDestination.Pack)
                             {
                                 AddModelToPack(_cmbpath.ToString(), _printsourcenum, _partID);
                                 _printsource = PrintSource.Cmb;
@@ -954,18 +954,18 @@ namespace ButtonPanel
                                     }
                                     else
                                     {
-                                        result1 = false;
+                                        proceed = false;
                                     }
                                 }
                             }
 
                             // Add to the pack if parts are already present and the operator kept them
-                            if (result1 == true
+                            if (proceed == true
                                 && source != PrintSource.Cmb
                                 && raise_PartsInPackEvent() != 0
                                 && printStopStatus == DialogResult.No)
                             {
-                                result1 = AddModelToPack(_cmbpath.ToString(), _printsourcenum, _partID);
+                                proceed = AddModelToPack(_cmbpath.ToString(), _printsourcenum, _partID);
                                 _printsource = PrintSource.Cmb;
                             }
                             else if (raise_PartsInPackEvent() == 0)
@@ -975,11 +975,11 @@ namespace ButtonPanel
                                 // directly to the modeler; we can take advantage
                                 // of the packers logic if this conditional holds
                                 clearPackAfterSend = true;
-                                result1 = AddModelToPack(_cmbpath.ToString(), _printsourcenum, _partID);
+                                proceed = AddModelToPack(_cmbpath.ToString(), _printsourcenum, _partID);
                             }
 
                             if (promptDR2 == DialogResult.Yes
-                                && result1 == true
+                                && proceed == true
                                 && printStopStatus != DialogResult.Cancel)
                             {
                                 if (operation == PackOperation.AddToSchedule)
