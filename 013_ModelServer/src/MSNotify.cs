@@ -357,7 +357,7 @@ public class StatusQueue : IDisposable
 		/// </summary>
 		public int NumTimesInQueue(StatusRequest request)
 		{
-			int num = 0;
+			int count = 0;
 			string sModelerName = request.ModelerName;
 			try
 				{
@@ -366,7 +366,7 @@ public class StatusQueue : IDisposable
 					{
 					if (((StatusRequest)sr).ModelerName.Equals(sModelerName))
 						{
-						++num;
+						++count;
 						}
 					}
 				}
@@ -374,7 +374,7 @@ public class StatusQueue : IDisposable
 				{
 				_queueMutex.ReleaseMutex();
 				}
-			return num;
+			return count;
 		}
 
 	/// <summary>
