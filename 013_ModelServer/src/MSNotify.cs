@@ -364,7 +364,7 @@ public class StatusQueue : IDisposable
 				_queueMutex.WaitOne();
 				foreach (StatusRequest sr in _list)
 					{
-					if (((StatusRequest)sr).ModelerName.Equals(sModelerName))
+					if (sr.ModelerName.Equals(sModelerName))
 						{
 						++count;
 						}
