@@ -167,7 +167,7 @@ public class StatusTimer: IDisposable
 					sr.ModelerIndex= -10;
 					sr.Source= "flood";
 					sr.StatusTimeoutMS= mod.StatusTimeoutMS;
-					int num= mod.NumStatusRequests++;
+					mod.NumStatusRequests++;
 					_queue.Enqueue(sr, true);
 				}
 			}
@@ -294,7 +294,7 @@ public class StatusTimer: IDisposable
 					// back into the queue; modelers with an empty name or IP are never queued.
 					if(_queue.NumTimesInQueue(sr) < 2 && m.Name.Length > 0 && m.IPAddress.Length > 0)
 					{
-						int num= m.NumStatusRequests++;
+						m.NumStatusRequests++;
 						_queue.Enqueue(sr, true);
 						tickFlag= true;
 						addedReq= true;
