@@ -49,20 +49,20 @@ static public delDeviceAddRemove pdelOnDeviceRemoved = null;
 	 {
 		  // Copying the event to a local before the null test means a handler removed on another
 		  // thread between the test and the call cannot make the call hit null.
-		  DeviceAddRemoveHandler temp0 = DeviceAdded;
-		  if ((temp0 != null)) {
+		  DeviceAddRemoveHandler handler = DeviceAdded;
+		  if ((handler != null)) {
 			  // A handler that throws stops the remaining handlers and passes the exception to the
 			  // OnDeviceAdded or OnDeviceRemoved caller.
-			  temp0(sDevice);
+			  handler(sDevice);
 		  }
 	 }
 	public virtual event DeviceAddRemoveHandler DeviceRemoved = null;
 	 [System.Runtime.CompilerServices.SpecialName]
 	 protected virtual void raise_DeviceRemoved(string sDevice) 
 	 {
-		  DeviceAddRemoveHandler temp0 = DeviceRemoved;
-		  if ((temp0 != null)) {
-			  temp0(sDevice);
+		  DeviceAddRemoveHandler handler = DeviceRemoved;
+		  if ((handler != null)) {
+			  handler(sDevice);
 		  }
 	 }
 	 #endregion
