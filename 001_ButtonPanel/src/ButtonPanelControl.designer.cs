@@ -110,10 +110,10 @@ namespace ButtonPanel
         protected void raise_ChangeCursorEvent(object sender, Cursor curs, [MarshalAs(UnmanagedType.I1)] bool busy)
         {
             // if any listeners have registered, notify them
-            ChangeCursorEventHandler handler1 = this.ChangeCursorEvent;
-            if (handler1 != null)
+            ChangeCursorEventHandler handler = this.ChangeCursorEvent;
+            if (handler != null)
             {
-                handler1(sender, curs, busy);
+                handler(sender, curs, busy);
             }
         }
 
@@ -124,10 +124,10 @@ namespace ButtonPanel
         protected void raise_ActivatePackTabEvent(object sender, System.EventArgs e)
         {
             // if any listeners have registered, notify them
-            ActivatePackTabEventHandler handler1 = this.ActivatePackTabEvent;
-            if (handler1 != null)
+            ActivatePackTabEventHandler handler = this.ActivatePackTabEvent;
+            if (handler != null)
             {
-                handler1(sender, e);
+                handler(sender, e);
             }
         }
 
@@ -138,10 +138,10 @@ namespace ButtonPanel
         protected void raise_SlicesExistEvent(object sender, [MarshalAs(UnmanagedType.I1)] bool slicesExist)
         {
             // if any listeners have registered, notify them
-            SlicesExistEventHandler handler1 = this.SlicesExistEvent;
-            if (handler1 != null)
+            SlicesExistEventHandler handler = this.SlicesExistEvent;
+            if (handler != null)
             {
-                handler1(sender, slicesExist);
+                handler(sender, slicesExist);
             }
         }
 
@@ -152,10 +152,10 @@ namespace ButtonPanel
         protected static int raise_SaveAndUpdatePackEvent(string packFile, string cmbComment, [MarshalAs(UnmanagedType.I1)] bool estimateOnly, [MarshalAs(UnmanagedType.I1)] bool excludeSacTower, string upperCmbVersion)
         {
             // if any listeners have registered, notify them; return last listener's return value
-            SaveAndUpdatePackEventHandler handler1 = ButtonPanelControl.SaveAndUpdatePackEvent;
-            if (handler1 != null)
+            SaveAndUpdatePackEventHandler handler = ButtonPanelControl.SaveAndUpdatePackEvent;
+            if (handler != null)
             {
-                return handler1(packFile, cmbComment, estimateOnly, excludeSacTower, upperCmbVersion);
+                return handler(packFile, cmbComment, estimateOnly, excludeSacTower, upperCmbVersion);
             }
             else
             {
@@ -172,10 +172,10 @@ namespace ButtonPanel
         protected static bool raise_PrinterPackingEvent(PackOperation operation)
         {
             // if any listeners have registered, notify them; return last listener's return value
-            PrinterPackingEventHandler handler1 = ButtonPanelControl.PrinterPackingEvent;
-            if (handler1 != null)
+            PrinterPackingEventHandler handler = ButtonPanelControl.PrinterPackingEvent;
+            if (handler != null)
             {
-                return handler1(operation);
+                return handler(operation);
             }
             else
             {
@@ -190,10 +190,10 @@ namespace ButtonPanel
         protected static bool raise_AddToPackEvent(string cmbPath, int copies, int partID)
         {
             // if any listeners have registered, notify them; return last listener's return value
-            AddToPackEventHandler handler1 = ButtonPanelControl.AddToPackEvent;
-            if (handler1 != null)
+            AddToPackEventHandler handler = ButtonPanelControl.AddToPackEvent;
+            if (handler != null)
             {
-                return handler1(cmbPath, copies, partID);
+                return handler(cmbPath, copies, partID);
             }
             else
             {
@@ -208,10 +208,10 @@ namespace ButtonPanel
         protected static int raise_PartsInPackEvent()
         {
             // if any listeners have registered, notify them; return last listener's return value
-            PartsInPackEventHandler handler1 = ButtonPanelControl.PartsInPackEvent;
-            if (handler1 != null)
+            PartsInPackEventHandler handler = ButtonPanelControl.PartsInPackEvent;
+            if (handler != null)
             {
-                return handler1();
+                return handler();
             }
             else
             {
@@ -227,10 +227,10 @@ namespace ButtonPanel
         protected static bool raise_PackCompatibleEvent()
         {
             // if any listeners have registered, notify them; return last listener's return value
-            PackCompatibleEventHandler handler1 = ButtonPanelControl.PackCompatibleEvent;
-            if (handler1 != null)
+            PackCompatibleEventHandler handler = ButtonPanelControl.PackCompatibleEvent;
+            if (handler != null)
             {
-                return handler1();
+                return handler();
             }
             else
             {
@@ -245,10 +245,10 @@ namespace ButtonPanel
         protected static bool raise_CmbInPackEvent(string cmbPath)
         {
             // if any listeners have registered, notify them; return last listener's return value
-            CmbInPackEventHandler handler1 = ButtonPanelControl.CmbInPackEvent;
-            if (handler1 != null)
+            CmbInPackEventHandler handler = ButtonPanelControl.CmbInPackEvent;
+            if (handler != null)
             {
-                return handler1(cmbPath);
+                return handler(cmbPath);
             }
             else
             {
@@ -263,10 +263,10 @@ namespace ButtonPanel
         protected static void raise_SendOptionsEvent()
         {
             // if any listeners have registered, notify them
-            SendOptionsEventHandler handler1 = ButtonPanelControl.SendOptionsEvent;
-            if (handler1 != null)
+            SendOptionsEventHandler handler = ButtonPanelControl.SendOptionsEvent;
+            if (handler != null)
             {
-                handler1();
+                handler();
             }
         }
 
@@ -275,10 +275,10 @@ namespace ButtonPanel
         protected void raise_AddToScheduleClickEvent(object sender, EventArgs e)
         {
             // if any listeners have registered, notify them
-            EventHandler handler1 = this.AddToScheduleClickEvent;
-            if (handler1 != null)
+            EventHandler handler = this.AddToScheduleClickEvent;
+            if (handler != null)
             {
-                handler1(sender, e);
+                handler(sender, e);
             }
         }
 
@@ -444,10 +444,10 @@ namespace ButtonPanel
         protected void raise_STLProcessStartedEvent(PrintSource source, PrintDestination dest)
         {
             // if any listeners have registered, notify them
-            STLProcessStartedEventHandler handler1 = this.STLProcessStartedEvent;
-            if (handler1 != null)
+            STLProcessStartedEventHandler handler = this.STLProcessStartedEvent;
+            if (handler != null)
             {
-                handler1(source, dest);
+                handler(source, dest);
             }
         }
 
@@ -495,10 +495,10 @@ namespace ButtonPanel
         protected void raise_StatusRequestEvent()
         {
             // if any listeners have registered, notify them
-            StatusRequestEventHandler handler1 = this.StatusRequestEvent;
-            if (handler1 != null)
+            StatusRequestEventHandler handler = this.StatusRequestEvent;
+            if (handler != null)
             {
-                handler1();
+                handler();
             }
         }
 
