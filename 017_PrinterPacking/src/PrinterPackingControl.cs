@@ -150,7 +150,7 @@ namespace PrinterPacking
 
 		public PrinterPackingControl()
 		{
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 int i;
@@ -257,13 +257,13 @@ namespace PrinterPacking
                 _mapPrefixes.Add(ePackPrefix.PACK_PREFIX_LOCK, "Lock_");
 
 				_supportOnPurgeTowerEveryLayer = false;
-                flag = true;
+                constructed = true;
             }
             finally
             {
                 // If construction throws, the control is disposed so the partly built child
                 // controls are released.
-                if (!flag)
+                if (!constructed)
                     base.Dispose(true);
             }
 		}    
