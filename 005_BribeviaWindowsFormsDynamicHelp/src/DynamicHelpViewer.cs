@@ -358,7 +358,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		}
 
 		public void Initialize(IDynamicHelpContext provider, string contextFile, string helpFile, string resourcePath) {
-			string str = null;
+			string helpFolder = null;
 			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows\\HTML Help", false);
 			if (provider == null) {
 				throw new ArgumentNullException("provider");
@@ -393,13 +393,13 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			// a value of "C:\Help" gives "C:\Help\app.chm". Otherwise helpFile is used exactly as
 			// given.
 			if (!helpFile.Contains("\\") && registryKey != null) {
-				str = Conversions.ToString(registryKey.GetValue(helpFile));
+				helpFolder = Conversions.ToString(registryKey.GetValue(helpFile));
 			}
-			if (str != null && str.Length > 0) {
-				if (!str.EndsWith("\\")) {
-					str += "\\";
+			if (helpFolder != null && helpFolder.Length > 0) {
+				if (!helpFolder.EndsWith("\\")) {
+					helpFolder += "\\";
 				}
-				this.mHelpFilename = str + helpFile;
+				this.mHelpFilename = helpFolder + helpFile;
 			}
 			else {
 				this.mHelpFilename = helpFile;
