@@ -71,13 +71,12 @@ namespace Bribevia.Windows.Forms.DynamicHelp
 			mLinkGroups = new LinkGroupCollection();
 			mHelpContexts = new HelpContextCollection();
 			aDoc = new XmlDocument();
-			var _with1 = aDoc;
 			// With no resolver, external DTDs and entities named in the file are not fetched.
-			_with1.XmlResolver = null;
-			_with1.Load(fileName);
+			aDoc.XmlResolver = null;
+			aDoc.Load(fileName);
 			// Only element children are visited, so comments and text nodes directly under the
 			// root are skipped.
-			foreach ( XmlElement aEle in _with1.DocumentElement.SelectNodes("*"))
+			foreach ( XmlElement aEle in aDoc.DocumentElement.SelectNodes("*"))
 			{
 				// Element names are matched without regard to case; unknown elements are skipped.
 				switch (aEle.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture))

@@ -164,8 +164,7 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			// Setting DocumentText loads about:blank, so any URI with the "about:" scheme is
 			// left to the browser. Every other navigation is cancelled and passed to ShowHelp
 			// instead.
-			bool flag = !e.Url.AbsoluteUri.StartsWith("about:", StringComparison.OrdinalIgnoreCase);
-			if (flag) {
+			if (!e.Url.AbsoluteUri.StartsWith("about:", StringComparison.OrdinalIgnoreCase)) {
 				e.Cancel = true;
 				this.ShowHelp(e.Url.AbsoluteUri);
 			}
