@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts what stands in for the OBDAVIA SQL Server: MariaDB (Debian's mariadb-server) with the
-# schema of 011_OBDAVIALibrary/sql/obdavia.sql loaded into a fresh database, and the TDS stand-in
+# schema of OBDAVIALibrary/sql/obdavia.sql loaded into a fresh database, and the TDS stand-in
 # (this folder) on 127.0.0.1 that hands each call on to it.
 #
 #   stubs/SqlServer/start.sh            # port 1433, database OBDAVIA
@@ -36,7 +36,7 @@ GRANT ALL ON \`$db\`.* TO 'obdavia'@'127.0.0.1';
 GRANT SELECT ON mysql.proc TO 'obdavia'@'localhost';
 GRANT SELECT ON mysql.proc TO 'obdavia'@'127.0.0.1';
 SQL
-mysql -uroot "$db" < "$root/011_OBDAVIALibrary/sql/obdavia.sql"
+mysql -uroot "$db" < "$root/OBDAVIALibrary/sql/obdavia.sql"
 
 # The stand-in: built when missing or older than its sources, started unless already listening
 exe="$here/bin/Debug/SqlServerStandIn.exe"
