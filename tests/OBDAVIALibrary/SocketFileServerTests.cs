@@ -71,6 +71,24 @@ namespace Tests.OBDAVIALibrary
         }
 
         [Fact]
+        public void AZeroSecondFileSizeIsRefusedAndNoFileIsKept()
+        {
+            Send(SocketConstants.CmdSendFile); Send("part.cmb"); Send("19");
+            Assert.Equal(SocketConstants.CmdOK, Receive());
+            string tempName = Receive();
+
+            Send(SocketConstants.CmdSendFile); Send("dest"); Send("42"); Send("m5");
+            Send(SocketConstants.CmdSendFile); Send("dest");
+            Assert.Equal(SocketConstants.CmdOK, Receive());
+            Send("0");
+            Assert.Equal(SocketConstants.CmdError, Receive());
+
+            // nothing was transferred: the server ends the request and keeps no file
+            Assert.Throws<IOException>(() => Receive());
+            Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), tempName)));
+        }
+
+        [Fact]
         public void RequestedJobLogIsSentAsACopy()
         {
             string log = Path.GetTempFileName();
