@@ -714,7 +714,7 @@ namespace ILOG.Views.Gantt.Data
                 {
                     foreach (System.Attribute attr in attrs)
                     {
-                        System.Attribute attrInList = (System.Attribute)p.Attributes[attr.GetType()];
+                        System.Attribute attrInList = p.Attributes[attr.GetType()];
                         if (attrInList == null)
                         {
                             // if not marked explicitly, the property does not match the attr

@@ -260,7 +260,7 @@ namespace ILOG.Views.Gantt.Data
 			// The resource is found by ID in the current GanttModel, so a row whose ResourceID
 			// matches no resource hands on whatever FindResource gives back for a missing ID. The
 			// activity is never reassigned from the row.
-			reservation.Resource = (IResource)GanttModel.FindResource(reservationRow.ResourceID);
+			reservation.Resource = GanttModel.FindResource(reservationRow.ResourceID);
 			reservation.Units = reservationRow.Units;
 			reservation.Info = reservationRow.Info;
 			GanttModelAdapterEventArgs args = new GanttModelAdapterEventArgs(row, reservation);

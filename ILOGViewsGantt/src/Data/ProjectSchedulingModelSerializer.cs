@@ -512,7 +512,7 @@ namespace ILOG.Views.Gantt.Data
 				SerializeCalendars(document.DocumentElement, context);
 
 				// Insert the project information after the calendars			
-                XmlNode insertBeforeNode = document.DocumentElement.GetElementsByTagName (CalendarsTag)[0] as XmlNode;
+                XmlNode insertBeforeNode = document.DocumentElement.GetElementsByTagName (CalendarsTag)[0];
 				
 				XmlElement e;
 

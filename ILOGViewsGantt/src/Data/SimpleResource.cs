@@ -604,7 +604,7 @@ namespace ILOG.Views.Gantt.Data
 			// the resource is in the model.
 			if (IsInModel)
 			{
-				((ProjectSchedulingModel)GanttModel).InvalidateSchedule();
+				GanttModel.InvalidateSchedule();
 			}
 		}
 

@@ -97,7 +97,7 @@ namespace ILOG.Views.Gantt.Web.UI {
             }
             // Activity ids are tried first, so if an activity and a group share the same id, the
             // activity is returned and the group cannot be reached through this method.
-            object o = this.GanttModel.FindActivity(id as string);
+            object o = this.GanttModel.FindActivity(id);
             if (o != null) {
                 return o;
             } else {

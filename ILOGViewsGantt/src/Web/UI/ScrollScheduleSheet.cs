@@ -156,7 +156,7 @@ namespace ILOG.Views.Gantt.Web.UI {
         if (resource != null) {
           foreach (ILOG.Views.Gantt.Data.IReservation reservation in resource.Reservations) {
             ILOG.Views.Gantt.Data.IActivity activity =
-              (ILOG.Views.Gantt.Data.IActivity)reservation.Activity;
+              reservation.Activity;
             // With style tooltips, one map area can be written per style that shows a tooltip.
             // Otherwise there is at most one area per reservation, using the activity tooltip.
             if (EnableStyleToolTips) {

@@ -173,7 +173,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
         /// </summary>
         private bool ShouldSerializeText() {
             ResourceManager resources = new ResourceManager(typeof(ActivityDialog));
-            return Text != (String)resources.GetString("$this.Text");
+            return Text != resources.GetString("$this.Text");
         }
 
         private void ConstraintsChanged(object source,

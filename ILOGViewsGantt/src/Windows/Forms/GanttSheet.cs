@@ -3542,7 +3542,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
 				case ActivityBarStyle.EditAction.FromAndToProperties: 
 					return this.MoveCursor;
 				default: 
-					return (System.Windows.Forms.Cursor) null;
+					return null;
 			}
 		}
 

@@ -1595,14 +1595,14 @@ namespace ILOG.Views.Gantt.Windows.Forms
                 // caption's width is subtracted to end it at resX.
                 titleX -= TextRenderer.MeasureText(overAllocated, Font, new Size(int.MaxValue, int.MaxValue), tf).Width;
               }
-              TextRenderer.DrawText(g, overAllocated, Font, new Point((int)(titleX), (int)h2), ForeColor, tf);
+              TextRenderer.DrawText(g, overAllocated, Font, new Point(titleX, (int)h2), ForeColor, tf);
               titleX = (int)resX;
               if (!left)
               {
                 titleX -= TextRenderer.MeasureText(allocated, Font, new Size(int.MaxValue, int.MaxValue), tf).Width;
               }
               h1 = r.Y + h;
-              TextRenderer.DrawText(g, allocated, Font, new Point((int)(titleX), (int)h1), ForeColor, tf);
+              TextRenderer.DrawText(g, allocated, Font, new Point(titleX, (int)h1), ForeColor, tf);
             }
           }
           finally

@@ -431,7 +431,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
             }
             SortedList list = new SortedList();
             foreach (DateTimeInterval o in intervals) {
-                DateTimeInterval interval = (DateTimeInterval)o;
+                DateTimeInterval interval = o;
                 if (list.Count == 0) {
                     list.Add(interval.Start, interval);
                 } else {

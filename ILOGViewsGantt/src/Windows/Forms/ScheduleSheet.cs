@@ -983,7 +983,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 		public IResource GetResourceAt(int rowIndex) {
 			IResourceRowController controller = RowController;
 			if (controller != null) {
-				return (IResource) controller.GetResourceAt(rowIndex);
+				return controller.GetResourceAt(rowIndex);
 			}
 			return null;
 		}

@@ -645,7 +645,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
       try
       {
         string format = "{0:" + displayFormat + "}";
-        result = string.Format((IFormatProvider)FormatInfo, format, time);
+        result = string.Format(FormatInfo, format, time);
       }
       catch (FormatException)
       {
@@ -897,12 +897,12 @@ namespace ILOG.Views.Gantt.Windows.Forms
               SizeF size;
               if (oldUseCompatibleTextRendering)
               {
-                size = g.MeasureString((string)text, font);
+                size = g.MeasureString(text, font);
               }
               else
               {
                 size = TextRenderer.MeasureText(
-                  g, (string)text, font);
+                  g, text, font);
               }
               // The partial label is drawn only with a 4-pixel margin, otherwise it would collide
               // with the first tick.
