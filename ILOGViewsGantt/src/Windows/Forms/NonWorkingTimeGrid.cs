@@ -430,8 +430,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
                 return new DateTimeInterval[0];
             }
             SortedList list = new SortedList();
-            foreach (DateTimeInterval o in intervals) {
-                DateTimeInterval interval = o;
+            foreach (DateTimeInterval interval in intervals) {
                 if (list.Count == 0) {
                     list.Add(interval.Start, interval);
                 } else {
