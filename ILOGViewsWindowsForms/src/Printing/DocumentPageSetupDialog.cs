@@ -906,9 +906,9 @@ namespace ILOG.Views.Windows.Forms.Printing {
       if (_localIsOverThenDownOrder) {
         // Image 1 stands for over-then-down order and image 0 for down-then-over. The radio
         // handler uses the same mapping.
-        _pageOrderPictureBox.Image = _pageOrderImageList.Images[1] as System.Drawing.Image;
+        _pageOrderPictureBox.Image = _pageOrderImageList.Images[1];
       } else {
-        _pageOrderPictureBox.Image = _pageOrderImageList.Images[0] as System.Drawing.Image;
+        _pageOrderPictureBox.Image = _pageOrderImageList.Images[0];
       }
 
       // CanSpecifyPageOrder is read only here, so it must be set before Document is assigned or
@@ -1065,10 +1065,10 @@ namespace ILOG.Views.Windows.Forms.Printing {
     private void PageOrderRadioButton_CheckedChanged(object sender, EventArgs e) {
       _localIsOverThenDownOrder = _pageOrderOverRadioButton.Checked;
       if (_localIsOverThenDownOrder) {
-        _pageOrderPictureBox.Image = _pageOrderImageList.Images[1] as System.Drawing.Image;
+        _pageOrderPictureBox.Image = _pageOrderImageList.Images[1];
 
       } else {
-        _pageOrderPictureBox.Image = _pageOrderImageList.Images[0] as System.Drawing.Image;
+        _pageOrderPictureBox.Image = _pageOrderImageList.Images[0];
       }
     }
 
