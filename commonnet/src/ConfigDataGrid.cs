@@ -582,7 +582,7 @@ namespace commonnet
 
         if (this.VertScrollBar.Visible == true)
         {
-          scrollWidth = (int) this.VertScrollBar.Width;
+          scrollWidth = this.VertScrollBar.Width;
         }
         else
         {
@@ -781,7 +781,7 @@ namespace commonnet
         int rightEdge, leftEdge, scrollWidth;
         if (this.VertScrollBar.Visible == true)
         {
-          scrollWidth = (int) this.VertScrollBar.Width;
+          scrollWidth = this.VertScrollBar.Width;
         }
         else
         {
@@ -789,7 +789,7 @@ namespace commonnet
         } // if
         if (this.TableStyles[0].RowHeadersVisible == true)
         {
-          leftEdge = (int) this.TableStyles[0].RowHeaderWidth;
+          leftEdge = this.TableStyles[0].RowHeaderWidth;
         }
         else
         {
