@@ -1180,7 +1180,7 @@ namespace OBDAVIA.Library
                         }
 
                         // removed job is NOT the current job
-                        if ((int)buildState == (int)Job.BuildStates.NotStarted)
+                        if (buildState == Job.BuildStates.NotStarted)
                         {
                             // Job was removed from queue and still says is downloaded
                             if (jobType == "Unscheduled Job")
