@@ -1,4 +1,4 @@
-// The main window (004 raldeza.Form1) imports this namespace, named after the library's
+// The main window (openGLWindow's raldeza.Form1) imports this namespace, named after the library's
 // assembly title; the library's types themselves live in Bribevia.Windows.Forms.DynamicHelp.
 namespace Bribevia.Windows.Forms.DynamicHelp.v2
 {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.OBDAVIALibrary
 {
     /// <summary>
-    /// What the scheduling screens save and read back through 011's managers: the admin
+    /// What the scheduling screens save and read back through OBDAVIALibrary's managers: the admin
     /// settings' calendar, a user's group, the printer list, a job fetched for the client. The
     /// database with the administrator logged in.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests.OBDAVIALibrary
 {
     /// <summary>
-    /// Jobs through 011's own classes against the database: the SQL Server stand-in
+    /// Jobs through OBDAVIALibrary's own classes against the database: the SQL Server stand-in
     /// (stubs/SqlServer) over MariaDB, named by the "OBDAVIA" connection string. Logged in as the
     /// administrator the schema seeds.
     /// </summary>
