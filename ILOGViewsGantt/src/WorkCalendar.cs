@@ -492,8 +492,7 @@ namespace ILOG.Views.Gantt {
         }
 
         private static WorkCalendar CreateStandard() {
-            WorkCalendar cal = new WorkCalendar("Standard", null);
-            return cal;
+            return new WorkCalendar("Standard", null);
         }
 
         private static WorkCalendar Create24Hours() {

@@ -861,8 +861,7 @@ namespace ILOG.Views.Gantt.Windows.Forms
 		{
 			DateTime st = ToFirstDayOfWeek(this.FirstVisibleDate);
 			int d = row * 7 + col;
-			DateTime dd = st.AddDays(d);
-			return dd;
+			return st.AddDays(d);
 		}
 
 		#region Properties

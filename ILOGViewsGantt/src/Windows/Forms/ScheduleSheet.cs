@@ -123,8 +123,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 				if (styles == null) {
 					return Rectangle.Empty;
 				}
-				RectangleF res = styles.GetTextBounds(g, _reservation, _sheet, _sheet.Font, (int)(_sheet.GetRowPosition(_sheet.GetRowIndex(_reservation.Resource)) + _offset), top);
-				return res;		
+				return styles.GetTextBounds(g, _reservation, _sheet, _sheet.Font, (int)(_sheet.GetRowPosition(_sheet.GetRowIndex(_reservation.Resource)) + _offset), top);
 			}
 
 			// All info about a reservation is considered up to date only after its row is laid out. 
@@ -137,8 +136,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 				if (styles == null) {
 					return Rectangle.Empty;
 				}
-				RectangleF res = styles.GetBarAndSymbolBounds(g, _reservation, _sheet, (int)(_sheet.GetRowPosition(_sheet.GetRowIndex(_reservation.Resource)) + _offset));
-				return res;
+				return styles.GetBarAndSymbolBounds(g, _reservation, _sheet, (int)(_sheet.GetRowPosition(_sheet.GetRowIndex(_reservation.Resource)) + _offset));
 			}
 
 			public RectangleF GetBounds(Graphics g) {
@@ -149,8 +147,7 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 				if (styles == null) {
 					return RectangleF.Empty;
 				}
-				RectangleF res = styles.GetBounds(g, _reservation, _sheet, _sheet.Font, (int)(_sheet.GetRowPosition(_sheet.GetRowIndex(_reservation.Resource)) + _offset));
-				return res;
+				return styles.GetBounds(g, _reservation, _sheet, _sheet.Font, (int)(_sheet.GetRowPosition(_sheet.GetRowIndex(_reservation.Resource)) + _offset));
 			}
 
 			public bool ContainsBar(Graphics g, Point point) {
