@@ -61,9 +61,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		public void AddRange(ICollection value) {
 			if (value == null) throw new ArgumentNullException("value");
 			object o;
-			IEnumerator enumerator1 = value.GetEnumerator();
-			while ((enumerator1.MoveNext())) {
-				o = enumerator1.Current;
+			IEnumerator enumerator = value.GetEnumerator();
+			while ((enumerator.MoveNext())) {
+				o = enumerator.Current;
 				if (o is Link) {
 					try {
 						this.Add((Link) o);
@@ -167,9 +167,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			
 			key = key.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 			
-			IEnumerator enumerator1 = InnerList.GetEnumerator();
-			while ((enumerator1.MoveNext())) {
-				Link item = (Link) (enumerator1.Current);
+			IEnumerator enumerator = InnerList.GetEnumerator();
+			while ((enumerator.MoveNext())) {
+				Link item = (Link) (enumerator.Current);
 				if (item.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) == key | item.Id.ToLower(System.Globalization.CultureInfo.InvariantCulture) == key) {
 					return item.Index;
 				}
@@ -214,9 +214,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		protected void CalculateIndexes() {
 			int qq = 0;
 			Link item;
-			IEnumerator enumerator1 = InnerList.GetEnumerator();
-			while ((enumerator1.MoveNext())) {
-				item = (Link) (enumerator1.Current);
+			IEnumerator enumerator = InnerList.GetEnumerator();
+			while ((enumerator.MoveNext())) {
+				item = (Link) (enumerator.Current);
 				qq +=  1;
 				item.SetIndex(qq - 1);
 			}

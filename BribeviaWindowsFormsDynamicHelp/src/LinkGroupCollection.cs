@@ -61,9 +61,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		public void AddRange(ICollection value) {
 			if (value == null) throw new ArgumentNullException("value");
 			object o;
-			IEnumerator enumerator1 = value.GetEnumerator();
-			while ((enumerator1.MoveNext())) {
-				o = enumerator1.Current;
+			IEnumerator enumerator = value.GetEnumerator();
+			while ((enumerator.MoveNext())) {
+				o = enumerator.Current;
 				if (o is LinkGroup) {
 					try {
 						this.Add((LinkGroup) o);
@@ -167,9 +167,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 			
 			key = key.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 			
-			IEnumerator enumerator1 = InnerList.GetEnumerator();
-			while ((enumerator1.MoveNext())) {
-				LinkGroup item = (LinkGroup) (enumerator1.Current);
+			IEnumerator enumerator = InnerList.GetEnumerator();
+			while ((enumerator.MoveNext())) {
+				LinkGroup item = (LinkGroup) (enumerator.Current);
 				if (item.Name.ToLower(System.Globalization.CultureInfo.InvariantCulture) == key | item.Id.ToLower(System.Globalization.CultureInfo.InvariantCulture) == key) {
 					return item.Index;
 				}
@@ -214,9 +214,9 @@ namespace Bribevia.Windows.Forms.DynamicHelp {
 		protected void CalculateIndexes() {
 			int qq = 0;
 			LinkGroup item;
-			IEnumerator enumerator1 = InnerList.GetEnumerator();
-			while ((enumerator1.MoveNext())) {
-				item = (LinkGroup) (enumerator1.Current);
+			IEnumerator enumerator = InnerList.GetEnumerator();
+			while ((enumerator.MoveNext())) {
+				item = (LinkGroup) (enumerator.Current);
 				qq +=  1;
 				item.SetIndex(qq - 1);
 			}
