@@ -404,7 +404,7 @@ namespace PrinterPacking
 			}
 				
 			decimal xygutter = ncXYGutter.Value;
-			_XYGutter = (double) _displayUnits.DisplayLengthToInches((double)xygutter);
+			_XYGutter = _displayUnits.DisplayLengthToInches((double)xygutter);
 
 			_AutoPrint = chkAutoPrint.Checked;
 			_AutoCenter = chkAutoCenter.Checked;

@@ -1822,7 +1822,7 @@ namespace PrinterPacking
 					
 					if (OverlapAllWithWaitCursor() >= 0)
 					{
-						randDOptions = (commonnet.RandDOptions)_rndOptions;
+						randDOptions = _rndOptions;
 						if ((randDOptions != null) && (!randDOptions.AllowOverlapDownload))
 						{
 							redrawPack();
@@ -2802,7 +2802,7 @@ namespace PrinterPacking
 			
 			if (overlapIndex >= 0)
 			{
-				randDOptions = (commonnet.RandDOptions)_rndOptions;
+				randDOptions = _rndOptions;
 				if ((randDOptions != null) && (!randDOptions.AllowOverlapDownload))
 				{
 					redrawPack();
@@ -3040,8 +3040,8 @@ namespace PrinterPacking
 
 			_cumulativeSupportVolume = _displayUnits.VolumeToDisplayUnits(_pm.CumulativeSupportVolume);
 			unitString = _displayUnits.CubicVolumeUnits;
-			lbPartVolume.Text = (string)(_cumulativePartVolume.ToString("N2") + " " + unitString);
-			lbSupportVolume.Text = (string)(_cumulativeSupportVolume.ToString("N2") +" " + unitString);
+			lbPartVolume.Text = _cumulativePartVolume.ToString("N2") + " " + unitString;
+			lbSupportVolume.Text = _cumulativeSupportVolume.ToString("N2") +" " + unitString;
 		}
 
 		private void setPackNameText(String fullPath, ePackPrefix ePrefix)
@@ -3275,7 +3275,7 @@ namespace PrinterPacking
 			
 			if (OverlapAllWithWaitCursor() >= 0)
 			{
-				commonnet.RandDOptions randDOptions = (commonnet.RandDOptions)_rndOptions;
+				commonnet.RandDOptions randDOptions = _rndOptions;
 				if ((randDOptions != null) && (!randDOptions.AllowOverlapDownload))
 				{
 					redrawPack();
