@@ -1048,7 +1048,7 @@ namespace PrinterSelect
 			char chKey = e.KeyChar;
             // A key is rejected when ValidateModelerText flags it. Backspace is exempt so the user
             // can still delete text.
-            if(ValidateModelerText.Name(chKey.ToString()) && e.KeyChar != Convert.ToChar((Keys)Keys.Back))
+            if(ValidateModelerText.Name(chKey.ToString()) && e.KeyChar != Convert.ToChar(Keys.Back))
             {
 				e.Handled = true;
 			}
@@ -1057,7 +1057,7 @@ namespace PrinterSelect
         private void txtLocation_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			char chKey = e.KeyChar;
-			if(ValidateModelerText.Location(chKey.ToString()) && e.KeyChar != Convert.ToChar((Keys)Keys.Back))
+			if(ValidateModelerText.Location(chKey.ToString()) && e.KeyChar != Convert.ToChar(Keys.Back))
 			{
 				e.Handled = true;
 			}

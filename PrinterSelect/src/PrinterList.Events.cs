@@ -278,7 +278,7 @@ namespace PrinterSelect
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                return (bool)btnAddAuto.Enabled;
+                return btnAddAuto.Enabled;
             }
 
             [param: MarshalAs(UnmanagedType.U1)]

@@ -969,7 +969,7 @@ namespace PrinterSelect
                 {
                     foreach (ListViewItem lvi in lvPrinterList.Items)
                     {
-                        lviResult = (ListViewItem)lvi;
+                        lviResult = lvi;
                         if (string.Equals(lviResult.Text, sOldName) && string.Equals(lviResult.SubItems[10].Text, sOldIPAddress))
                         {
                             lviResult.SubItems[0].Text = mod.Name;
@@ -1621,7 +1621,7 @@ namespace PrinterSelect
 
             foreach (ListViewItem lvi in lvPrinterList.Items)
             {
-                lviResult = lvi as ListViewItem;
+                lviResult = lvi;
                 if (lviResult.SubItems[1].Text.Equals(sType))
                 {
                     string sFoundName = lviResult.SubItems[0].Text;
@@ -1690,7 +1690,7 @@ namespace PrinterSelect
 
         private void lvPrinterList_MouseUp(object sender, MouseEventArgs e)
         {
-            MouseButtons mbtn = (MouseButtons)e.Button;
+            MouseButtons mbtn = e.Button;
             int nclicks = e.Clicks;
             System.Diagnostics.Debug.WriteLine(string.Format("MouseUp: Button:{0}, Clicks:{1}", 
                                                              mbtn.ToString(), 
