@@ -290,7 +290,7 @@ namespace PackMethods
             sw.WriteLine("guid = {0}", guid.ToString());
             sw.WriteLine("sliceHeight = {0}", sliceHeight);
             // The cast is to the field's own type, so it has no effect on the printed name.
-            sw.WriteLine("slicerType = {0}", ((SlicerType)(slicerType)).ToString());
+            sw.WriteLine("slicerType = {0}", slicerType.ToString());
             sw.WriteLine("majorVersion = {0}", majorVersion );
             sw.WriteLine("minorVersion = {0}", minorVersion);
             sw.WriteLine("confidential = {0}", confidential );
