@@ -180,7 +180,7 @@ namespace Telnedex.Parts.STLUtility {
         BitmapSource thumbnail = thumbGen.GeneratePartThumbnail(this.FileContents.Mesh, 0, 0, 0, resolution, transparentBackground);
         // CopyPixels moves raw bytes, so this relies on the rendered thumbnail having 32-bit
         // premultiplied pixels laid out like Format32bppPArgb.
-        bitmap = new System.Drawing.Bitmap((int)thumbnail.PixelWidth, (int)thumbnail.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+        bitmap = new System.Drawing.Bitmap(thumbnail.PixelWidth, thumbnail.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
         System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(
                     new System.Drawing.Rectangle(System.Drawing.Point.Empty, bitmap.Size),
                     System.Drawing.Imaging.ImageLockMode.WriteOnly,
