@@ -762,9 +762,7 @@ namespace PrinterPacking
                 String gridCmd = String.Format("SetGutter {0}", _gutterX.ToString(CultureInfo.InvariantCulture));
                 Module1.doSpdqCmd(gridCmd, null, 0);
 
-                double _envelopeFloatHeight = _envelopeHeight;
-                double _envelopeFloatWidth = _envelopeWidth;
-                gridCmd = String.Format("SetEnvelopeSize {0} {1}", _envelopeFloatWidth.ToString(CultureInfo.InvariantCulture), _envelopeFloatHeight.ToString(CultureInfo.InvariantCulture));
+                gridCmd = String.Format("SetEnvelopeSize {0} {1}", _envelopeWidth.ToString(CultureInfo.InvariantCulture), _envelopeHeight.ToString(CultureInfo.InvariantCulture));
                 Module1.doSpdqCmd(gridCmd, null, 0);
 
                 _pm.printerDimensions(_envelopeHeight, _envelopeWidth, _gutterX, _gutterY, _tabHeight, _tabWidth, _tabGutter);
@@ -1627,14 +1625,10 @@ namespace PrinterPacking
 
                     object[] paramArray = new object[6];
                     paramArray[0] = _modelerInfo.ModelerType;
-                    StringBuilder sbName = _pm._cmbList[0].partMaterial;
-                    paramArray[1] = sbName;
-                    StringBuilder sbName1 = _pm._cmbList[0].partTip;
-                    paramArray[2] = sbName1;
-                    StringBuilder sbName2 = _pm._cmbList[0].supportMaterial;
-                    paramArray[3] = sbName2;
-                    StringBuilder sbName3 = _pm._cmbList[0].supportTip;
-                    paramArray[4] = sbName3;
+                    paramArray[1] = _pm._cmbList[0].partMaterial;
+                    paramArray[2] = _pm._cmbList[0].partTip;
+                    paramArray[3] = _pm._cmbList[0].supportMaterial;
+                    paramArray[4] = _pm._cmbList[0].supportTip;
                     paramArray[5] = _pm._cmbList[0].sliceHeight;
                     // The first part's machine, materials, tips and slice height are passed
                     // positionally to fdmccReadDEFFile; the array order must match that command's
@@ -3173,8 +3167,7 @@ namespace PrinterPacking
 			bool modelerSupportsLocking = _modelerInfo.SupportsLockedCMB;
 			// Locking is offered only if the printer supports it and every part's file version
 			// supports it.
-			int lockSupported = (modelerSupportsLocking && lockingSupported) ? 1 : 0;
-			PackOptions pOptions = new PackOptions(_displayUnits, towerType, _purgePartRequired, (lockSupported != 0));
+			PackOptions pOptions = new PackOptions(_displayUnits, towerType, _purgePartRequired, modelerSupportsLocking && lockingSupported);
 			pOptions.XYGutter = _gutterX;
 			pOptions.AutoPrint = _autoPrint;
 			pOptions.AutoCenter = _autoPackCenter;
@@ -3706,8 +3699,7 @@ namespace PrinterPacking
 		{
 			if (tbPackName.Text.Length >= 1)
 			{
-				string tmpStr = tbPackName.Text;
-				tbPackName.Text = ValidateCmbName(tmpStr);
+				tbPackName.Text = ValidateCmbName(tbPackName.Text);
 				_pm.PackName = tbPackName.Text;
 			}
 		}
