@@ -3436,8 +3436,6 @@ namespace PrinterPacking
 
 		private bool PurgePartRequired()
 		{
-			const bool SIMPLE = true;
-
 			string thePurgeFlag;
             string towerCategory;
             if (_pm._cmbList.Count > 0)
@@ -3461,8 +3459,7 @@ namespace PrinterPacking
 			Module1.doInsightCmd(towerCategory, ret, ret.Capacity);
 			thePurgeFlag = ret.ToString();
 
-			bool yesNo = string.Equals(thePurgeFlag, "true") ? SIMPLE : !SIMPLE;
-			if (yesNo == SIMPLE)
+			if (string.Equals(thePurgeFlag, "true"))
 			{
 				// A purge part counts as required only when the options do not allow running
 				// without one.
