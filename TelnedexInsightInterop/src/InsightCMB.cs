@@ -35,24 +35,24 @@ namespace Telnedex.Insight.Interop
             var packStringRef = IntPtr.Zero;
             // These capacities are the buffer sizes the native call can fill. Longer text would
             // not fit.
-            System.Text.StringBuilder comm = new System.Text.StringBuilder(500);
-            System.Text.StringBuilder mType = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder pMat = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder pTip = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder sMat = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder sTip = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder pTipLabel = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder sTipLabel = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder buildVers = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder bldMode = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder bldStyle = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder strGuid = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder strColor = new System.Text.StringBuilder(100);
+            System.Text.StringBuilder comm = new System.Text.StringBuilder(APISizes.CommentLen);
+            System.Text.StringBuilder mType = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder pMat = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder pTip = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder sMat = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder sTip = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder pTipLabel = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder sTipLabel = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder buildVers = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder bldMode = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder bldStyle = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder strGuid = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder strColor = new System.Text.StringBuilder(APISizes.CMBInfoLen);
             // strUser, strCtrl and strMdlr are never put into the parameters, so the values built
             // from them are always empty.
-            System.Text.StringBuilder strUser = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder strCtrl = new System.Text.StringBuilder(100);
-            System.Text.StringBuilder strMdlr = new System.Text.StringBuilder(100);
+            System.Text.StringBuilder strUser = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder strCtrl = new System.Text.StringBuilder(APISizes.CMBInfoLen);
+            System.Text.StringBuilder strMdlr = new System.Text.StringBuilder(APISizes.CMBInfoLen);
 
             sliceHeight = 0.0;
             majorVersion = 0;

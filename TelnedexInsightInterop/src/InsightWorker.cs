@@ -140,9 +140,8 @@ namespace Telnedex.Insight.Interop
                 {
                     workItem = (InsightWork)e.Argument;
 
-                    // Same size as APISizes.CmdResultLen. The capacity is passed to native code as
-                    // the buffer length.
-                    cmdResult = new StringBuilder(200);             // CmdResultLen
+                    // The capacity is passed to native code as the buffer length.
+                    cmdResult = new StringBuilder(APISizes.CmdResultLen);
 
                     //
                     // We need to turn on notification for whichever progress is appropriate for the DLL we'll invoke

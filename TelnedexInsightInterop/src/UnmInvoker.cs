@@ -149,8 +149,8 @@ namespace Telnedex.Insight.Interop
 
         private String GetString(String varName)
         {
-            // Same size as APISizes.MessageLen. The capacity is passed as the buffer length.
-            var result = new StringBuilder(512);
+            // The capacity is passed as the buffer length.
+            var result = new StringBuilder(APISizes.MessageLen);
             this.GetStringDelegate(varName, result, result.Capacity);
             return result.ToString();
         }
