@@ -463,9 +463,7 @@ namespace ModelServer
         /// </summary>
         public virtual void Subscribe()
         {
-            string strNull = "";
-
-            Subscribe(strNull, strNull);
+            Subscribe("", "");
         }   // Subscribe
 
 
