@@ -145,6 +145,9 @@ namespace Tests.openGLWindow
                 string.Format("\"{0}\" {1}", typeof(Form1).Assembly.Location, arguments));
             psi.UseShellExecute = false;
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // The engines' temp folder is the test's own: any other program or engine that shuts
+            // down on this machine empties the shared one, which could take the program's pack.
+            psi.EnvironmentVariables["ENGINE_TEMP_DIR"] = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "engine-temp");
             using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
             {
                 if (p.WaitForExit(60000))
