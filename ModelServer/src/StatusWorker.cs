@@ -154,7 +154,7 @@ public class StatusWorker : IDisposable
                 pvtDoStatus(TempFile, m_ModelerName, m_ModelerIP, ref CmdResult, ref CmdResultLength);
 
                 // Make a copy of the temp file
-                sCopyOfTempFile = ((object)_statusNotify != null) ? CopyOfTempFile(TempFile, "GetStatusAsynch", "ms8") : null;
+                sCopyOfTempFile = (_statusNotify != null) ? CopyOfTempFile(TempFile, "GetStatusAsynch", "ms8") : null;
 
                 // Event handlers get the ms7 file itself, while the remote listener gets the ms8
                 // copy.
