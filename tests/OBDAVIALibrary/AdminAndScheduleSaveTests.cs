@@ -10,8 +10,8 @@ namespace Tests.OBDAVIALibrary
 {
     /// <summary>
     /// What the scheduling screens save and read back through OBDAVIALibrary's managers: the admin
-    /// settings' calendar, a user's group, the printer list, a job fetched for the client. The
-    /// database with the administrator logged in.
+    /// settings' calendar, a user's group, the printer list, a job fetched for the client, a material
+    /// container. The database with the administrator logged in.
     /// </summary>
     [Trait("Needs", "Database")]
     public class AdminAndScheduleSaveTests : IDisposable
@@ -95,6 +95,25 @@ namespace Tests.OBDAVIALibrary
             Assert.Equal(job.JobFileID, fetched.JobFile.JobFileID);
             Assert.Equal("bracket 1", fetched.PartList);
             Assert.Equal(Job.GetJobFromID(job.JobID).PartList, fetched.PartList);
+        }
+
+        [Fact]
+        public void ANewContainerSavedThroughItsListIsStored()
+        {
+            string tag = Tag();
+            MaterialMgr materials = new MaterialMgr();
+            MaterialType type = materials.AddMaterialType("ABS " + tag);
+
+            MaterialContainer container = materials.AddMaterialContainer();
+            container.SerialNumber = "SN" + tag;
+            container.MaterialTypeID = type.MaterialTypeID;
+            container.ManufacturedDate = DateTime.Today;
+            container.RemainingMaterial = 42.5;
+            materials.SaveMaterialContainers();
+
+            MaterialContainer stored = materials.GetMaterialContainers(true).Cast<MaterialContainer>().SingleOrDefault(c => c.SerialNumber == "SN" + tag);
+            Assert.NotNull(stored);
+            Assert.Equal(42.5, stored.RemainingMaterial);
         }
     }
 }
