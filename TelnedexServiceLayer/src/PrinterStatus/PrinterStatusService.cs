@@ -342,8 +342,7 @@ namespace Telnedex.ServiceLayer.PrinterStatus
             newType,
             newPrinter.Name, "", newIPAddress);
 
-          // The new item is inserted by name, but ModelerList is only appended to, so the shared
-          // index in msStatus_ModelerStatus depends on ModelerList keeping the same order.
+          // The new item is inserted by name; msStatus_ModelerStatus finds its modeler by name.
           AddToSortedStatusList(psiNew);
 
           returnBool = true;
@@ -472,10 +471,9 @@ namespace Telnedex.ServiceLayer.PrinterStatus
           if (index >= 0 && index < this.statusList.Count)
           {
             PrinterStatusItem psi = this.statusList[index];
-            // The status list and ModelerList are read with the same index, so both must hold the
-            // same printers in the same order; printers skipped by
-            // BuildPrinterDictionaryAndStatusList or inserted out of order break this pairing.
-            ModelServerTypes.Modeler modeler = this.PrinterList.ModelerList.GetByIndex(index);
+            // ModelerList also holds the printers skipped by BuildPrinterDictionaryAndStatusList,
+            // so its index differs from the status list's; the modeler is looked up by name.
+            ModelServerTypes.Modeler modeler = this.PrinterList.ModelerList[PrinterName];
 
             Telnedex.PrinterStates prevStatus = psi.Status;
             DateTime? prevErrorOrPauseTime = psi.ErrorOrPauseTime;
