@@ -621,8 +621,9 @@ namespace Telnedex.ServiceLayer.PrinterStatus
         if (underScoreIndex >= 0 &&
           int.TryParse(modeler.Name.Substring(underScoreIndex + 1, modeler.Name.Length - (underScoreIndex + 1)), NumberStyles.None, CultureInfo.InvariantCulture, out cntr))
         {
-          // The indexer throws for a model missing from the type list, which ends construction.
-          if (cntr > this.printerNumberDictionary[modeler.InternalModel])
+          // A model missing from the type list has no counter; such printers are skipped, as in
+          // BuildPrinterDictionaryAndStatusList.
+          if (this.printerNumberDictionary.ContainsKey(modeler.InternalModel) && cntr > this.printerNumberDictionary[modeler.InternalModel])
           {
             this.printerNumberDictionary[modeler.InternalModel] = cntr;
           }
