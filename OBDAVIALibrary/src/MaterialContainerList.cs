@@ -77,6 +77,11 @@ namespace OBDAVIA.Library {
             using (SqlConnection dbConnection = new SqlConnection(Database.ConnectionString)) {
                 dbConnection.Open();
 
+                foreach (MaterialContainer materialContainer in DeletedList) {
+                    materialContainer.DeleteSelf();
+                }
+                DeletedList.Clear();
+
                 foreach (MaterialContainer materialContainer in this) {
                     // Only a new item with no ID yet is inserted; new items that already hold an
                     // ID, such as those built from a DataRow, go through Update.

@@ -115,5 +115,23 @@ namespace Tests.OBDAVIALibrary
             Assert.NotNull(stored);
             Assert.Equal(42.5, stored.RemainingMaterial);
         }
+
+        [Fact]
+        public void AContainerRemovedFromItsListAndSavedIsGone()
+        {
+            string tag = Tag();
+            MaterialMgr materials = new MaterialMgr();
+            MaterialContainer container = materials.AddMaterialContainer();
+            container.SerialNumber = "SN" + tag;
+            container.MaterialTypeID = materials.AddMaterialType("ABS " + tag).MaterialTypeID;
+            container.ManufacturedDate = DateTime.Today;
+            materials.SaveMaterialContainers();
+
+            MaterialContainerList stored = materials.GetMaterialContainers(true);
+            stored.Remove(stored.Cast<MaterialContainer>().Single(c => c.SerialNumber == "SN" + tag));
+            materials.SaveMaterialContainers();
+
+            Assert.DoesNotContain(materials.GetMaterialContainers(true).Cast<MaterialContainer>(), c => c.SerialNumber == "SN" + tag);
+        }
     }
 }
