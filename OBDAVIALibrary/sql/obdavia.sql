@@ -329,6 +329,11 @@ BEGIN
         WHERE userID = p_userID;
 END//
 
+CREATE PROCEDURE UserDelete(IN p_userID INT)
+BEGIN
+    DELETE FROM users WHERE userID = p_userID;
+END//
+
 CREATE PROCEDURE UserExists(IN p_username VARCHAR(50))
 BEGIN
     DECLARE n INT;

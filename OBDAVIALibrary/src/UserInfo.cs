@@ -265,6 +265,18 @@ namespace OBDAVIA.Library
             OBDAVIA.Library.Data.UserDB.UpdateUser(this);
             MarkOld();
         }
+
+        internal void DeleteSelf()
+        {
+            if (!IsDirty)
+                return;
+
+            if (IsNew)
+                return;
+
+            OBDAVIA.Library.Data.UserDB.DeleteUser(this);
+            MarkNew();
+        }
         #endregion
     }
 

@@ -114,6 +114,12 @@ namespace OBDAVIA.Library
             using (SqlConnection cn = new SqlConnection(Library.Data.Database.ConnectionString))
             {
                 cn.Open();
+                foreach (UserInfo user in DeletedList)
+                {
+                    user.DeleteSelf();
+                }
+                DeletedList.Clear();
+
                 foreach (UserInfo user in this)
                 {
                     if (user.IsNew)

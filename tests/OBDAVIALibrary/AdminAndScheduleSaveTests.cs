@@ -63,6 +63,22 @@ namespace Tests.OBDAVIALibrary
         }
 
         [Fact]
+        public void UserRemovedFromTheListAndSavedIsGone()
+        {
+            string tag = Tag();
+            UserList users = UserList.GetUsers();
+            UserInfo user = users.AddUser();
+            user.Username = "ann" + tag; user.FullName = "Ann"; user.Email = ""; user.Password = "pw";
+            user.Role = Roles.GetRoles().Cast<Role>().Single(r => r.Name == "User");
+            users = users.Save();
+
+            users.Remove(users.Cast<UserInfo>().Single(u => u.Username == "ann" + tag));
+            users.Save();
+
+            Assert.DoesNotContain(UserList.GetUsers().Cast<UserInfo>(), u => u.Username == "ann" + tag);
+        }
+
+        [Fact]
         public void DeletedPrinterIsTheOneNamedThoughOthersShareItsAddress()
         {
             string first = "E1" + Tag(), second = "E2" + Tag();

@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 namespace OBDAVIA.Library.Data
 {
     /// <summary>
-    /// Adds and updates users through stored procedures.
+    /// Adds, updates and deletes users through stored procedures.
     /// </summary>
     class UserDB
     {
@@ -61,6 +61,21 @@ namespace OBDAVIA.Library.Data
 		    };
 
             db.RunProc("UserUpdate", parms);
+        }
+
+        /// <summary>
+        /// deletes the user based on userID
+        /// </summary>
+        /// <param name="user">the user to delete from the database.</param>
+        public static void DeleteUser(UserInfo user)
+        {
+            Database db = new Database();
+
+            SqlParameter[] parms = { 
+			    Database.MakeInParam("@userID",SqlDbType.Int, 4, user.UserID)
+		    };
+
+            db.RunProc("UserDelete", parms);
         }
     }
 }
