@@ -149,5 +149,27 @@ namespace Tests.OBDAVIALibrary
 
             Assert.DoesNotContain(materials.GetMaterialContainers(true).Cast<MaterialContainer>(), c => c.SerialNumber == "SN" + tag);
         }
+
+        [Fact]
+        public void TheUsesOfOneJobAndOfOneContainerAreFetchedApart()
+        {
+            string tag = Tag();
+            MaterialMgr materials = new MaterialMgr();
+            MaterialContainer container = materials.AddMaterialContainer();
+            container.SerialNumber = "SN" + tag;
+            container.MaterialTypeID = materials.AddMaterialType("ABS " + tag).MaterialTypeID;
+            container.ManufacturedDate = DateTime.Today;
+            materials.SaveMaterialContainers();
+            Assert.NotNull(JobMgr.Instance.Jobs);
+            Job job = JobMgr.Instance.AddJob();
+            job.Name = "Lid " + tag; job.ModelerName = "P1"; job.Type = "Build";
+            job.StartTime = DateTime.Today.AddDays(1).AddHours(9);
+            job.EndTime = job.StartTime.AddHours(1);
+            JobMgr.Instance.SaveJobs();
+            materials.AddJobMaterialUse(job.JobID, container.MaterialContainerID);
+
+            Assert.Equal(container.MaterialContainerID, JobMaterialUseList.GetMaterialUsesForJob(job.JobID).Single().MaterialContainerID);
+            Assert.Equal(job.JobID, JobMaterialUseList.GetJobUsesOfMaterial(container.MaterialContainerID).Single().JobID);
+        }
     }
 }
