@@ -96,16 +96,17 @@ namespace Telnedex.Geometry3D
 
             // Calculate the maxScale
 
-            // adding in the sizes
+            // adding in the sizes; after the swap Y is the build height, which gets no gutter, and Z
+            // the depth, which does, as in RotateXYZAndTransToOrigin
             double maxSizeXOrInterior = maxSizeX - 2.0 * buildEnvOuterGutter;
-            double maxSizeYOrInterior = maxSizeY - 2.0 * buildEnvOuterGutter;
+            double maxSizeYOrInterior = maxSizeY;
 
             // A model that is flat along an axis has size 0 there, so the division gives Infinity
             // (or NaN when the limit is also 0). Math.Min then ignores that axis unless every axis
             // is degenerate.
             double maxScaleX = maxSizeXOrInterior / sizeX;
             double maxScaleY = maxSizeYOrInterior / sizeY;
-            double maxScaleZ = (maxSizeZ) / sizeZ;
+            double maxScaleZ = (maxSizeZ - 2.0 * buildEnvOuterGutter) / sizeZ;
             // The tightest axis decides the scale, so the whole model fits at once.
             maxScale = Math.Min(Math.Min(maxScaleX, maxScaleY), maxScaleZ);
 
