@@ -321,11 +321,11 @@ namespace ILOG.Views.Gantt.Data.Design
                     {
                         staticColumn.SetValueToAdapter(_adapter);
                     }
+                    // Reassigning the same object makes the list box redraw the item with its new
+                    // text. The flag set above makes the selection handler ignore any event this
+                    // raises.
+                    mappingsListBox.Items[selectedIndex] = p;
                 }
-                // Reassigning the same object makes the list box redraw the item with its new
-                // text. The flag set above makes the selection handler ignore any event this
-                // raises.
-                mappingsListBox.Items[selectedIndex] = p;
             }
             finally
             {
@@ -377,8 +377,8 @@ namespace ILOG.Views.Gantt.Data.Design
                 if (p != null)
                 {
                     p.PropertyName = propertyNameCombo.Text;
+                    mappingsListBox.Items[selectedIndex] = p;
                 }
-                mappingsListBox.Items[selectedIndex] = p;
             }
             finally
             {
