@@ -236,15 +236,12 @@ namespace ILOG.Views.Gantt.Windows.Forms
     protected override void OnInsertComplete(int index, object value)
     {
       base.OnInsertComplete(index, value);
-      // Unlike removal and replacement, a single insert raises CollectionChanged only while
-      // listening.
       if (ListenToStylesModifications)
       {
         ActivityBarStyle newobject = (ActivityBarStyle)value;
         newobject.StyleChanged += new EventHandler(StyleHasChanged); 
-
-        OnCollectionChanged(EventArgs.Empty);
       }
+      OnCollectionChanged(EventArgs.Empty);
     }
 
     /// <summary>

@@ -339,8 +339,6 @@ namespace ILOG.Views.Gantt.Windows.Forms {
 
     protected override void OnInsertComplete(int index, object value) {
       base.OnInsertComplete(index, value);
-      // Unlike removal and set, a single insert raises CollectionChanged only while listening is
-      // on.
       if ( this.ListenToStylesModifications)
       {
         // Handlers are registered only while listening is on; OnRemoveComplete and OnSetComplete
@@ -348,8 +346,8 @@ namespace ILOG.Views.Gantt.Windows.Forms {
         CalendarViewBarStyle style = (CalendarViewBarStyle)value;
 
         this.RegisterEvent( style );
-        OnCollectionChanged( EventArgs.Empty );
       }
+      OnCollectionChanged( EventArgs.Empty );
     }
 
     protected override void OnRemoveComplete(int index, object value) {
