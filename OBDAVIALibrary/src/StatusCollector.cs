@@ -627,7 +627,6 @@ namespace OBDAVIA.Library
                             // a job in an earlier gap does not pull the following jobs back. The
                             // comparison at the end restores the later value.
                             DateTime gapStart = earliestStartTime;
-                            anyCurrentJobs = true;
                             if (endTime > earliestStartTime) anyPrimaryJobs = true;
                             if (gaps.Count > 0)
                             {
@@ -652,8 +651,9 @@ namespace OBDAVIA.Library
                                 }
                             }
                             // A job moves when it starts too early and is not already building,
-                            // or, once primary work precedes it, when it starts later than the
-                            // free time, which closes idle time. It keeps its duration either way.
+                            // or, unless it directly follows a reservation or maintenance row, when
+                            // it starts later than the free time, which closes idle time. It keeps
+                            // its duration either way.
                             if ((startTime < earliestStartTime && buildState != Job.BuildStates.Building) || (anyCurrentJobs && startTime > earliestStartTime))
                             {
                                 row["StartTime"] = earliestStartTime;
@@ -676,6 +676,7 @@ namespace OBDAVIA.Library
                                     earliestStartTime = endTime.AddMinutes(JobBufferMinutes);
                                 }
                             }
+                            anyCurrentJobs = true;
                             earliestStartTime = (gapStart > earliestStartTime ? gapStart : earliestStartTime);
                         }
                         // Applied after every non-current row, so no following job is placed

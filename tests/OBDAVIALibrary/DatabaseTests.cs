@@ -169,6 +169,28 @@ namespace Tests.OBDAVIALibrary
         }
 
         [Fact]
+        public void JobScheduledLaterThanAReservationEndsKeepsItsStart()
+        {
+            string name = "R" + Tag();
+            JobList jobs = JobMgr.Instance.Jobs;
+            Job block = JobMgr.Instance.AddJob(), job = JobMgr.Instance.AddJob();
+            (block.Name, block.ModelerName, block.Type) = ("Block " + Tag(), name, "Reservation");
+            (job.Name, job.ModelerName, job.Type) = ("After " + Tag(), name, "Build");
+            block.StartTime = DateTime.Today.AddHours(DateTime.Now.Hour);
+            block.EndTime = block.StartTime.AddHours(2);
+            job.StartTime = block.EndTime.AddHours(3);
+            job.EndTime = job.StartTime.AddHours(1);
+            JobMgr.Instance.SaveJobs();
+            var status = new SafeModelerStatus();
+            status.ExtractedStatus.Rows.Add(status.ExtractedStatus.NewRow().Also(r => { r["currentModeler"] = name; r["modelerState"] = "Idle"; }));
+            status.General.Rows.Add(status.General.NewRow().Also(r => { r["modelerType"] = "dimension"; r["modelerStatus"] = "Idle"; }));
+
+            Assert.True(StatusCollector.Instance.ShiftSchedule(name, status, false));
+
+            Assert.Equal(job.StartTime, Job.GetJobFromID(job.JobID).StartTime);
+        }
+
+        [Fact]
         public void AdminSettingsAreSavedAndReadBack()
         {
             AdminSettings settings = AdminSettings.GetAdminSettings(false);
