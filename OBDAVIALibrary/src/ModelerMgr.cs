@@ -484,7 +484,7 @@ namespace OBDAVIA.Library
 
 		public void TestNotify(string sSubject, string sMessage, StatusNotifySettings settings, ref string ErrorString)
 		{
-			DataPortal.Execute<TestNotifyCommand>(new TestNotifyCommand(sSubject, sMessage, settings, ref ErrorString));
+			ErrorString = DataPortal.Execute<TestNotifyCommand>(new TestNotifyCommand(sSubject, sMessage, settings, ref ErrorString)).ErrorString;
 		}
 	}
 }

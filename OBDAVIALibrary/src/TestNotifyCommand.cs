@@ -21,9 +21,13 @@ namespace OBDAVIA.Library
       this.subject = sSubject;
       this.message = sMessage;
       this.settings = settings;
-      // The ref argument is only copied; changes made during the send stay in this command and do
-      // not reach the caller's variable.
+      // The ref argument is only copied; the send's error comes back through ErrorString.
       this.errorString = ErrorString;
+    }
+
+    public string ErrorString
+    {
+      get { return errorString; }
     }
 
     protected override void DataPortal_Execute()

@@ -9,7 +9,8 @@ namespace Tests.OBDAVIALibrary
 {
     /// <summary>
     /// A printer's status file collected without the database: the status goes into the
-    /// printer's history and its queue into the jobs JobMgr holds.
+    /// printer's history and its queue into the jobs JobMgr holds. Also the status service's test
+    /// notification, sent through ModelerMgr.
     /// </summary>
     public class StatusCollectionTests
     {
@@ -63,6 +64,23 @@ namespace Tests.OBDAVIALibrary
             finally
             {
                 StatusCollector.Instance.ModelerStatusCollectedEvent -= collected;
+            }
+        }
+
+        [Fact]
+        public void FailedTestNotificationGivesTheCallerItsError()
+        {
+            var settings = new global::commonnet.StatusNotifySettings { SMTPServer = "127.0.0.1", FromEmail = "printers", Enabled = true };
+            settings.EMailRecipients.Add("ops@example.com", "true");
+            var was = ModelServerMgr.Instance.IStatus;
+            new global::ModelServer.ModelServerWinService().StartStatusDLL("OBDAVIALibraryTests");
+            using (var status = new global::ModelServer.Status(Path.GetTempPath()))
+            {
+                ModelServerMgr.Instance.IStatus = status;
+                string error = "";
+                try { ModelerMgr.Instance.TestNotify("Test subject", "Hello", settings, ref error); }
+                finally { ModelServerMgr.Instance.IStatus = was; }
+                Assert.NotEqual("", error);
             }
         }
     }
