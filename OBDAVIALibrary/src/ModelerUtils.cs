@@ -103,7 +103,7 @@ namespace OBDAVIA.Library
 
         /// <summary>
         /// Returns "noStatus" when the status file is empty, the trimmed last token of the first
-        /// "-modelerType" line otherwise, and "" if no such line exists.
+        /// "-modelerType" line otherwise ("tclass" given as "titanti"), and "" if no such line exists.
         /// </summary>
         public static string GetTypeFromModeler(Modeler oldModeler)
         {
@@ -140,14 +140,14 @@ namespace OBDAVIA.Library
                         string[] array = line.Split(sep);
                         modelerType = array.GetValue(array.Length - 1).ToString();
                         modelerType = modelerType.Trim(trim);
+                        if (modelerType.Equals("tclass")) modelerType = "titanti";
                         break;
                     }
                 }
             }
             catch
             {
-                // The "tclass" mapping happens only on this exception path; a normal read returns
-                // "tclass" unchanged.
+                // A failed read returns what was read so far, "tclass" mapped as on a normal read.
                 if (modelerType.Equals("tclass")) modelerType = "titanti";
                 return modelerType;
             }

@@ -68,6 +68,24 @@ namespace Tests.OBDAVIALibrary
         }
 
         [Fact]
+        public void PrinterReportingTheTclassTypeIsReadAsTitanti()
+        {
+            string was = Environment.GetEnvironmentVariable("ENGINE_PRINTERS");
+            string printers = Path.Combine(Path.GetTempPath(), "obdavia-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(printers, "T1"));
+            File.WriteAllText(Path.Combine(printers, "T1", "printer"), "type tclass\nip 127.0.0.1\nmodelerStatus Idle\n");
+            Environment.SetEnvironmentVariable("ENGINE_PRINTERS", printers);
+            try
+            {
+                Assert.Equal("titanti", ModelerUtils.GetTypeFromModeler(new Modeler("T1", "tclass", "127.0.0.1", "", "")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ENGINE_PRINTERS", was);
+            }
+        }
+
+        [Fact]
         public void FailedTestNotificationGivesTheCallerItsError()
         {
             var settings = new global::commonnet.StatusNotifySettings { SMTPServer = "127.0.0.1", FromEmail = "printers", Enabled = true };
