@@ -205,6 +205,30 @@ namespace Tests.openGLWindow
         }
 
         [Fact]
+        public void SettingsFileWhoseWindowSectionIsAnotherTypeDoesNotStopTheStart()
+        {
+            Assert.True(RunProgram("/exit"));
+            object[] sections = new object[6];
+            using (FileStream fs = new FileStream(SettingsFile, FileMode.Open))
+            {
+                for (int i = 0; i < 6; i++)
+                {
+                    sections[i] = new BinaryFormatter().Deserialize(fs);
+                }
+            }
+            // The pack section written twice: the window's section reads as the pack's.
+            using (FileStream fs = new FileStream(SettingsFile, FileMode.Create))
+            {
+                foreach (object section in sections.Concat(new[] { sections[5] }))
+                {
+                    new BinaryFormatter().Serialize(fs, section);
+                }
+            }
+            // The next start keeps the first run's settings and runs on to its exit.
+            Assert.True(RunProgram("/exit"));
+        }
+
+        [Fact]
         public void RecentFilesKeepTheNewestFirstWithoutRepeatsOrMissingFiles()
         {
             Form1 form = Start();

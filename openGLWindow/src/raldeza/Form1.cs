@@ -368,12 +368,12 @@ namespace raldeza
 
         public void RestoreSettings(BinaryFormatter bf, FileStream fs)
         {
-            // The as-cast gives null for an unexpected object, and the next line then throws. The
-            // caller records that as a settings error.
+            // The as-cast gives null for an unexpected object, and the next line then throws
+            // before _savedSettings takes it. The caller records that as a settings error.
             Form1Settings sf = bf.Deserialize(fs) as Form1Settings;
 
-            _savedSettings = sf;
             _displayUnits.SetUnits(this, sf.DisplayUnits);
+            _savedSettings = sf;
             _settingsLocKnown = true;
 
             // MRU names are replayed oldest first (index 3 down to 0) because Update_MRU pushes
