@@ -273,6 +273,9 @@ namespace Tests.openGLWindow
             Assert.Equal("true", Insight("set stlIsOpen"));
             Assert.Equal(Form1.rmStr.GetString("Form1.InvalidScaleFactor"), Call(_form, "ProcessCommand", CommandOpcode.SCALE, "0"));
             Assert.Equal(Form1.rmStr.GetString("Form1.InvalidRotationAngle"), Call(_form, "ProcessCommand", CommandOpcode.ROTATE_X, "360"));
+            // A word where a number belongs is refused the same way.
+            Assert.Equal(Form1.rmStr.GetString("Form1.InvalidScaleFactor"), Call(_form, "ProcessCommand", CommandOpcode.SCALE, "double"));
+            Assert.Equal(Form1.rmStr.GetString("Form1.InvalidRotationAngle"), Call(_form, "ProcessCommand", CommandOpcode.ROTATE_Z, "ninety"));
             Assert.Equal("", Call(_form, "ProcessCommand", CommandOpcode.ROTATE_X, "-90"));
             Assert.Throws<TargetInvocationException>(() => Call(_form, "ProcessCommand", CommandOpcode.COPIES, "many"));
         }

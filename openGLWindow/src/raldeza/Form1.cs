@@ -2997,10 +2997,9 @@ namespace raldeza
                     }
                     case CommandOpcode.SCALE:
                     {
-                        // param must parse in the invariant culture ("1.5", not "1,5"). Convert
-                        // throws otherwise, and nothing in this method catches it. The accepted
-                        // range is above 0 and below 100000000.
-                        Single scale = Convert.ToSingle(param, CultureInfo.InvariantCulture);
+                        // param must parse in the invariant culture ("1.5", not "1,5"); one that
+                        // doesn't reads as 0. The accepted range is above 0 and below 100000000.
+                        Single scale = Single.TryParse(param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out Single parsed) ? parsed : 0;
                         if ((scale > 0) && (scale < 100000000))
                         {
                             m_sb.Append("set stlScale ");
@@ -3017,10 +3016,10 @@ namespace raldeza
                     case CommandOpcode.ROTATE_X:
                     {
                         StringBuilder rate = new StringBuilder();
-                        Single angle = Convert.ToSingle(param, CultureInfo.InvariantCulture);
+                        Single angle = Single.TryParse(param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out Single parsed) ? parsed : Single.NaN;
                         // Angles between -360 and 0 wrap to positive, e.g. -90 becomes 270. Only
-                        // [0, 360) is then sent, so both 360 and -360 are rejected. Y and Z follow
-                        // the same rule.
+                        // [0, 360) is then sent, so both 360 and -360 are rejected, as is a value
+                        // that doesn't parse (NaN). Y and Z follow the same rule.
                         if (angle < 0 && angle > -360)
                         {
                             angle = angle + 360;
@@ -3042,7 +3041,7 @@ namespace raldeza
                     case CommandOpcode.ROTATE_Y:
                     {
                         StringBuilder rate = new StringBuilder();
-                        Single angle = Convert.ToSingle(param, CultureInfo.InvariantCulture);
+                        Single angle = Single.TryParse(param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out Single parsed) ? parsed : Single.NaN;
                         if (angle < 0 && angle > -360)
                         {
                             angle = angle + 360;
@@ -3064,7 +3063,7 @@ namespace raldeza
                     case CommandOpcode.ROTATE_Z:
                     {
                         StringBuilder rate = new StringBuilder();
-                        Single angle = Convert.ToSingle(param, CultureInfo.InvariantCulture);
+                        Single angle = Single.TryParse(param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out Single parsed) ? parsed : Single.NaN;
                         if (angle < 0 && angle > -360)
                         {
                             angle = angle + 360;
