@@ -249,9 +249,11 @@ namespace Tests.openGLWindow
         [Fact]
         public void CommandLineIsParsedWithQuotedNamesAndDefaultsForUnknownWords()
         {
+            string list = Path.Combine(Directory.CreateDirectory(Path.Combine(_dir, "my lists")).FullName, "list.txt");
+            File.WriteAllText(list, "gear.cmb\n");
             Form1 form = new Form1(new string[0]);
             _form = form;
-            Call(form, "ParseCommandLine", "/stlunits feet /stlscale 2.5 /rotatex 90 /copies 3 /modeler \"Lab Printer 2\" /print foo /partinterior bogus /supportstyle sparse /cmbtowerheight full /cmbname out/job /minimize \"my part.stl\"");
+            Call(form, "ParseCommandLine", "/stlunits feet /stlscale 2.5 /rotatex 90 /copies 3 /modeler \"Lab Printer 2\" /print foo /partinterior bogus /supportstyle sparse /cmbtowerheight full /cmbname out/job /minimize \"my part.stl\" /cmblist \"" + list + "\"");
             Assert.Equal("inches", Get<string>(form, "_stlunits"));
             Assert.Equal("2.5", Get<string>(form, "_stlscale"));
             Assert.Equal("90", Get<string>(form, "_rotatex"));
@@ -264,6 +266,7 @@ namespace Tests.openGLWindow
             Assert.EndsWith(Path.Combine("out", "job.cmb.gz"), Get<string>(form, "_cmbname"));
             Assert.Equal("true", Get<string>(form, "_minimizeWindow"));
             Assert.Equal("my part.stl", Get<StringBuilder>(form, "_stl").ToString());
+            Assert.Equal(new[] { "gear.cmb" }, Get<ArrayList>(form, "_cmbList").ToArray());
         }
 
         [Fact]

@@ -1770,9 +1770,9 @@ namespace raldeza
                         (!_arguments[index + 1].StartsWith("/")))
                     {
                         index++;
-                        // Only a token containing ".txt" is read as a list file. Otherwise the
-                        // token is consumed and the option does nothing.
-                        if (_arguments[index].Contains(".txt"))
+                        // Only a name containing ".txt" is read as a list file; a quoted name is
+                        // joined first. Otherwise the name is consumed and the option does nothing.
+                        if (_arguments[index].Contains(".txt") || _arguments[index].StartsWith("\""))
                         {
                             string listFilename = _arguments[index];
                             string cmblist = listFilename;
@@ -1796,9 +1796,10 @@ namespace raldeza
                             // process the punch list
                             try
                             {
-                                // A missing list file moves on to the next command-line argument;
-                                // this continue applies to the outer for loop.
-                                if (File.Exists(cmblist) == false)
+                                // A missing list file, or a name without ".txt", moves on to the
+                                // next command-line argument; this continue applies to the outer for
+                                // loop.
+                                if (File.Exists(cmblist) == false || !cmblist.Contains(".txt"))
                                     continue;
 
                                 StreamReader streamReader = File.OpenText(cmblist);
