@@ -280,7 +280,9 @@ namespace Tests.openGLWindow
             Assert.Equal(Form1.rmStr.GetString("Form1.InvalidScaleFactor"), Call(_form, "ProcessCommand", CommandOpcode.SCALE, "double"));
             Assert.Equal(Form1.rmStr.GetString("Form1.InvalidRotationAngle"), Call(_form, "ProcessCommand", CommandOpcode.ROTATE_Z, "ninety"));
             Assert.Equal("", Call(_form, "ProcessCommand", CommandOpcode.ROTATE_X, "-90"));
-            Assert.Throws<TargetInvocationException>(() => Call(_form, "ProcessCommand", CommandOpcode.COPIES, "many"));
+            Call(_form, "ProcessCommand", CommandOpcode.COPIES, "4");
+            Assert.Equal("", Call(_form, "ProcessCommand", CommandOpcode.COPIES, "many"));
+            Assert.Equal(4, Get<PrinterOptions.PrinterOptionsControl>(_form, "printerOptionsControl1").Copies);
         }
 
         [Fact]

@@ -3086,8 +3086,8 @@ namespace raldeza
                     case CommandOpcode.COPIES:
                     {
             		    // The sign is dropped, so "-3" gives 3 copies. Zero passes through
-            		    // unchanged. A non-numeric value throws from Convert.
-            		    this.printerOptionsControl1.Copies = Math.Abs(Convert.ToInt32(param, CultureInfo.InvariantCulture));
+            		    // unchanged. A non-numeric value leaves the copies as they are.
+            		    this.printerOptionsControl1.Copies = Math.Abs(Int32.TryParse(param, NumberStyles.Integer, CultureInfo.InvariantCulture, out Int32 copies) ? copies : this.printerOptionsControl1.Copies);
                         break;
                     }
                     case CommandOpcode.SET_3D_PRINTER:
