@@ -45,11 +45,7 @@ namespace Tests.OBDAVIALibrary
         public void UserTakenOutOfTheDefaultGroupAndAddedToAnotherIsOnlyInTheOther()
         {
             string tag = Tag();
-            UserList users = UserList.GetUsers();
-            UserInfo user = users.AddUser();
-            user.Username = "bob" + tag; user.FullName = "Bob"; user.Email = ""; user.Password = "pw";
-            user.Role = Roles.GetRoles().Cast<Role>().Single(r => r.Name == "User");
-            int userID = users.Save().Cast<UserInfo>().Single(u => u.Username == "bob" + tag).UserID;
+            int userID = Fixtures.SaveNewUser("bob" + tag, "Bob").Cast<UserInfo>().Single(u => u.Username == "bob" + tag).UserID;
             UserGroupMgr groups = UserGroupMgr.Instance;
             groups.GetUserGroups(true).AddUserGroup().UserGroupName = "Day " + tag;
             groups.SaveUserGroups();
@@ -66,11 +62,7 @@ namespace Tests.OBDAVIALibrary
         public void UserRemovedFromTheListAndSavedIsGone()
         {
             string tag = Tag();
-            UserList users = UserList.GetUsers();
-            UserInfo user = users.AddUser();
-            user.Username = "ann" + tag; user.FullName = "Ann"; user.Email = ""; user.Password = "pw";
-            user.Role = Roles.GetRoles().Cast<Role>().Single(r => r.Name == "User");
-            users = users.Save();
+            UserList users = Fixtures.SaveNewUser("ann" + tag, "Ann");
 
             users.Remove(users.Cast<UserInfo>().Single(u => u.Username == "ann" + tag));
             users.Save();
@@ -118,13 +110,7 @@ namespace Tests.OBDAVIALibrary
         {
             string tag = Tag();
             MaterialMgr materials = new MaterialMgr();
-            MaterialType type = materials.AddMaterialType("ABS " + tag);
-
-            MaterialContainer container = materials.AddMaterialContainer();
-            container.SerialNumber = "SN" + tag;
-            container.MaterialTypeID = type.MaterialTypeID;
-            container.ManufacturedDate = DateTime.Today;
-            container.RemainingMaterial = 42.5;
+            Fixtures.NewContainer(materials, tag).RemainingMaterial = 42.5;
             materials.SaveMaterialContainers();
 
             MaterialContainer stored = materials.GetMaterialContainers(true).Cast<MaterialContainer>().SingleOrDefault(c => c.SerialNumber == "SN" + tag);
@@ -137,10 +123,7 @@ namespace Tests.OBDAVIALibrary
         {
             string tag = Tag();
             MaterialMgr materials = new MaterialMgr();
-            MaterialContainer container = materials.AddMaterialContainer();
-            container.SerialNumber = "SN" + tag;
-            container.MaterialTypeID = materials.AddMaterialType("ABS " + tag).MaterialTypeID;
-            container.ManufacturedDate = DateTime.Today;
+            Fixtures.NewContainer(materials, tag);
             materials.SaveMaterialContainers();
 
             MaterialContainerList stored = materials.GetMaterialContainers(true);
@@ -155,10 +138,7 @@ namespace Tests.OBDAVIALibrary
         {
             string tag = Tag();
             MaterialMgr materials = new MaterialMgr();
-            MaterialContainer container = materials.AddMaterialContainer();
-            container.SerialNumber = "SN" + tag;
-            container.MaterialTypeID = materials.AddMaterialType("ABS " + tag).MaterialTypeID;
-            container.ManufacturedDate = DateTime.Today;
+            MaterialContainer container = Fixtures.NewContainer(materials, tag);
             materials.SaveMaterialContainers();
             Assert.NotNull(JobMgr.Instance.Jobs);
             Job job = JobMgr.Instance.AddJob();

@@ -60,11 +60,7 @@ namespace Tests.OBDAVIALibrary
         public void NewUserJoinsTheDefaultGroupAndIsAddedToAnother()
         {
             string tag = Tag();
-            UserList users = UserList.GetUsers();
-            UserInfo user = users.AddUser();
-            user.Username = "ann" + tag; user.FullName = "Ann"; user.Email = ""; user.Password = "pw";
-            user.Role = Roles.GetRoles().Cast<Role>().Single(r => r.Name == "User");
-            int userID = users.Save().Cast<UserInfo>().Single(u => u.Username == "ann" + tag).UserID;
+            int userID = Tests.OBDAVIAUI.Fixtures.SaveNewUser("ann" + tag, "Ann").Cast<UserInfo>().Single(u => u.Username == "ann" + tag).UserID;
 
             UserGroupMgr groups = UserGroupMgr.Instance;
             groups.GetUserGroups(true).AddUserGroup().UserGroupName = "Night " + tag;

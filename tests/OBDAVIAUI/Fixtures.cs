@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using OBDAVIA.Library;
@@ -67,6 +68,26 @@ namespace Tests.OBDAVIAUI
         /// an earlier test may have left jobs in it that the database has changed since.</summary>
         public static void ForgetJobs() =>
             typeof(JobMgr).GetField("jobs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(JobMgr.Instance, null);
+
+        /// <summary>A user of the User role added to the user list and saved; the saved list.</summary>
+        public static UserList SaveNewUser(string username, string fullName)
+        {
+            UserList users = UserList.GetUsers();
+            UserInfo user = users.AddUser();
+            user.Username = username; user.FullName = fullName; user.Email = ""; user.Password = "pw";
+            user.Role = Roles.GetRoles().Cast<Role>().Single(r => r.Name == "User");
+            return users.Save();
+        }
+
+        /// <summary>A container of a new material type ("SN" and "ABS " with the tag), not yet saved.</summary>
+        public static MaterialContainer NewContainer(MaterialMgr materials, string tag)
+        {
+            MaterialContainer container = materials.AddMaterialContainer();
+            container.SerialNumber = "SN" + tag;
+            container.MaterialTypeID = materials.AddMaterialType("ABS " + tag).MaterialTypeID;
+            container.ManufacturedDate = DateTime.Today;
+            return container;
+        }
 
         public static void LogOut()
         {
